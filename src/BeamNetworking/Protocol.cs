@@ -1,0 +1,7 @@
+namespace BeamNetworking
+{
+    public class Protocol
+    {
+        public Protocol() { }
+    }
+}

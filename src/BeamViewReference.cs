@@ -1,0 +1,7 @@
+using BeamNetworking;
+using UnityEngine;
+
+public class BeamViewReference : MonoBehaviour
+{
+    public BeamView beamView;
+}

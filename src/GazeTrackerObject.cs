@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class GazeTrackerObject : MonoBehaviour
+{
+    public string gazeObjectID = "none";
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+using VRTK.GrabAttachMechanics;
+
+public class GrabMechanic_Rotate : VRTK_RotateTransformGrabAttach
+{
+}

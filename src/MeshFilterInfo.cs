@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public struct MeshFilterInfo
+{
+    public MeshFilter meshFilter;
+
+    public MeshFilterInfo(MeshFilter meshFilter)
+    {
+        this.meshFilter = meshFilter;
+    }
+}

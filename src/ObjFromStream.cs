@@ -1,0 +1,26 @@
+/*
+ * In Start, downloads an OBJ model as text and waits until the request is done. It then wraps the
+ * text's UTF-8 bytes in a memory stream and hands that stream to OBJLoader, which builds a
+ * GameObject from it.
+ */
+using System.IO;
+using System.Text;
+using System.Threading;
+using UnityEngine;
+
+public class ObjFromStream : MonoBehaviour
+{
+    void Start()
+    {
+        WWW www = new WWW("https://models.example/data/obj/lamp.obj");
+
+        while (www.isDone == false)
+        {
+            System.Threading.Thread.Sleep(1);
+        }
+
+        MemoryStream textStream = new MemoryStream(Encoding.UTF8.GetBytes(www.text));
+        Dummiesman.OBJLoader loader = new Dummiesman.OBJLoader();
+        GameObject loadedObject = loader.Load(textStream);
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+using UnityEngine.Events;
+using VRTK;
+
+public class RadialMenuButtonHelper : MonoBehaviour
+{
+   
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class TransformTool_Rotate : TransformTool_Base
+{
+
+}

@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public class TransformTools_Handles_Standard : TransformTools_Handles_Base
+{
+}
