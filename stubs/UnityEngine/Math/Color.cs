@@ -1,0 +1,247 @@
+// Stand-in for UnityEngine.Color (Unity engine stand-in, see README.md).
+using System;
+using System.Globalization;
+
+namespace UnityEngine
+{
+    [Serializable]
+    public struct Color : IEquatable<Color>
+    {
+        public float r;
+        public float g;
+        public float b;
+        public float a;
+
+        public Color(float r, float g, float b, float a)
+        {
+            this.r = r;
+            this.g = g;
+            this.b = b;
+            this.a = a;
+        }
+
+        public Color(float r, float g, float b)
+        {
+            this.r = r;
+            this.g = g;
+            this.b = b;
+            a = 1f;
+        }
+
+        public static Color white { get { return new Color(1f, 1f, 1f, 1f); } }
+        public static Color black { get { return new Color(0f, 0f, 0f, 1f); } }
+        public static Color red { get { return new Color(1f, 0f, 0f, 1f); } }
+        public static Color green { get { return new Color(0f, 1f, 0f, 1f); } }
+        public static Color blue { get { return new Color(0f, 0f, 1f, 1f); } }
+        // Unity documents its yellow as (1, 0.92, 0.016, 1).
+        public static Color yellow { get { return new Color(1f, 0.92156863f, 0.015686275f, 1f); } }
+        public static Color cyan { get { return new Color(0f, 1f, 1f, 1f); } }
+        public static Color magenta { get { return new Color(1f, 0f, 1f, 1f); } }
+        public static Color gray { get { return new Color(0.5f, 0.5f, 0.5f, 1f); } }
+        public static Color grey { get { return new Color(0.5f, 0.5f, 0.5f, 1f); } }
+        public static Color clear { get { return new Color(0f, 0f, 0f, 0f); } }
+
+        public float this[int index]
+        {
+            get
+            {
+                switch (index)
+                {
+                    case 0:
+                        return r;
+                    case 1:
+                        return g;
+                    case 2:
+                        return b;
+                    case 3:
+                        return a;
+                    default:
+                        throw new IndexOutOfRangeException("Invalid Color index(" + index + ")!");
+                }
+            }
+            set
+            {
+                switch (index)
+                {
+                    case 0:
+                        r = value;
+                        break;
+                    case 1:
+                        g = value;
+                        break;
+                    case 2:
+                        b = value;
+                        break;
+                    case 3:
+                        a = value;
+                        break;
+                    default:
+                        throw new IndexOutOfRangeException("Invalid Color index(" + index + ")!");
+                }
+            }
+        }
+
+        public static Color Lerp(Color a, Color b, float t)
+        {
+            t = Mathf.Clamp01(t);
+            return new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t);
+        }
+
+        public static Color HSVToRGB(float H, float S, float V)
+        {
+            return HSVToRGB(H, S, V, true);
+        }
+
+        // H, S and V in 0..1; with hdr false the result is clamped to 0..1. Alpha is 1.
+        public static Color HSVToRGB(float H, float S, float V, bool hdr)
+        {
+            Color result = new Color(V, V, V, 1f);
+            if (S != 0f)
+            {
+                float h = (H - (float)Math.Floor(H)) * 6f;
+                int sector = (int)Math.Floor(h);
+                float f = h - sector;
+                float p = V * (1f - S);
+                float q = V * (1f - S * f);
+                float t = V * (1f - S * (1f - f));
+                switch (sector)
+                {
+                    case 0:
+                        result = new Color(V, t, p, 1f);
+                        break;
+                    case 1:
+                        result = new Color(q, V, p, 1f);
+                        break;
+                    case 2:
+                        result = new Color(p, V, t, 1f);
+                        break;
+                    case 3:
+                        result = new Color(p, q, V, 1f);
+                        break;
+                    case 4:
+                        result = new Color(t, p, V, 1f);
+                        break;
+                    default:
+                        result = new Color(V, p, q, 1f);
+                        break;
+                }
+            }
+            if (!hdr)
+            {
+                result.r = Mathf.Clamp01(result.r);
+                result.g = Mathf.Clamp01(result.g);
+                result.b = Mathf.Clamp01(result.b);
+            }
+            return result;
+        }
+
+        // H, S and V in 0..1 (V above 1 for HDR colours).
+        public static void RGBToHSV(Color rgbColor, out float H, out float S, out float V)
+        {
+            float max = Math.Max(rgbColor.r, Math.Max(rgbColor.g, rgbColor.b));
+            float min = Math.Min(rgbColor.r, Math.Min(rgbColor.g, rgbColor.b));
+            float delta = max - min;
+            V = max;
+            S = max > 0f ? delta / max : 0f;
+            if (delta <= 0f)
+            {
+                H = 0f;
+                return;
+            }
+            if (max == rgbColor.r)
+            {
+                H = (rgbColor.g - rgbColor.b) / delta;
+            }
+            else if (max == rgbColor.g)
+            {
+                H = 2f + (rgbColor.b - rgbColor.r) / delta;
+            }
+            else
+            {
+                H = 4f + (rgbColor.r - rgbColor.g) / delta;
+            }
+            H /= 6f;
+            if (H < 0f)
+            {
+                H += 1f;
+            }
+        }
+
+        public static Color operator +(Color a, Color b)
+        {
+            return new Color(a.r + b.r, a.g + b.g, a.b + b.b, a.a + b.a);
+        }
+
+        public static Color operator -(Color a, Color b)
+        {
+            return new Color(a.r - b.r, a.g - b.g, a.b - b.b, a.a - b.a);
+        }
+
+        public static Color operator *(Color a, Color b)
+        {
+            return new Color(a.r * b.r, a.g * b.g, a.b * b.b, a.a * b.a);
+        }
+
+        public static Color operator *(Color a, float b)
+        {
+            return new Color(a.r * b, a.g * b, a.b * b, a.a * b);
+        }
+
+        public static Color operator *(float b, Color a)
+        {
+            return new Color(a.r * b, a.g * b, a.b * b, a.a * b);
+        }
+
+        public static Color operator /(Color a, float b)
+        {
+            return new Color(a.r / b, a.g / b, a.b / b, a.a / b);
+        }
+
+        // Approximate, as Vector4's ==.
+        public static bool operator ==(Color lhs, Color rhs)
+        {
+            return (Vector4)lhs == (Vector4)rhs;
+        }
+
+        public static bool operator !=(Color lhs, Color rhs)
+        {
+            return !(lhs == rhs);
+        }
+
+        public static implicit operator Vector4(Color c)
+        {
+            return new Vector4(c.r, c.g, c.b, c.a);
+        }
+
+        public static implicit operator Color(Vector4 v)
+        {
+            return new Color(v.x, v.y, v.z, v.w);
+        }
+
+        public bool Equals(Color other)
+        {
+            return r.Equals(other.r) && g.Equals(other.g) && b.Equals(other.b) && a.Equals(other.a);
+        }
+
+        public override bool Equals(object other)
+        {
+            return other is Color c && Equals(c);
+        }
+
+        public override int GetHashCode()
+        {
+            return HashCode.Combine(r, g, b, a);
+        }
+
+        public override string ToString()
+        {
+            return ToString("F3");
+        }
+
+        public string ToString(string format)
+        {
+            CultureInfo c = CultureInfo.InvariantCulture;
+            return "RGBA(" + r.ToString(format, c) + ", " + g.ToString(format, c) + ", " + b.ToString(format, c) + ", " + a.ToString(format, c) + ")";
+        }
+    }
+}
