@@ -1,5 +1,6 @@
 using System.Collections;
 using UnityEngine;
+using BeamNetworking;
 
 [System.Serializable]
 public class STransform

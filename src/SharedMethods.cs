@@ -1,0 +1,39 @@
+/*
+ * The project's own twin of VRTK's shared helper methods, in the global namespace so that files
+ * without a VRTK import can use them as extension methods.
+ */
+using System.Collections.Generic;
+using UnityEngine;
+
+public static class SharedMethods
+{
+    /// <summary>Adds the value unless the list is null, or the value is already there and duplicates are prevented; true when it added.</summary>
+    public static bool AddListValue<T>(this List<T> list, T value, bool preventDuplicates = false)
+    {
+        if (list != null && (!preventDuplicates || !list.Contains(value)))
+        {
+            list.Add(value);
+            return true;
+        }
+        return false;
+    }
+
+    /// <summary>Adds the key, or overwrites its value when allowed; true when it wrote.</summary>
+    public static bool AddDictionaryValue<TKey, TValue>(this Dictionary<TKey, TValue> dictionary, TKey key, TValue value, bool overwriteExisting = false)
+    {
+        if (dictionary != null && (overwriteExisting || !dictionary.ContainsKey(key)))
+        {
+            dictionary[key] = value;
+            return true;
+        }
+        return false;
+    }
+
+    /// <summary>Sets the local scale so that the world (lossy) scale becomes the given one.</summary>
+    public static void SetGlobalScale(this Transform transform, Vector3 globalScale)
+    {
+        transform.localScale = Vector3.one;
+        var lossy = transform.lossyScale;
+        transform.localScale = new Vector3(globalScale.x / lossy.x, globalScale.y / lossy.y, globalScale.z / lossy.z);
+    }
+}
