@@ -67,7 +67,7 @@ public class CustomFollow_Orbital : CustomFollow
 
         switch (followRotationMode) 
         {
-            case FollowRotationMode.MatchRotation:
+            case FollowRotationMode.FollowRotation:
                 return orbitTowards.transform.rotation;
             default:
                 Vector3 direction = Vector3.Normalize(orbitTowards.transform.position - gameObjectToChange.transform.position);

@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.Resources (Unity engine stand-in, see README.md). Assets live in the
 // Resources folder of the build output: <path>.json holds a prefab or a material (the format is
-// described in README.md), <path>.png an image. Loaded assets are cached by path.
+// described in README.md), <path>.png an image (a Texture2D, or a Sprite when one is asked for).
+// Loaded assets are cached by path.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -47,6 +48,17 @@ namespace UnityEngine
             if (systemTypeInstance.IsInstanceOfType(asset))
             {
                 return asset;
+            }
+            if (asset is Texture2D texture && systemTypeInstance == typeof(Sprite))
+            {
+                // An image asked for as a Sprite: one sprite over the whole image, kept beside it.
+                if (!cache.TryGetValue(path + "#Sprite", out var sprite))
+                {
+                    sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
+                    sprite.name = texture.name;
+                    cache[path + "#Sprite"] = sprite;
+                }
+                return sprite;
             }
             if (asset is GameObject go && typeof(Component).IsAssignableFrom(systemTypeInstance))
             {
