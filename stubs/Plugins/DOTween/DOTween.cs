@@ -1,4 +1,4 @@
-// Stand-in for DOTween's DOTween class and its UI shortcuts (stubs/Plugins, see README.md): tweens
+// Stand-in for DOTween's DOTween class and its material and UI shortcuts (stubs/Plugins, see README.md): tweens
 // are made here and advanced each frame by a runner object kept across scene loads; destroying
 // the runner (as a fresh player does) ends them all.
 using System.Collections.Generic;
@@ -65,6 +65,22 @@ namespace DG.Tweening
             {
                 tweens.Clear();
             }
+        }
+    }
+
+    public static class ShortcutExtensions
+    {
+        public static TweenerCore<Color, Color, ColorOptions> DOColor(this Material target, Color endValue, float duration)
+        {
+            return DOTween.To(() => target.color, x => target.color = x, endValue, duration).SetTarget(target);
+        }
+
+        /// <summary>Tweens the alpha of the material's colour.</summary>
+        public static TweenerCore<Color, Color, ColorOptions> DOFade(this Material target, float endValue, float duration)
+        {
+            var end = target.color;
+            end.a = endValue;
+            return DOTween.To(() => target.color, x => target.color = x, end, duration).SetTarget(target);
         }
     }
 

@@ -1,5 +1,5 @@
-// Stand-in for UnityEngine.UI.Graphic, MaskableGraphic, Image and Text (Unity engine stand-in, see
-// README.md): UI elements keep their colour and text; nothing is drawn, the player's text screen
+// Stand-in for UnityEngine.UI.Graphic, MaskableGraphic, Image, RawImage and Text (Unity engine
+// stand-in, see README.md): UI elements keep their colour and text; nothing is drawn, the player's text screen
 // shows them.
 using UnityEngine.EventSystems;
 
@@ -32,6 +32,17 @@ namespace UnityEngine.UI
 
     public class Image : MaskableGraphic
     {
+    }
+
+    public class RawImage : MaskableGraphic
+    {
+        [SerializeField] Texture m_Texture;
+
+        public Texture texture
+        {
+            get { return m_Texture; }
+            set { m_Texture = value; }
+        }
     }
 
     public class Text : MaskableGraphic

@@ -1,7 +1,8 @@
-// Stand-in for UnityEngine.Animator (Unity engine stand-in, see README.md). Nothing is animated;
-// what the controller does with bool parameters is kept as clips: when a parameter takes a value,
-// its clip plays for its length and then calls its animation event (a method on the object's
-// components), as Unity's animation events do. Scenes give an animator its clips with
+// Stand-in for UnityEngine.Animator and AnimationClip (Unity engine stand-in, see README.md). No
+// animation plays: an Animator keeps the parameters it is given, and a clip is a name. What the
+// controller does with bool parameters is kept as clips of the stand-in's own: when a parameter
+// takes a value, its clip plays for its length and then calls its animation event (a method on the
+// object's components), as Unity's animation events do. Scenes give an animator those clips with
 // StandIn.AnimatorClips.Add.
 using System;
 using System.Collections.Generic;
@@ -27,11 +28,12 @@ namespace UnityEngine
 
         public void SetBool(string name, bool value)
         {
-            if (!isActiveAndEnabled || GetBool(name) == value)
+            bool changed = GetBool(name) != value;
+            bools[name] = value;
+            if (!changed || !isActiveAndEnabled)
             {
                 return;
             }
-            bools[name] = value;
             foreach (var clip in m_Clips)
             {
                 if (clip.parameter == name && clip.value == value)
@@ -63,6 +65,10 @@ namespace UnityEngine
             playing = null;
             bools.Clear();
         }
+    }
+
+    public class AnimationClip : Object
+    {
     }
 }
 
