@@ -29,8 +29,6 @@ namespace UnityEngine.EventSystems
 
         public InputButton button { get; set; }
 
-        public Vector2 position { get; set; }
-
         public GameObject pointerEnter { get; set; }
 
         public GameObject pointerPress { get; set; }
@@ -48,9 +46,7 @@ namespace UnityEngine.EventSystems
     {
         public GameObject gameObject;
         public BaseRaycaster module;
-        public float distance;
         public Vector3 worldPosition;
-        public Vector3 worldNormal;
 
         public bool isValid
         {

@@ -21,7 +21,7 @@ namespace UnityEngine.StandIn
             var selected = EventSystem.current == null ? null : EventSystem.current.currentSelectedGameObject;
             var screen = new StringBuilder();
             screen.Append("scene " + scene.buildIndex + " \"" + scene.name + "\", window " + Screen.Describe());
-            screen.Append(selected == null ? "" : ", selected " + PathOf(selected));
+            screen.Append(selected == null || !selected.activeInHierarchy ? "" : ", selected " + PathOf(selected));
             foreach (var root in Lifecycle.RootObjects().ToList())
             {
                 List(root, screen);

@@ -16,11 +16,6 @@ namespace UnityEngine.UI
             set { m_Color = value; }
         }
 
-        public RectTransform rectTransform
-        {
-            get { return (RectTransform)transform; }
-        }
-
         public virtual void SetVerticesDirty()
         {
         }
