@@ -12,7 +12,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Networking;
 using BeamNetworking;
-using BeamNetworking.Protocol;
 using System;
 using System.Linq;
 using UnityEngine.SceneManagement;
