@@ -105,12 +105,12 @@ namespace BeamNetworking
 
         public static BeamView Get(Component component)
         {
-            return component.GetComponentInParent<BeamView>();
+            return component.GetComponentInParent<BeamView>(true);
         }
 
         public static BeamView Get(GameObject gameObj)
         {
-            return gameObj.GetComponentInParent<BeamView>();
+            return gameObj.GetComponentInParent<BeamView>(true);
         }
 
         public static BeamView Find(int viewID)

@@ -69,8 +69,9 @@ namespace BeamNetworking
 
         private readonly Queue<KeyValuePair<object, bool>> callbackTargetChanges = new Queue<KeyValuePair<object, bool>>();
 
-        private readonly SynchronizationContext mainContext;
-        private readonly int mainThreadId;
+        /// <summary>The main thread and its context, taken when connecting.</summary>
+        private SynchronizationContext mainContext;
+        private int mainThreadId;
 
         /// <summary>
         /// Set by Disconnect, so the coming Disconnect status is blamed on this client.
@@ -83,8 +84,6 @@ namespace BeamNetworking
             this.LocalPlayer = new Player(-1, true);
             this.InRoomCallbackTargets = new InRoomCallbacksContainer(this);
             this.LobbyCallbackTargets = new LobbyCallbacksContainer(this);
-            this.mainContext = SynchronizationContext.Current;
-            this.mainThreadId = Thread.CurrentThread.ManagedThreadId;
         }
 
         #region Connection
@@ -93,6 +92,8 @@ namespace BeamNetworking
         {
             this.DisconnectedCause = DisconnectCause.None;
             this.disconnectRequested = false;
+            this.mainContext = SynchronizationContext.Current;
+            this.mainThreadId = Thread.CurrentThread.ManagedThreadId;
             this.State = ClientState.ConnectingToMasterServer;
             if (!this.LoadBalancingPeer.Connect(serverAddress))
             {
