@@ -239,6 +239,10 @@ namespace BeamNetworking
 
         #region Connection and rooms
 
+        /// <summary>
+        /// Reading BeamHandler.Instance creates the handler, which dispatches and sends, when
+        /// there is none.
+        /// </summary>
         private static void CreateHandler()
         {
             BeamHandler handler = BeamHandler.Instance;

@@ -90,6 +90,11 @@ namespace BeamNetworking
 
         public bool ConnectToMaster(string serverAddress)
         {
+            if (this.State != ClientState.PeerCreated && this.State != ClientState.Disconnected)
+            {
+                Debug.LogWarning("ConnectToMaster is ignored while the client is " + this.State + ".");
+                return false;
+            }
             this.DisconnectedCause = DisconnectCause.None;
             this.disconnectRequested = false;
             this.mainContext = SynchronizationContext.Current;
