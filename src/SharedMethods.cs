@@ -36,4 +36,26 @@ public static class SharedMethods
         var lossy = transform.lossyScale;
         transform.localScale = new Vector3(globalScale.x / lossy.x, globalScale.y / lossy.y, globalScale.z / lossy.z);
     }
+
+    /// <summary>
+    /// The full hierarchy path, "Root/Child/Grandchild", as GameObject.Find takes it.
+    /// </summary>
+    public static string GetPath(this GameObject gameObject)
+    {
+        return GetPathTo(null, gameObject.transform);
+    }
+
+    /// <summary>
+    /// The path from root down to target, as root.Find takes it; with a null root, the path from
+    /// the top of the hierarchy.
+    /// </summary>
+    public static string GetPathTo(this Transform root, Transform target)
+    {
+        string path = target.name;
+        for (Transform parent = target.parent; parent != null && parent != root; parent = parent.parent)
+        {
+            path = parent.name + "/" + path;
+        }
+        return path;
+    }
 }

@@ -10,9 +10,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.Networking;
 using BeamNetworking;
-using BeamNetworking.Protocol;
 using System;
 using System.Linq;
 using UnityEngine.SceneManagement;

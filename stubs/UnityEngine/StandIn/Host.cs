@@ -79,6 +79,20 @@ namespace UnityEngine.StandIn
             return previous;
         }
 
+        /// <summary>Runs code as the player's main thread does between frames: async continuations it starts come back to the frame loop.</summary>
+        internal static T BetweenFrames<T>(Func<T> action)
+        {
+            var previous = Enter();
+            try
+            {
+                return action();
+            }
+            finally
+            {
+                SynchronizationContext.SetSynchronizationContext(previous);
+            }
+        }
+
         public static void RunFrame()
         {
             var previous = Enter();

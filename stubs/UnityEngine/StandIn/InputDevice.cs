@@ -75,7 +75,7 @@ namespace UnityEngine.StandIn
         /// <summary>Applies a command at once, between frames, and returns what it shows ("wait" runs the frames).</summary>
         public static string Execute(string command)
         {
-            return Apply(command, false);
+            return Host.BetweenFrames(() => Apply(command, false));
         }
 
         static string Apply(string line, bool queued)
