@@ -41,6 +41,9 @@ namespace Tests.Support
             int dot = method.LastIndexOf('.');
             var type = tests.GetType(method.Substring(0, dot), true);
             var target = type.GetMethod(method.Substring(dot + 1), BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
+            // The copy's player installs its own SynchronizationContext on this thread; this
+            // program's is put back afterwards.
+            var ours = SynchronizationContext.Current;
             using (context.EnterContextualReflection())
             {
                 try
@@ -51,6 +54,10 @@ namespace Tests.Support
                 {
                     ExceptionDispatchInfo.Capture(e.InnerException).Throw();
                     throw;
+                }
+                finally
+                {
+                    SynchronizationContext.SetSynchronizationContext(ours);
                 }
             }
         }
