@@ -6,6 +6,7 @@ namespace Example
         public static void Build()
         {
             Widgets.EventSystem();
+            VRRig.Build();
         }
     }
 }

@@ -1,7 +1,6 @@
 using UnityEngine;
 using BeamNetworking;
 using VRTK;
-using InteractionSystem.Grabbing;
 
 public class FocusableObjectView : MonoBehaviourBeam, IOnBeamViewOwnerChange, IBeamViewCallback, IBeamOwnershipCallbacks
 {

@@ -3,6 +3,13 @@ using UnityEngine;
 using System.Linq;
 using System;
 
+public class GazeTrackerEventArgs
+{
+    public GazeTrackerObject gazeObject;
+}
+
+public delegate void GazeTrackerEventHandler(object sender, GazeTrackerEventArgs e);
+
 public class GazeTracker : MonoBehaviour 
 {
     public List<GazeTrackerObject> objectsInGaze = new List<GazeTrackerObject>();

@@ -243,19 +243,19 @@ public class InputSimulator : SDK_InputSimulator
 
         if (Input.GetKey(moveForward))
         {
-            transform.Translate(transform.forward * multiplier);
+            transform.Translate(transform.forward * multiplier, Space.World);
         }
         else if (Input.GetKey(moveBackward))
         {
-            transform.Translate(-transform.forward * multiplier);
+            transform.Translate(-transform.forward * multiplier, Space.World);
         }
         if (Input.GetKey(moveLeft))
         {
-            transform.Translate(-transform.right * multiplier);
+            transform.Translate(-transform.right * multiplier, Space.World);
         }
         else if (Input.GetKey(moveRight))
         {
-            transform.Translate(transform.right * multiplier);
+            transform.Translate(transform.right * multiplier, Space.World);
         }
     }
 

@@ -2,6 +2,8 @@ using UnityEngine;
 using System.Collections;
 using VRTK;
 
+public delegate void InteractForceGrabEventHandler(object sender);
+
 public class InteractForceGrab : MonoBehaviour
 {
     [Tooltip("The Interactable Object that will be grabbed by the Interact Grab.")]

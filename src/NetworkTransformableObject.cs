@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using BeamNetworking;
 using VRTK;
-using InteractionSystem.Grabbing;
 
 public class NetworkTransformableObject : TransformableObject, IOnBeamViewOwnerChange, IBeamViewCallback, IBeamOwnershipCallbacks
 {

@@ -2,6 +2,8 @@ using System.Collections.Generic;
 using UnityEngine;
 using VRTK;
 
+public delegate void RadialMenuManagerEventHandler(object sender);
+
 [System.Serializable]
 public class RadialMenuObject
 {

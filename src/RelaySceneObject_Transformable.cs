@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.Rendering;
-using VRTK.SecondaryControllerGrabActions;
 
 [System.Serializable]
 public class RelaySceneObject_Transformable : RelaySceneObject

@@ -6,7 +6,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using BeamNetworking;
 using UnityEngine;
-using Ookii.Dialogs;
 using VRTK;
 using SFB;
 

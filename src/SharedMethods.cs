@@ -29,6 +29,13 @@ public static class SharedMethods
         return false;
     }
 
+    /// <summary>The object's component of the type, added when it has none.</summary>
+    public static T GetOrAddComponent<T>(this GameObject gameObject) where T : Component
+    {
+        T component = gameObject.GetComponent<T>();
+        return component != null ? component : gameObject.AddComponent<T>();
+    }
+
     /// <summary>Sets the local scale so that the world (lossy) scale becomes the given one.</summary>
     public static void SetGlobalScale(this Transform transform, Vector3 globalScale)
     {

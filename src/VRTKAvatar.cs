@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using VRTK;
-using VRTK.Avatars;
 
 public class VRTKAvatar : MonoBehaviour
 {

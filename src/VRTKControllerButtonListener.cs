@@ -1,5 +1,4 @@
 using VRTK;
-using VRTK.Controllables.ArtificialBased;
 using UnityEngine;
 using UnityEngine.Events;
 using System.Collections;

@@ -378,7 +378,7 @@ public class VRTKUIManager : MonoBehaviour
 
         if (simulator == null)
         {
-            simulator = VRTK_SharedMethods.FindEvenInactiveComponent<SDK_PSimInputSimulator>(true); //Should try and make it a generic PSimControl so it wont just work with my own plugin version
+            simulator = VRTK_SharedMethods.FindEvenInactiveComponent<SDK_InputSimulator>(true); //Either simulator: the VRSimulator's InputSimulator or my own plugin version
         }
 
         if(simulator != null)
@@ -435,7 +435,7 @@ public class VRTKUIManager : MonoBehaviour
     static Vector3 hidePosition = new Vector3(0f, -100f, 0f); //If we need to leave a canvas where it is despite enabled status
 
     //We need these for switching behavior and optomizing how the canvases are used
-    InteractionSystem.SDK_PSimInputSimulator simulator;
+    SDK_InputSimulator simulator;
 
     #endregion
 }

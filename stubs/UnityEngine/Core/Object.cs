@@ -114,6 +114,11 @@ namespace UnityEngine
             return Lifecycle.FindObjects(type).ToArray();
         }
 
+        public static T[] FindObjectsOfType<T>(bool includeInactive) where T : Object
+        {
+            return Lifecycle.FindObjects(typeof(T), includeInactive).Cast<T>().ToArray();
+        }
+
         public static Object Instantiate(Object original)
         {
             return Cloner.Instantiate(original, null, false, null, null);

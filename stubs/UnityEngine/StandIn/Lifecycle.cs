@@ -134,9 +134,9 @@ namespace UnityEngine.StandIn
             return list;
         }
 
-        internal static IEnumerable<Object> FindObjects(Type type)
+        internal static IEnumerable<Object> FindObjects(Type type, bool includeInactive = false)
         {
-            foreach (var go in AllObjects().Where(g => g.activeInHierarchy))
+            foreach (var go in AllObjects().Where(g => includeInactive || g.activeInHierarchy))
             {
                 if (type.IsInstanceOfType(go))
                 {

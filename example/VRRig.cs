@@ -1,0 +1,114 @@
+// The VR rig of the workspace scene, as the scene file sets it up in Unity: the SDK manager with
+// its keyboard-and-mouse "VRSimulator" setup (the project's InputSimulator and SimulatorController),
+// the two script-alias controllers with their VRTK scripts, the SDK event scripts, and the UI state
+// manager with its canvases and cameras.
+using UnityEngine;
+using UnityEngine.StandIn;
+using UnityEngine.UI;
+using VRTK;
+using VRTK.StandIn;
+
+namespace Example
+{
+    public static class VRRig
+    {
+        /// <summary>Builds the rig; every part wakes at the end, in the order the scene holds them.</summary>
+        public static VRTK_SDKManager Build()
+        {
+            var sdk = Root("[VRTK_SDKManager]");
+            var manager = sdk.AddComponent<VRTK_SDKManager>();
+            SimulatorRig.Build(manager, "VRSimulator", typeof(InputSimulator), typeof(SimulatorController));
+            sdk.AddComponent<SDKEvents>();
+
+            var scripts = Root("[VRTK_Scripts]");
+            manager.scriptAliasLeftController = Controller(scripts.transform, "LeftController");
+            manager.scriptAliasRightController = Controller(scripts.transform, "RightController");
+
+            var ui = Root("VRTKUIManager");
+            var uiManager = ui.AddComponent<VRTKUIManager>();
+            uiManager.simulatorUICamera = CameraObject(ui.transform, "SimulatorUICamera");
+            uiManager.desktopCamera = CameraObject(ui.transform, "DesktopCamera");
+            uiManager.overlayCanvas = CanvasObject(ui.transform, "OverlayCanvas", RenderMode.ScreenSpaceOverlay);
+            uiManager.worldSpaceCanvas = CanvasObject(ui.transform, "WorldSpaceCanvas", RenderMode.WorldSpace);
+            uiManager.worldSpaceCanvas.gameObject.AddComponent<VRTKCanvas>().createCollider = true;
+            var follow = uiManager.worldSpaceCanvas.gameObject.AddComponent<CustomFollow_VRTKHeadset>();
+            follow.deviceToFollow = CustomFollow_VRTKHeadset.DeviceToFollow.Headset;
+            follow.moment = CustomFollow.FollowMoment.Manual;
+            follow.offsetDistance = 1.5f;
+            follow.followsScale = false;
+            follow.followRotationMode = CustomFollow.FollowRotationMode.LookAwayFromObject;
+            var message = UIObject(uiManager.worldSpaceCanvas.transform, "LookAtDesktopMessage");
+            message.AddComponent<Text>().text = "Please look at the desktop screen";
+            uiManager.lookAtDesktopMessage = message.AddComponent<VRTKUIItem>();
+            message.SetActive(false);
+            uiManager.solitaryConfinement = new GameObject("SolitaryConfinement");
+            uiManager.solitaryConfinement.transform.SetParent(ui.transform, false);
+
+            var checker = sdk.AddComponent<SimulatorChecker>();
+            Inspector.AddPersistentListener(checker.onSimulatorSDKLoaded, uiManager, nameof(VRTKUIManager.OnSimulatorLoaded));
+            Inspector.AddPersistentListener(checker.onVRSDKLoaded, uiManager, nameof(VRTKUIManager.OnVRLoaded));
+
+            foreach (var root in new[] { sdk, scripts, ui })
+            {
+                root.SetActive(true);
+            }
+            return manager;
+        }
+
+        /// <summary>A script-alias controller: events, touch, grab and use, the beam with its UI pointer, and the pointer settings.</summary>
+        static GameObject Controller(Transform parent, string name)
+        {
+            var alias = new GameObject(name);
+            alias.transform.SetParent(parent, false);
+            alias.AddComponent<VRTK_ControllerEvents>();
+            alias.AddComponent<InteractTouch>();
+            alias.AddComponent<InteractGrab>();
+            alias.AddComponent<VRTK_InteractUse>();
+            var beam = alias.AddComponent<StraightPointerRenderer2>();
+            var pointer = alias.AddComponent<Pointer>();
+            pointer.pointerRenderer = beam;
+            pointer.holdButtonToActivate = false;
+            pointer.interactWithObjects = true;
+            pointer.grabToPointerTip = true;
+            var uiPointer = alias.AddComponent<UIPointer>();
+            uiPointer.activeWithPointer = true;
+            uiPointer.usePointerRendererLength = true;
+            alias.AddComponent<PointerLengthManager>();
+            alias.AddComponent<ControllerSettingsSwitcher2>().simulatorgrabToPointerTip = true;
+            return alias;
+        }
+
+        static GameObject Root(string name)
+        {
+            var root = new GameObject(name);
+            root.SetActive(false);
+            return root;
+        }
+
+        static GameObject CameraObject(Transform parent, string name)
+        {
+            var holder = new GameObject(name);
+            holder.transform.SetParent(parent, false);
+            var view = new GameObject("Camera");
+            view.transform.SetParent(holder.transform, false);
+            view.AddComponent<Camera>();
+            return holder;
+        }
+
+        static Canvas CanvasObject(Transform parent, string name, RenderMode renderMode)
+        {
+            var canvasObject = UIObject(parent, name);
+            var canvas = canvasObject.AddComponent<Canvas>();
+            canvas.renderMode = renderMode;
+            canvasObject.AddComponent<GraphicRaycaster>();
+            return canvas;
+        }
+
+        static GameObject UIObject(Transform parent, string name)
+        {
+            var uiObject = new GameObject(name, typeof(RectTransform));
+            uiObject.transform.SetParent(parent, false);
+            return uiObject;
+        }
+    }
+}
