@@ -1,8 +1,9 @@
 // Part of the Unity engine stand-in (see README.md): trigger messages. After each fixed step the
 // live colliders are tested in pairs where one is a trigger and one of the two has a Rigidbody
 // (spheres exactly, other shapes by their world bounds). OnTriggerEnter, OnTriggerStay and
-// OnTriggerExit(Collider) go to both colliders' objects and to their Rigidbodies' objects; a pair
-// that parts, or whose collider is disabled, deactivated or destroyed, gets OnTriggerExit.
+// OnTriggerExit(Collider) go to both colliders' objects and to their Rigidbodies' objects. As in
+// Unity, a pair gets OnTriggerExit when the two part, not when a collider is disabled, deactivated
+// or destroyed.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -48,7 +49,7 @@ namespace UnityEngine.StandIn
             {
                 Send(pair.Value, before.ContainsKey(pair.Key) ? "OnTriggerStay" : "OnTriggerEnter");
             }
-            foreach (var pair in before.Where(p => !now.ContainsKey(p.Key)))
+            foreach (var pair in before.Where(p => !now.ContainsKey(p.Key) && p.Value.Item1.Live && p.Value.Item2.Live))
             {
                 Send(pair.Value, "OnTriggerExit");
             }
