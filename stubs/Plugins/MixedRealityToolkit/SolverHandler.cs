@@ -1,7 +1,7 @@
 // Stand-in for MRTK's Microsoft.MixedReality.Toolkit.Utilities.Solvers.SolverHandler (plug-in
 // stand-ins, see README.md): tracks a target (the main camera for Head, the override transform for
-// CustomOverride) and keeps its GameObject at the target's pose plus the additional offset and
-// rotation, as MRTK's plain following solvers place it.
+// CustomOverride) and keeps its GameObject at the target's pose plus the additional offset, as
+// MRTK's plain following solvers place it.
 using UnityEngine;
 
 namespace Microsoft.MixedReality.Toolkit.Utilities
@@ -20,7 +20,6 @@ namespace Microsoft.MixedReality.Toolkit.Utilities.Solvers
         [SerializeField] TrackedObjectType trackedTargetType = TrackedObjectType.Head;
         [SerializeField] Transform transformOverride;
         [SerializeField] Vector3 additionalOffset;
-        [SerializeField] Vector3 additionalRotation;
 
         public TrackedObjectType TrackedTargetType
         {
@@ -40,13 +39,7 @@ namespace Microsoft.MixedReality.Toolkit.Utilities.Solvers
             set { additionalOffset = value; }
         }
 
-        public Vector3 AdditionalRotation
-        {
-            get { return additionalRotation; }
-            set { additionalRotation = value; }
-        }
-
-        public Transform TransformTarget
+        Transform TransformTarget
         {
             get
             {
@@ -81,7 +74,7 @@ namespace Microsoft.MixedReality.Toolkit.Utilities.Solvers
             var target = TransformTarget;
             if (target != null)
             {
-                transform.SetPositionAndRotation(target.position + target.rotation * additionalOffset, target.rotation * Quaternion.Euler(additionalRotation));
+                transform.SetPositionAndRotation(target.position + target.rotation * additionalOffset, target.rotation);
             }
         }
     }

@@ -52,7 +52,7 @@ namespace VRTK
         readonly Dictionary<GameObject, Transform> aliasParents = new Dictionary<GameObject, Transform>();
         readonly HashSet<SDK_BaseController.ControllerHand> readyHands = new HashSet<SDK_BaseController.ControllerHand>();
 
-        public VRTK_SDKSetup loadedSetup { get; private set; }
+        internal VRTK_SDKSetup loadedSetup { get; private set; }
 
         public static VRTK_SDKSetup GetLoadedSDKSetup()
         {
