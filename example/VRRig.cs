@@ -55,7 +55,7 @@ namespace Example
             return manager;
         }
 
-        /// <summary>A script-alias controller: events, touch, grab and use, the beam with its UI pointer, and the pointer settings.</summary>
+        /// <summary>A script-alias controller: events, touch, grab and use, select (on the trigger, as grab has the grip) and focus, the beam with its UI pointer, and the pointer settings.</summary>
         static GameObject Controller(Transform parent, string name)
         {
             var alias = new GameObject(name);
@@ -64,6 +64,8 @@ namespace Example
             alias.AddComponent<InteractTouch>();
             alias.AddComponent<InteractGrab>();
             alias.AddComponent<VRTK_InteractUse>();
+            alias.AddComponent<InteractTransform>().selectButton = VRTK_ControllerEvents.ButtonAlias.TriggerPress;
+            alias.AddComponent<InteractFocus>();
             var beam = alias.AddComponent<StraightPointerRenderer2>();
             var pointer = alias.AddComponent<Pointer>();
             pointer.pointerRenderer = beam;

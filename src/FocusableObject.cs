@@ -3,6 +3,13 @@ using UnityEngine;
 using VRTK;
 using VRTK.GrabAttachMechanics;
 
+public class FocusableObjectEventArgs
+{
+    public GameObject interactingObject;
+}
+
+public delegate void FocusableObjectEventHandler(object sender, FocusableObjectEventArgs e);
+
 /// <summary>
 /// The Focusable Object script provides all of the pre-defined functionality for objects that can be focused on (even when not being interacted with).
 /// Far pointers, for example, set an interactable object to focused without needing to invoke a touch or use on the object.

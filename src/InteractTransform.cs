@@ -421,6 +421,7 @@ public class InteractTransform : MonoBehaviour
     /// </summary>
     protected virtual void PerformSelectAttempt(GameObject objectToSelect)
     {
+        IncrementSelectState();
         IsValidSelectAttempt(objectToSelect);
         if (holdToUnselect)
         {

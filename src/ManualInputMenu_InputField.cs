@@ -6,6 +6,22 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.Events;
 
+public enum ValueType
+{
+    Position,
+    Rotation,
+    Scale
+}
+
+public enum Axis
+{
+    X = 0,
+    Y = 1,
+    Z = 2
+}
+
+public delegate void ManualInputMenuEventHandler();
+
 public class ManualInputMenu_InputField : MonoBehaviour
 {
     [SerializeField]

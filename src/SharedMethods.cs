@@ -65,4 +65,30 @@ public static class SharedMethods
         }
         return path;
     }
+
+    /// <summary>A colour from its RGBA values.</summary>
+    public static Color ToColor(float[] rgba)
+    {
+        return new Color(rgba[0], rgba[1], rgba[2], rgba[3]);
+    }
+
+    /// <summary>Whether two vectors are equal to within the tolerance (inclusive).</summary>
+    public static bool AlmostEquals(Vector3 a, Vector3 b, float tolerance = 0.00001f)
+    {
+        return Vector3.Distance(a, b) <= tolerance;
+    }
+
+    /// <summary>Calls the action on the object and, depth first, on every descendant, skipping the ignored ones with their subtrees.</summary>
+    public static void RunOnChildrenRecursive(GameObject root, System.Action<GameObject> action, List<GameObject> ignore = null)
+    {
+        if (ignore != null && ignore.Contains(root))
+        {
+            return;
+        }
+        action(root);
+        foreach (Transform child in root.transform)
+        {
+            RunOnChildrenRecursive(child.gameObject, action, ignore);
+        }
+    }
 }

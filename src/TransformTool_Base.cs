@@ -1,6 +1,13 @@
 using System.Collections.Generic;
 using UnityEngine;
 
+public class TransformToolsEventArgs
+{
+}
+
+public delegate void TransformToolsEventHandler(object sender, TransformToolsEventArgs e);
+public delegate void TransformToolUndoRedoCommandEventHandler(TransformToolUndoRedoCommand command);
+
 public abstract class TransformTool_Base : MonoBehaviour
 {
 	public Transform transformable;

@@ -3,6 +3,13 @@ using System.Collections.Generic;
 using UnityEngine;
 using VRTK;
 
+public class TransformToolsManagerEventArgs
+{
+    public TransformTool_Base transformTool;
+}
+
+public delegate void TransformToolsManagerEventHandler(TransformToolsManagerEventArgs e);
+
 public class TransformToolsManager : MonoBehaviour
 {
     public List<TransformTool_Base> allTools = new List<TransformTool_Base>(); // Used to initialize all tools hidden inheirited from transformTool_Base

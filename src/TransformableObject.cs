@@ -4,6 +4,13 @@ using VRTK;
 using System.Collections.Generic;
 using Siccity.GLTFUtility;
 
+public class TransformableObjectEventArgs
+{
+    public GameObject interactingObject;
+}
+
+public delegate void TransformableObjectEventHandler(object sender, TransformableObjectEventArgs e);
+
 // This script is directly related to the TransformableObject prefab
 // It abstracts how the object is moved
 

@@ -1,6 +1,8 @@
 // Stand-in for UnityEngine.Physics, RaycastHit and QueryTriggerInteraction (Unity engine stand-in,
 // see README.md): ray queries against the live colliders, honouring layer masks (by default every
-// layer but "Ignore Raycast"), triggers as asked, and disabled or inactive colliders.
+// layer but "Ignore Raycast"), triggers as asked, and disabled or inactive colliders; the pairs of
+// colliders told to ignore each other.
+using System.Collections.Generic;
 using UnityEngine.StandIn;
 
 namespace UnityEngine
@@ -59,6 +61,27 @@ namespace UnityEngine
     {
         /// <summary>Every layer but "Ignore Raycast" (2).</summary>
         const int DefaultRaycastLayers = ~(1 << 2);
+
+        static readonly HashSet<(Collider, Collider)> ignoredPairs = new HashSet<(Collider, Collider)>();
+
+        public static void IgnoreCollision(Collider collider1, Collider collider2, bool ignore = true)
+        {
+            if (ignore)
+            {
+                ignoredPairs.Add((collider1, collider2));
+                ignoredPairs.Add((collider2, collider1));
+            }
+            else
+            {
+                ignoredPairs.Remove((collider1, collider2));
+                ignoredPairs.Remove((collider2, collider1));
+            }
+        }
+
+        public static bool GetIgnoreCollision(Collider collider1, Collider collider2)
+        {
+            return ignoredPairs.Contains((collider1, collider2));
+        }
 
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
         {

@@ -57,6 +57,12 @@ namespace VRTK
         Transform trackPoint;
         bool customTrackPoint;
 
+        /// <summary>The controllers touching the object.</summary>
+        public virtual List<GameObject> GetTouchingObjects()
+        {
+            return touchingObjects;
+        }
+
         public virtual bool IsGrabbed(GameObject grabbedBy = null)
         {
             return grabbedBy == null ? grabbingObjects.Count > 0 : grabbingObjects.Contains(grabbedBy);

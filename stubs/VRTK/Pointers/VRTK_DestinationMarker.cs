@@ -20,6 +20,8 @@ namespace VRTK
         public event DestinationMarkerEventHandler DestinationMarkerEnter;
         public event DestinationMarkerEventHandler DestinationMarkerExit;
 
+        public bool enableTeleport = true;
+
         [SerializeField] protected bool headsetPositionCompensation = true;
         protected VRTK_NavMeshData navmeshData;
 

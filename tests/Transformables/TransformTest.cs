@@ -1,0 +1,71 @@
+// Test support for transformable objects: the workspace scene's rig and event system, an offline
+// session with a stand-in of the user's avatar (its hand view is what the controllers report to
+// the network, as the user prefab sets it up), and RelayTransformableObjects spawned through the
+// network with a cube for a model. The left hand is switched on, as a headset with two controllers
+// has it (the simulator drives the right one only).
+using System;
+using BeamNetworking;
+using Example;
+using Tests.VR;
+using UnityEngine;
+using UnityEngine.StandIn;
+using VRTK;
+
+namespace Tests.Transformables
+{
+    public abstract class TransformTest : RigTest, IDisposable
+    {
+        protected TransformTest()
+        {
+            Widgets.EventSystem();
+            Host.RunFrames(2);
+            VRTK_DeviceFinder.GetControllerLeftHand(true).SetActive(true);
+            BeamNetwork.OfflineMode = true;
+            BeamNetwork.CreateRoom("Room");
+            var avatar = BeamNetwork.Instantiate("TestAvatar", Vector3.zero, Quaternion.identity).GetComponent<BeamView>();
+            Alias.AddComponent<BeamViewReference>().beamView = avatar;
+            VRTK_DeviceFinder.GetControllerLeftHand().AddComponent<BeamViewReference>().beamView = avatar;
+        }
+
+        public void Dispose()
+        {
+            BeamNetwork.OfflineMode = false;
+        }
+
+        protected static InteractTransform Select
+        {
+            get { return Alias.GetComponent<InteractTransform>(); }
+        }
+
+        /// <summary>A transformable whose model, a 0.2 m cube, sits at the given point.</summary>
+        protected static TransformableObject Spawn(Vector3 position)
+        {
+            var spawned = BeamNetwork.Instantiate("RelayTransformableObject", position, Quaternion.identity);
+            var model = new GameObject("Model", typeof(MeshRenderer));
+            model.GetComponent<Renderer>().sharedMaterial = new Material(Shader.Find("Standard"));
+            model.AddComponent<BoxCollider>().size = Vector3.one * 0.2f;
+            model.transform.SetParent(spawned.transform, false);
+            Host.RunFrames(2);
+            return spawned.GetComponent<TransformableObject>();
+        }
+
+        /// <summary>Moves the player (and so the hands) by the offset, over a few frames.</summary>
+        protected static void Walk(Vector3 offset)
+        {
+            VRTK_DeviceFinder.PlayAreaTransform().position += offset;
+            Host.RunFrames(3);
+        }
+
+        protected static void Press(KeyCode key)
+        {
+            InputState.Press(key);
+            Host.RunFrames(2);
+        }
+
+        protected static void Release(KeyCode key)
+        {
+            InputState.Release(key);
+            Host.RunFrames(2);
+        }
+    }
+}
