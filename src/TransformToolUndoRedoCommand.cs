@@ -26,6 +26,6 @@ public class TransformToolUndoRedoCommand : UndoRedoCommand
             rotation = Quaternion.Inverse(toTransform.rotation) * fromTranform.rotation,
             scale = fromTranform.scale - toTransform.scale
         };
-        newTransform.ApplyTo(transformable, true);
+        newTransform.ApplyTo(transformable);
     }
 }

@@ -182,9 +182,8 @@ public class TransformToolsManager : MonoBehaviour
 
     private void TransformableObject_TransformableObjectUnselected(object sender, TransformableObjectEventArgs e)
     {
-        DeinitializeUndoRedo();
-
         DeactivateTransformTool(currentTool);
+        DeinitializeUndoRedo();
         toolsHolder.parent = transform;
         lastTool = null;
     }

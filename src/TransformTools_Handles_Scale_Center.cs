@@ -31,7 +31,7 @@ public class TransformTools_Handles_Scale_Center : TransformTools_Handles_Base
         if (initial == null)
             return null;
         float displacement = Vector3.Distance(initialGrabPoint, controllerAttachPoint.position);
-        TransformData delta = new TransformData(handleObject);
+        TransformData delta = new TransformData();
         delta.position += Vector3.one * displacement;
         return delta;
     }

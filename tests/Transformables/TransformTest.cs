@@ -10,6 +10,7 @@ using Tests.VR;
 using UnityEngine;
 using UnityEngine.StandIn;
 using VRTK;
+using Xunit;
 
 namespace Tests.Transformables
 {
@@ -54,6 +55,31 @@ namespace Tests.Transformables
         {
             VRTK_DeviceFinder.PlayAreaTransform().position += offset;
             Host.RunFrames(3);
+        }
+
+        /// <summary>The focus button focuses the object, which opens its menu (a second press unfocuses).</summary>
+        protected static void OpenMenu(TransformableObject t)
+        {
+            if (t.GetComponent<FocusableObject>().IsFocused())
+            {
+                Tap(KeyCode.F1);
+            }
+            Tap(KeyCode.F1);
+        }
+
+        protected static void Click(string path)
+        {
+            Assert.Equal("", InputDevice.Execute("click " + path));
+            Host.RunFrames(2);
+        }
+
+        /// <summary>Grabs the handle that sits at the offset from the hand with the grip, carries it by the move and lets go.</summary>
+        protected static void Drag(Vector3 handle, Vector3 move)
+        {
+            Walk(handle);
+            Press(KeyCode.F);
+            Walk(move);
+            Release(KeyCode.F);
         }
 
         protected static void Press(KeyCode key)

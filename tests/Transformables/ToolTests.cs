@@ -1,0 +1,123 @@
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+namespace Tests.Transformables
+{
+    /// <summary>Each tool, chosen from the object's menu, moves the object by a handle; the move is one step that the menu's undo and redo take back and forth.</summary>
+    public class ToolTests : TransformTest
+    {
+        static readonly Vector3 Right = new Vector3(0.4f, 0, 0);
+
+        /// <summary>A selected object under a moved workspace, with the tool chosen from its menu.</summary>
+        static TransformableObject Begin(string tool)
+        {
+            var workspace = new GameObject("Workspace").transform;
+            workspace.position = new Vector3(1, 0, 0);
+            var t = Spawn(Hand.position);
+            t.transform.SetParent(workspace, true);
+            Tap(KeyCode.Mouse0);
+            OpenMenu(t);
+            Click("Workspace/Menu/" + tool);
+            return t;
+        }
+
+        static void Same(TransformData expected, Transform actual)
+        {
+            Assert.True(Vector3.Distance(expected.position, actual.position) < 1e-4f, expected.position + " != " + actual.position);
+            Assert.True(Quaternion.Angle(expected.rotation, actual.rotation) < 0.01f, expected.rotation + " != " + actual.rotation);
+            Assert.True(Vector3.Distance(expected.scale, actual.lossyScale) < 1e-4f, expected.scale + " != " + actual.lossyScale);
+        }
+
+        /// <summary>The menu offers undo for the last step made (the only one, unless said); undo puts the object back, redo forth again.</summary>
+        static void UndoRedo(TransformableObject t, TransformData before, bool earlierSteps = false)
+        {
+            var after = new TransformData(t.transform);
+            var menu = t.GetComponentInChildren<TransformableMenu>();
+            OpenMenu(t);
+            Assert.True(menu.undoButton.interactable);
+            Assert.False(menu.redoButton.interactable);
+            Click("Workspace/Menu/Undo");
+            Same(before, t.transform);
+            Assert.Equal(earlierSteps, menu.undoButton.interactable);
+            Click("Workspace/Menu/Redo");
+            Same(after, t.transform);
+        }
+
+        [Theory]
+        [InlineData("Translate")]
+        [InlineData("Standard")]
+        [InlineData("Toolset")]
+        public void TheMovingToolsCarryTheObjectAsTheHandleGoes(string tool)
+        {
+            var t = Begin(tool);
+            var before = new TransformData(t.transform);
+            Drag(Right, new Vector3(0, 0.2f, 0.1f));
+            Same(new TransformData(before.position + new Vector3(0, 0.2f, 0.1f), before.rotation, before.scale), t.transform);
+            UndoRedo(t, before);
+        }
+
+        [Fact]
+        public void TheRotateToolTurnsTheObjectAsTheHandleGoesRoundIt()
+        {
+            var t = Begin("Rotate");
+            var before = new TransformData(t.transform);
+            Drag(Right, new Vector3(0, 0, 0.4f));
+            Same(new TransformData(before.position, Quaternion.Euler(0, -45, 0), before.scale), t.transform);
+            UndoRedo(t, before);
+        }
+
+        [Fact]
+        public void TheScaleToolStretchesOneAxisByItsHandleAndAllByTheCentre()
+        {
+            var t = Begin("Scale");
+            Drag(Right, new Vector3(0.3f, 0, 0));
+            Assert.True(t.transform.localScale.x > 1.2f, t.transform.localScale.ToString());
+            Assert.Equal(1f, t.transform.localScale.y);
+            Assert.Equal(1f, t.transform.localScale.z);
+
+            var before = new TransformData(t.transform);
+            Walk(new Vector3(-0.7f, 0, 0));
+            Drag(new Vector3(0, 0.4f, 0), new Vector3(0, 0, 0.1f));
+            var grown = t.transform.localScale;
+            Assert.True(grown.x > before.scale.x && grown.y > 1.2f && grown.y == grown.z, grown.ToString());
+            UndoRedo(t, before, true);
+        }
+
+        [Fact]
+        public void TheOriginToolMovesThePivotAndLeavesTheModelWhereItIs()
+        {
+            var t = Begin("Origin");
+            var before = new TransformData(t.transform);
+            var model = t.transform.Find("Model");
+            var modelAt = model.position;
+            Drag(Right, new Vector3(0, 0.2f, 0));
+            Same(new TransformData(before.position + new Vector3(0, 0.2f, 0), before.rotation, before.scale), t.transform);
+            Assert.Equal(modelAt, model.position);
+            UndoRedo(t, before);
+            Assert.Equal(modelAt, model.position);
+        }
+
+        [Fact]
+        public void TheVoodooDollMovesTheObjectAsTheDollIsMoved()
+        {
+            var t = Begin("Voodoo");
+            var before = t.transform.position;
+            Drag(new Vector3(0.1f, 0.5f, 0), new Vector3(0, 0, 0.2f));
+            Assert.True(Vector3.Distance(before + new Vector3(0, 0, 0.2f), t.transform.position) < 1e-4f, t.transform.position.ToString());
+        }
+    
+        [Fact]
+        public void ReleasingTheObjectWhileAHandleIsHeldLetsGoOfBoth()
+        {
+            var t = Begin("Translate");
+            Walk(Right);
+            Press(KeyCode.F);
+            Tap(KeyCode.Mouse0);
+            Release(KeyCode.F);
+            Assert.False(t.IsSelected());
+            Assert.Null(Select.GetSelectedObject());
+            Assert.DoesNotContain(Host.Log, line => line.Contains("Exception"));
+        }
+    }
+}
