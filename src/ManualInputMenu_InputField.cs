@@ -85,7 +85,7 @@ public class ManualInputMenu_InputField : MonoBehaviour
     /// <param name="val">Value to set the transform property to.</param>
     public virtual void SetPropertyValue(float val)
 	{
-        if (objectToManipulate == null)
+        if (objectToManipulate == null || float.IsNaN(val))
             return;
 
         Type type = typeof(Transform);
@@ -189,7 +189,7 @@ public class ManualInputMenu_InputField : MonoBehaviour
     protected virtual float CalculateValue(string expression)
 	{
         //Calculate value based on the expression using ExpressionParser
-        float num = 0;
+        float num = float.NaN;
 
         try
 		{

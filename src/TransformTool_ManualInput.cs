@@ -6,6 +6,7 @@ public class TransformTool_ManualInput : TransformTool_Base
 
     public override void Activate()
     {
+        base.Activate();
         if (manualInputMenuManager == null)
         {
             manualInputMenuManager = GetComponentInChildren<ManualInputMenuManager>(true);
@@ -14,7 +15,6 @@ public class TransformTool_ManualInput : TransformTool_Base
         manualInputMenuManager.Initialize(transformable);
         manualInputMenuManager.ValueGiven += ManualInputMenuManager_ValueGiven;
         manualInputMenuManager.ValueChanged += ManualInputMenuManager_ValueChanged;
-        base.Activate();
     }
 
 	public override void Deactivate()

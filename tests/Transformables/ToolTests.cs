@@ -9,41 +9,6 @@ namespace Tests.Transformables
     {
         static readonly Vector3 Right = new Vector3(0.4f, 0, 0);
 
-        /// <summary>A selected object under a moved workspace, with the tool chosen from its menu.</summary>
-        static TransformableObject Begin(string tool)
-        {
-            var workspace = new GameObject("Workspace").transform;
-            workspace.position = new Vector3(1, 0, 0);
-            var t = Spawn(Hand.position);
-            t.transform.SetParent(workspace, true);
-            Tap(KeyCode.Mouse0);
-            OpenMenu(t);
-            Click("Workspace/Menu/" + tool);
-            return t;
-        }
-
-        static void Same(TransformData expected, Transform actual)
-        {
-            Assert.True(Vector3.Distance(expected.position, actual.position) < 1e-4f, expected.position + " != " + actual.position);
-            Assert.True(Quaternion.Angle(expected.rotation, actual.rotation) < 0.01f, expected.rotation + " != " + actual.rotation);
-            Assert.True(Vector3.Distance(expected.scale, actual.lossyScale) < 1e-4f, expected.scale + " != " + actual.lossyScale);
-        }
-
-        /// <summary>The menu offers undo for the last step made (the only one, unless said); undo puts the object back, redo forth again.</summary>
-        static void UndoRedo(TransformableObject t, TransformData before, bool earlierSteps = false)
-        {
-            var after = new TransformData(t.transform);
-            var menu = t.GetComponentInChildren<TransformableMenu>();
-            OpenMenu(t);
-            Assert.True(menu.undoButton.interactable);
-            Assert.False(menu.redoButton.interactable);
-            Click("Workspace/Menu/Undo");
-            Same(before, t.transform);
-            Assert.Equal(earlierSteps, menu.undoButton.interactable);
-            Click("Workspace/Menu/Redo");
-            Same(after, t.transform);
-        }
-
         [Theory]
         [InlineData("Translate")]
         [InlineData("Standard")]

@@ -43,11 +43,47 @@ namespace Tests.Transformables
         {
             var spawned = BeamNetwork.Instantiate("RelayTransformableObject", position, Quaternion.identity);
             var model = new GameObject("Model", typeof(MeshRenderer));
-            model.GetComponent<Renderer>().sharedMaterial = new Material(Shader.Find("Standard"));
+            // Each its own material name: the transparent twins are kept by name (slip S9, left alone).
+            model.GetComponent<Renderer>().sharedMaterial = new Material(Shader.Find("Standard")) { name = Guid.NewGuid().ToString() };
             model.AddComponent<BoxCollider>().size = Vector3.one * 0.2f;
             model.transform.SetParent(spawned.transform, false);
             Host.RunFrames(2);
             return spawned.GetComponent<TransformableObject>();
+        }
+
+        /// <summary>A selected object under a moved workspace, with the tool chosen from its menu.</summary>
+        protected static TransformableObject Begin(string tool)
+        {
+            var workspace = new GameObject("Workspace").transform;
+            workspace.position = new Vector3(1, 0, 0);
+            var t = Spawn(Hand.position);
+            t.transform.SetParent(workspace, true);
+            Tap(KeyCode.Mouse0);
+            OpenMenu(t);
+            Click("Workspace/Menu/" + tool);
+            return t;
+        }
+
+        protected static void Same(TransformData expected, Transform actual)
+        {
+            Assert.True(Vector3.Distance(expected.position, actual.position) < 1e-4f, expected.position + " != " + actual.position);
+            Assert.True(Quaternion.Angle(expected.rotation, actual.rotation) < 0.01f, expected.rotation + " != " + actual.rotation);
+            Assert.True(Vector3.Distance(expected.scale, actual.lossyScale) < 1e-4f, expected.scale + " != " + actual.lossyScale);
+        }
+
+        /// <summary>The menu offers undo for the last step made (the only one, unless said); undo puts the object back, redo forth again.</summary>
+        protected static void UndoRedo(TransformableObject t, TransformData before, bool earlierSteps = false)
+        {
+            var after = new TransformData(t.transform);
+            var menu = t.GetComponentInChildren<TransformableMenu>();
+            OpenMenu(t);
+            Assert.True(menu.undoButton.interactable);
+            Assert.False(menu.redoButton.interactable);
+            Click("Workspace/Menu/Undo");
+            Same(before, t.transform);
+            Assert.Equal(earlierSteps, menu.undoButton.interactable);
+            Click("Workspace/Menu/Redo");
+            Same(after, t.transform);
         }
 
         /// <summary>Moves the player (and so the hands) by the offset, over a few frames.</summary>
