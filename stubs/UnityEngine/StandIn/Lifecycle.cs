@@ -340,6 +340,12 @@ namespace UnityEngine.StandIn
             deferDepth++;
         }
 
+        /// <summary>A new clone's active objects wake once the clone is set up (Instantiate defers until then).</summary>
+        internal static void WakeClone(GameObject root)
+        {
+            deferred.AddRange(Subtree(root).Where(g => g.activeInHierarchy));
+        }
+
         internal static void EndDefer()
         {
             if (--deferDepth > 0)

@@ -240,6 +240,7 @@ namespace UnityEngine.StandIn
                     root.transform.position = position.Value;
                     root.transform.rotation = rotation.Value;
                 }
+                Lifecycle.WakeClone(root);
                 return original is GameObject ? root : map[original];
             }
             finally
