@@ -8,7 +8,7 @@ public static class FileHandling {
     public static bool CheckCurrentVersion(string folderpath) {
         try {
             AppVersion ver;
-            ver = Helper.FromJson<AppVersion>(Helper.StringFromFile(folderpath));
+            ver = JsonUtility.FromJson<AppVersion>(File.ReadAllText(folderpath));
             return ver.version == "1.0";
         }
         catch(System.Exception e) {

@@ -2,6 +2,13 @@ using System.Collections.Generic;
 using UnityEngine;
 using BeamNetworking;
 
+public delegate void NetworkUserManagerEventHandler(NetworkUserManagerEventArgs e);
+
+public class NetworkUserManagerEventArgs
+{
+    public NetworkUser user;
+}
+
 public class NetworkUserManager : MonoBehaviourBeamCallbacks, IOnEventCallback
 {
     public static NetworkUserManager instance;

@@ -99,7 +99,7 @@ public class OpenProjectVotingPage : MonoBehaviourBeam
         {
             // send a message to the players saying the local player accepts
             beamView.RPC(nameof(RPC_StatusChange), RpcTarget.Others,
-                BeamNetwork.LocalPlayer.ActorNumber, PlayerVoteListItem.VoteStatus.Accepted);
+                BeamNetwork.LocalPlayer.ActorNumber, (int)PlayerVoteListItem.VoteStatus.Accepted);
         }
     }
 
@@ -135,7 +135,7 @@ public class OpenProjectVotingPage : MonoBehaviourBeam
     {
         // send a message to the players saying the local player declines
         beamView.RPC(nameof(RPC_StatusChange), RpcTarget.Others,
-            BeamNetwork.LocalPlayer.ActorNumber, PlayerVoteListItem.VoteStatus.Declined);
+            BeamNetwork.LocalPlayer.ActorNumber, (int)PlayerVoteListItem.VoteStatus.Declined);
     }
 
     public void OnOpenProjectButtonPressed()
@@ -145,14 +145,14 @@ public class OpenProjectVotingPage : MonoBehaviourBeam
         BeamNetwork.CurrentRoom.SetCustomProperties(custom);
 
 
-        beamView.RPC(nameof(RPC_OpenProject), RpcTarget.All, true);
+        beamView.RPC(nameof(RPC_OpenProject), RpcTarget.All);
 
     }
 
     public void OnCancelButtonPressed()
     {
         beamView.RPC(nameof(RPC_StatusChange), RpcTarget.All,
-            BeamNetwork.LocalPlayer.ActorNumber, PlayerVoteListItem.VoteStatus.Declined);
+            BeamNetwork.LocalPlayer.ActorNumber, (int)PlayerVoteListItem.VoteStatus.Declined);
     }
 
     private void CheckVotes()

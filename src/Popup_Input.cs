@@ -146,8 +146,10 @@ public class Popup_Input : MonoBehaviour
     #region Button Control
     void ButtonSelected(Button selectedButton)
     {
-        tcs.SetResult(selectedButton);
+        // Taken before answering: the answer may at once show the popup again with a new source.
+        var answered = tcs;
         tcs = null;
+        answered?.SetResult(selectedButton);
     }
     #endregion
 }

@@ -95,7 +95,7 @@ public class RelayNetworkPlayer : MonoBehaviourBeamCallbacks {
         if(props.ContainsKey(RelayNetworkPlayer.tshirtColorKey))
         {
             tshirtColor = ((float[])(props[RelayNetworkPlayer.tshirtColorKey])).ToColor();
-            ColorSetter.SetColorRecursive(tshirt, tshirtColor, ignoreOutline:true);
+            ColorSetter.SetColorRecursive(tshirt, tshirtColor);
         }
 
         if (props.ContainsKey(RelayNetworkPlayer.playerStatusKey))

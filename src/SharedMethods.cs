@@ -65,4 +65,44 @@ public static class SharedMethods
         }
         return path;
     }
+
+    /// <summary>Runs the action on the object and every object below it, skipping the subtrees of the objects in stopAt.</summary>
+    public static void RunOnChildrenRecursive(GameObject root, System.Action<GameObject> action, List<GameObject> stopAt = null)
+    {
+        if (stopAt != null && stopAt.Contains(root))
+        {
+            return;
+        }
+        action(root);
+        foreach (Transform child in root.transform)
+        {
+            RunOnChildrenRecursive(child.gameObject, action, stopAt);
+        }
+    }
+
+    /// <summary>Gives every mesh under the object a mesh collider.</summary>
+    public static void CreateColliders(GameObject root)
+    {
+        foreach (MeshFilter meshFilter in root.GetComponentsInChildren<MeshFilter>(true))
+        {
+            meshFilter.gameObject.GetOrAddComponent<MeshCollider>();
+        }
+    }
+
+    /// <summary>The components of the type in the loaded scene, on inactive objects too (this player holds one scene at a time).</summary>
+    public static T[] FindEvenInactiveComponents<T>(bool searchAllScenes)
+    {
+        List<T> found = new List<T>();
+        foreach (GameObject root in UnityEngine.SceneManagement.SceneManager.GetActiveScene().GetRootGameObjects())
+        {
+            found.AddRange(root.GetComponentsInChildren<T>(true));
+        }
+        return found.ToArray();
+    }
+
+    /// <summary>Whether the two values differ by no more than the tolerance.</summary>
+    public static bool AlmostEquals(float a, float b, float tolerance)
+    {
+        return Mathf.Abs(a - b) <= tolerance;
+    }
 }

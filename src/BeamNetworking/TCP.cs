@@ -519,10 +519,13 @@ namespace BeamNetworking
 		{
 			using(MemoryStream result = new MemoryStream()) {
 				           protocol.SerializeInt(result, LocalTime);
-				// The timestamp updates only on a successful write, so a failed ping is tried
-				// again on the next tick.
-				if(SendCommand (CommandCode.Ping, result, true)) {
-					timeLastPingSent = LocalTime;
+				// The timestamp is set before the write, because the echo can come back (on the
+				// receive thread) before the write returns; a failed write puts it back, so the
+				// ping is tried again on the next tick.
+				int previousPingSent = timeLastPingSent;
+				timeLastPingSent = LocalTime;
+				if(!SendCommand (CommandCode.Ping, result, true)) {
+					timeLastPingSent = previousPingSent;
 				}
 			}
 		}

@@ -185,9 +185,14 @@ namespace UnityEngine
             return ComponentsInParent(typeof(T), includeInactive).Cast<T>().ToArray();
         }
 
+        /// <summary>
+        /// The components in the subtree, depth first. Without includeInactive, a subtree whose
+        /// object is switched off (activeSelf) is left out; the objects above the searched one
+        /// do not count, so a hidden popup still finds the label of its own button.
+        /// </summary>
         internal IEnumerable<Component> ComponentsInChildren(Type type, bool includeInactive)
         {
-            if (destroyed || (!includeInactive && !activeInHierarchy))
+            if (destroyed || (!includeInactive && !activeSelf))
             {
                 yield break;
             }

@@ -1,8 +1,8 @@
 // Stand-in for VRTK.VRTK_SDKManager (VRTK stand-in, see README.md): the scene's one SDK manager.
 // It holds the SDK setups and the two script-alias controllers, loads a setup (the first of the
-// list at Start when autoLoadSetup is set), raises LoadedSetupChanged, and keeps the behaviours
-// registered for toggling disabled while no setup is loaded and re-enabled after each load. It
-// also announces each controller as ready once its actual controller is active.
+// list at Start when autoLoadSetup is set, or the one asked for), raises LoadedSetupChanged, and
+// keeps the behaviours registered for toggling disabled while no setup is loaded and re-enabled
+// after each load. It also announces each controller as ready once its actual controller is active.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -57,6 +57,25 @@ namespace VRTK
         public static VRTK_SDKSetup GetLoadedSDKSetup()
         {
             return instance != null ? instance.loadedSetup : null;
+        }
+
+        public static VRTK_SDKSetup[] GetAllSDKSetups()
+        {
+            return instance != null ? instance.setups : new VRTK_SDKSetup[0];
+        }
+
+        /// <summary>Loads the setup at startIndex of those given (again if it is loaded and tryToReinitialize is set); false if there is none.</summary>
+        public static bool AttemptTryLoadSDKSetup(int startIndex, bool tryToReinitialize, params VRTK_SDKSetup[] sdkSetups)
+        {
+            if (instance == null || startIndex < 0 || startIndex >= sdkSetups.Length)
+            {
+                return false;
+            }
+            if (tryToReinitialize || instance.loadedSetup != sdkSetups[startIndex])
+            {
+                instance.LoadSetup(sdkSetups[startIndex]);
+            }
+            return true;
         }
 
         public static void AttemptAddBehaviourToToggleOnLoadedSetupChange(Behaviour behaviour)
