@@ -28,10 +28,8 @@ namespace Tests.Workspace
             Host.Reset(data);
             StartLocalSession();
             Do("click " + Select + "Create");
-            Host.RunFrames(2);
 
             Do("type Canvas/NewProject/Location", "click Canvas/NewProject/Create");
-            Host.RunFrames(2);
             Assert.Contains("Canvas/NewProject/Location  input \"\" colour", Do("show"));
             Do("type Canvas/NewProject/Name Harbour", "type Canvas/NewProject/Location " + location, "click Canvas/NewProject/Create");
             Assert.True(Host.RunUntil(() => Project() == "Harbour: "));

@@ -49,10 +49,16 @@ namespace Tests.Workspace
             return project;
         }
 
-        /// <summary>Applies input device commands and returns what the last showed.</summary>
+        /// <summary>Applies input device commands, a frame after each as the running program does, and returns what the last showed.</summary>
         public static string Do(params string[] commands)
         {
-            return commands.Aggregate("", (shown, command) => InputDevice.Execute(command));
+            string shown = "";
+            foreach (var command in commands)
+            {
+                shown = InputDevice.Execute(command);
+                Host.RunFrame();
+            }
+            return shown;
         }
 
         public static bool Shows(string text)
@@ -84,6 +90,28 @@ namespace Tests.Workspace
                 + (o.Mono == null || o.Mono.transform.parent == null ? "" : " in " + o.Mono.transform.parent.name)));
         }
 
+        /// <summary>Whether the scene object of that name holds a copy of its model's mesh.</summary>
+        public static bool ModelCopied(string name)
+        {
+            var mono = RelaySceneManager.instance.currentScene.sceneObjects.First(o => o.Name == name).Mono;
+            return mono.GetComponentInChildren<UnityEngine.MeshFilter>() != null;
+        }
+
+        /// <summary>The player list's rows: name, colour, border (2 while the player has no project), leader and the buttons shown.</summary>
+        public static string PlayerRows()
+        {
+            return string.Join(", ", UnityEngine.Object.FindObjectsOfType<PlayerListItem>().Select(row => row.text.text + " " + row.colorIndicator.color
+                + " " + row.colorIndicator.BorderWidth + (row.leaderIndicator.activeSelf ? " leader" : "")
+                + (row.promoteButton.gameObject.activeSelf ? " promote" : "") + (row.kickButton.gameObject.activeSelf ? " kick" : "")));
+        }
+
+        /// <summary>Opens the vote on the project of that name, for the leader, as the leader's choice would.</summary>
+        public static void StartVote(string name)
+        {
+            var info = new System.Collections.Hashtable { { "name", name }, { "models", new string[0] } };
+            SharedMethods.FindEvenInactiveComponents<OpenProjectVotingPage>(false).Single().Open(BeamNetwork.MasterClient.ActorNumber, info);
+        }
+
         public static bool IsLeader()
         {
             return BeamNetwork.IsMasterClient;
@@ -109,6 +137,18 @@ namespace Tests.Workspace
             public bool Until(Func<bool> condition)
             {
                 return ProgramCopy.RunUntil(condition, 20, Alice.Copy, Bob.Copy);
+            }
+
+            /// <summary>Applies commands to one program, both running a frame after each, and returns what the last showed.</summary>
+            public string Do(LauncherProgram program, params string[] commands)
+            {
+                string shown = "";
+                foreach (var command in commands)
+                {
+                    shown = program.Do(command);
+                    ProgramCopy.RunFrames(1, Alice.Copy, Bob.Copy);
+                }
+                return shown;
             }
 
             public T Ask<T>(LauncherProgram program, string method, params object[] args)
