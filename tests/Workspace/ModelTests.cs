@@ -18,7 +18,7 @@ namespace Tests.Workspace
             StartLocalSession();
             Do("choose " + project, "click " + Select + "Open");
             Assert.True(Host.RunUntil(() => Project() == "Harbour: "));
-            Do("click " + Select + "Close", "click Canvas/MenuButton", "click " + Menu + "Tabs/Import");
+            Do("click Canvas/MenuButton", "click " + Menu + "Tabs/Import");
 
             Do("choose " + model, "click " + Menu + "Import/Import");
             Assert.True(Host.RunUntil(() => Project() == "Harbour: crane"));
@@ -35,7 +35,7 @@ namespace Tests.Workspace
         {
             using var session = new Session();
             session.OpenProject("Bridge", "deck");
-            session.Alice.Do("click " + Select + "Close", "click Canvas/MenuButton", "click " + Menu + "Tabs/Models");
+            session.Alice.Do("click Canvas/MenuButton", "click " + Menu + "Tabs/Models");
 
             session.Alice.Do("click " + Menu + "Models/List/Model(Clone)");
 

@@ -13,7 +13,7 @@ namespace Tests.Workspace
         {
             using var session = new Session();
             session.OpenProject("Bridge");
-            Assert.Contains("bob/Nameplate/Name  text \"bob\"", session.Do(session.Alice, "click " + Select + "Close", "click Canvas/MenuButton", "click " + Menu + "Tabs/Players", "show"));
+            Assert.Contains("bob/Nameplate/Name  text \"bob\"", session.Do(session.Alice, "click Canvas/MenuButton", "click " + Menu + "Tabs/Players", "show"));
 
             Assert.True(session.Until(() => session.Ask<string>(session.Alice, nameof(PlayerRows))
                 == "alice RGBA(1.000, 0.000, 0.000, 1.000) 0 leader, bob RGBA(1.000, 0.900, 0.000, 1.000) 0 promote kick"));
@@ -32,7 +32,7 @@ namespace Tests.Workspace
             using var session = new Session();
             session.OpenProject("Bridge");
 
-            session.Do(session.Alice, "click " + Select + "Close", "key Escape", "click " + Pause + "Exit", "click Canvas/Popup/Buttons/Button(Clone)[0]");
+            session.Do(session.Alice, "key Escape", "click " + Pause + "Exit", "click Canvas/Popup/Buttons/Button(Clone)[0]");
 
             Assert.True(session.Until(() => session.Alice.State.StartsWith("0") && session.Ask<bool>(session.Bob, nameof(IsLeader))));
             Assert.Contains("Canvas/Feedback/Text  text \"You are now the Session Leader\"", session.Bob.Do("show"));

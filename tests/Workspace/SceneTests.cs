@@ -29,7 +29,7 @@ namespace Tests.Workspace
             StartLocalSession();
             Do("choose " + project, "click " + Select + "Open");
             Assert.True(Host.RunUntil(() => Project() == "Harbour: crane"));
-            Do("click " + Select + "Close", "click Canvas/MenuButton", "click " + Menu + "Tabs/Models", "click " + Menu + "Models/List/Model(Clone)");
+            Do("click Canvas/MenuButton", "click " + Menu + "Tabs/Models", "click " + Menu + "Models/List/Model(Clone)");
             Transformable.position = new Vector3(3, 0, 4);
             Assert.Equal("Harbour NewScene*", SessionInfo());
 
@@ -54,7 +54,7 @@ namespace Tests.Workspace
         public void EscapeOpensThePausePageWhoseDesktopToggleSwitchesTheLoadedSetup()
         {
             StartLocalSession();
-            Do("choose " + WriteProject("Harbour"), "click " + Select + "Open", "click " + Select + "Close");
+            Do("choose " + WriteProject("Harbour"), "click " + Select + "Open");
 
             Assert.Contains(Pause + "Close", Do("key Escape", "show"));
             Assert.DoesNotContain(Pause, Do("click " + Pause + "Close", "show"));
