@@ -135,6 +135,7 @@ public class BetterToggleGroup : MonoBehaviour
 
 	protected virtual void OnToggle(bool value, Toggle toggle)
 	{
-		Select(toggle, true);
+		if(value)
+			Select(toggle, true);
 	}
 }

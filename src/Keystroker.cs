@@ -10,7 +10,7 @@ public class Keystroker
     public MonoBehaviour controller;
     public List<KeyCode> keys;
     public float wait;
-    public UnityEvent OnKeystrokeComplete;
+    public UnityEvent OnKeystrokeComplete = new UnityEvent();
     private IEnumerator enumerator;
 
     public Keystroker(MonoBehaviour controller, List<KeyCode> keys, float wait, System.Action callback = null)

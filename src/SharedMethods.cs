@@ -3,7 +3,9 @@
  * without a VRTK import can use them as extension methods.
  */
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 public static class SharedMethods
 {
@@ -57,5 +59,18 @@ public static class SharedMethods
             path = parent.name + "/" + path;
         }
         return path;
+    }
+
+    /// <summary>The object's component of that type, added if it has none.</summary>
+    public static T GetOrAddComponent<T>(this GameObject gameObject) where T : Component
+    {
+        T component = gameObject.GetComponent<T>();
+        return component != null ? component : gameObject.AddComponent<T>();
+    }
+
+    /// <summary>The first component of that type in the active scene, on an active or inactive object; null if none.</summary>
+    public static T FindEvenInactiveComponent<T>() where T : Component
+    {
+        return SceneManager.GetActiveScene().GetRootGameObjects().SelectMany(root => root.GetComponentsInChildren<T>(true)).FirstOrDefault();
     }
 }

@@ -221,7 +221,7 @@ namespace UnityEngine.StandIn
             }
         }
 
-        static void EnableObject(GameObject go)
+        internal static void EnableObject(GameObject go)
         {
             if (go.isAsset)
             {

@@ -259,6 +259,7 @@ namespace UnityEngine.StandIn
             };
             map[source] = copy;
             map[source.transform] = copy.transform;
+            Lifecycle.EnableObject(copy);
             foreach (var c in source.components)
             {
                 if (!(c is Transform) && !c.destroyed)

@@ -1,0 +1,113 @@
+// The selection groups as a scene places them (a group over its buttons or toggles, its fields
+// set before it wakes), clicked through the input device.
+using System.Collections.Generic;
+using System.Linq;
+using W = Example.Widgets;
+using Tests.Support;
+using UnityEngine;
+using UnityEngine.StandIn;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Tests.Widgets
+{
+    public class SelectionGroupTests : PlayerTest
+    {
+        readonly Transform canvas;
+        readonly List<string> raised = new List<string>();
+
+        public SelectionGroupTests()
+        {
+            W.EventSystem();
+            canvas = W.Canvas("Canvas");
+        }
+
+        static string Show()
+        {
+            return InputDevice.Execute("show");
+        }
+
+        Toggle[] Toggles(Transform group, int count)
+        {
+            return Enumerable.Range(0, count).Select(i =>
+            {
+                var toggle = W.Add<Toggle>(group, "T" + i);
+                W.Text(toggle.transform, "Label", "option " + i);
+                return toggle;
+            }).ToArray();
+        }
+
+        [Fact]
+        public void ButtonGroupStartsOnItsDefaultAndAClickMovesTheSelection()
+        {
+            var holder = W.Object(canvas, "Tabs", false);
+            var group = holder.AddComponent<ButtonGroup>();
+            for (int i = 0; i < 3; i++)
+            {
+                W.Button(holder.transform, "B" + i, "tab " + i);
+            }
+            group.defaultSelection = 1;
+            group.SelectionChanged.AddListener(i => raised.Add("tab " + i));
+            holder.SetActive(true);
+            Host.RunFrame();
+            Assert.Contains("Canvas/Tabs/B1  button \"tab 1\" disabled", Show());
+
+            InputDevice.Execute("click Canvas/Tabs/B2");
+            Assert.Equal(new[] { "tab 1", "tab 2" }, raised);
+            Assert.Contains("Canvas/Tabs/B1  button \"tab 1\"\n", Show());
+            Assert.Contains("Canvas/Tabs/B2  button \"tab 2\" disabled", Show());
+        }
+
+        [Fact]
+        public void BetterToggleGroupSwitchesToTheClickedToggleAndRaisesItsEvent()
+        {
+            var holder = W.Object(canvas, "Group", false);
+            var group = holder.AddComponent<BetterToggleGroup>();
+            group.toggles = Toggles(holder.transform, 3);
+            group.selectOnStart = 1;
+            group.onValueChanged.AddListener(() => raised.Add("changed"));
+            holder.SetActive(true);
+            Assert.Contains("Canvas/Group/T1  toggle on", Show());
+
+            raised.Clear();
+            InputDevice.Execute("click Canvas/Group/T2");
+            Assert.Contains("Canvas/Group/T1  toggle off", Show());
+            Assert.Contains("Canvas/Group/T2  toggle on", Show());
+            Assert.Equal(2, group.GetCurrentSelection());
+            Assert.Equal(new[] { "changed" }, raised);
+        }
+
+        [Fact]
+        public void BetterToggleGroup2SelectsOneAtATimeAndLocksTheSelectedToggle()
+        {
+            var holder = W.Object(canvas, "Group", false);
+            var group = holder.AddComponent<BetterToggleGroup2>();
+            var toggles = Toggles(holder.transform, 3);
+            group.toggles.AddRange(toggles);
+            group.selectOnStart.Add(toggles[0]);
+            group.onValueChanged.AddListener(() => raised.Add("changed"));
+            holder.SetActive(true);
+            Host.RunFrame();
+            Assert.Contains("Canvas/Group/T0  toggle on \"option 0\" disabled", Show());
+
+            InputDevice.Execute("click Canvas/Group/T2");
+            Assert.Contains("Canvas/Group/T0  toggle off \"option 0\"\n", Show());
+            Assert.Contains("Canvas/Group/T2  toggle on \"option 2\" disabled", Show());
+            Assert.Equal(new[] { toggles[2] }, group.GetCurrentSelection());
+            Assert.Equal(new[] { "changed", "changed" }, raised);
+        }
+
+        [Fact]
+        public void AButtonWiredToToggleTriggerFlipsItsValueOnEachClick()
+        {
+            var button = W.Button(canvas, "Mute", "mute");
+            var trigger = button.gameObject.AddComponent<ToggleTrigger>();
+            Inspector.AddPersistentListener(button.onClick, trigger, nameof(ToggleTrigger.Toggle));
+            trigger.onValueChange.AddListener(on => raised.Add("mute " + on));
+
+            InputDevice.Execute("click Canvas/Mute");
+            InputDevice.Execute("click Canvas/Mute");
+            Assert.Equal(new[] { "mute True", "mute False" }, raised);
+        }
+    }
+}
