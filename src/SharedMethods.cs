@@ -31,6 +31,13 @@ public static class SharedMethods
         return false;
     }
 
+    /// <summary>The object's component of the type, added when it has none.</summary>
+    public static T GetOrAddComponent<T>(this GameObject gameObject) where T : Component
+    {
+        T component = gameObject.GetComponent<T>();
+        return component != null ? component : gameObject.AddComponent<T>();
+    }
+
     /// <summary>Sets the local scale so that the world (lossy) scale becomes the given one.</summary>
     public static void SetGlobalScale(this Transform transform, Vector3 globalScale)
     {
@@ -59,13 +66,6 @@ public static class SharedMethods
             path = parent.name + "/" + path;
         }
         return path;
-    }
-
-    /// <summary>The object's component of that type, added if it has none.</summary>
-    public static T GetOrAddComponent<T>(this GameObject gameObject) where T : Component
-    {
-        T component = gameObject.GetComponent<T>();
-        return component != null ? component : gameObject.AddComponent<T>();
     }
 
     /// <summary>The first component of that type in the active scene, on an active or inactive object; null if none.</summary>

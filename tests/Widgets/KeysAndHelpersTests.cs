@@ -11,7 +11,7 @@ using UnityEngine.StandIn;
 using Xunit;
 using W = Example.Widgets;
 
-namespace Tests.Widgets
+namespace Tests.UIWidgets
 {
     public class KeysAndHelpersTests : PlayerTest
     {

@@ -12,7 +12,7 @@ using UnityEngine.StandIn;
 using Xunit;
 using W = Example.Widgets;
 
-namespace Tests.Widgets
+namespace Tests.UIWidgets
 {
     public class MirroredUITests : IDisposable
     {

@@ -9,7 +9,7 @@ using UnityEngine.UI;
 using Xunit;
 using W = Example.Widgets;
 
-namespace Tests.Widgets
+namespace Tests.UIWidgets
 {
     public class PointerRelayTests : PlayerTest
     {

@@ -8,7 +8,7 @@ using UnityEngine.UI.ProceduralImage;
 using Xunit;
 using W = Example.Widgets;
 
-namespace Tests.Widgets
+namespace Tests.UIWidgets
 {
     public class ProceduralImageTests : PlayerTest
     {

@@ -9,7 +9,7 @@ using UnityEngine.StandIn;
 using UnityEngine.UI;
 using Xunit;
 
-namespace Tests.Widgets
+namespace Tests.UIWidgets
 {
     public class SelectionGroupTests : PlayerTest
     {

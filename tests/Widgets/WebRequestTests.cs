@@ -14,7 +14,7 @@ using UnityEngine.Networking;
 using UnityEngine.StandIn;
 using Xunit;
 
-namespace Tests.Widgets
+namespace Tests.UIWidgets
 {
     public class WebRequestTests : PlayerTest
     {
