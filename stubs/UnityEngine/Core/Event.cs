@@ -57,7 +57,7 @@ namespace UnityEngine
         }
 
         /// <summary>The event OnGUI is being called for; null outside OnGUI.</summary>
-        public static Event current { get; set; }
+        public static Event current { get; private set; }
 
         public void Use()
         {
