@@ -79,7 +79,7 @@ namespace UnityEngine.StandIn
             unityEvent.m_PersistentCalls.Add(call);
         }
 
-        /// <summary>A component or other type by full or short name, in the assemblies this copy of the program loaded.</summary>
+        /// <summary>A type by full name, or a component or asset type by short name, in the assemblies this copy of the program loaded.</summary>
         public static Type FindType(string name)
         {
             var assemblies = System.Runtime.Loader.AssemblyLoadContext.GetLoadContext(typeof(Inspector).Assembly).Assemblies.ToArray();
@@ -93,7 +93,7 @@ namespace UnityEngine.StandIn
             }
             return assemblies
                 .SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null).ToArray(); } })
-                .FirstOrDefault(t => t.Name == name && !t.IsNested);
+                .FirstOrDefault(t => t.Name == name && !t.IsNested && typeof(Object).IsAssignableFrom(t));
         }
     }
 }
