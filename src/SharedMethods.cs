@@ -3,7 +3,9 @@
  * without a VRTK import can use them as extension methods.
  */
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 public static class SharedMethods
 {
@@ -89,20 +91,21 @@ public static class SharedMethods
         }
     }
 
-    /// <summary>The components of the type in the loaded scene, on inactive objects too (this player holds one scene at a time).</summary>
-    public static T[] FindEvenInactiveComponents<T>(bool searchAllScenes)
+    /// <summary>The components of that type in the active scene (the player holds one at a time), on active and inactive objects.</summary>
+    public static T[] FindEvenInactiveComponents<T>(bool searchAllScenes) where T : Component
     {
-        List<T> found = new List<T>();
-        foreach (GameObject root in UnityEngine.SceneManagement.SceneManager.GetActiveScene().GetRootGameObjects())
-        {
-            found.AddRange(root.GetComponentsInChildren<T>(true));
-        }
-        return found.ToArray();
+        return SceneManager.GetActiveScene().GetRootGameObjects().SelectMany(root => root.GetComponentsInChildren<T>(true)).ToArray();
     }
 
     /// <summary>Whether the two values differ by no more than the tolerance.</summary>
     public static bool AlmostEquals(float a, float b, float tolerance)
     {
         return Mathf.Abs(a - b) <= tolerance;
+    }
+
+    /// <summary>The first component of that type in the active scene, on an active or inactive object; null if none.</summary>
+    public static T FindEvenInactiveComponent<T>() where T : Component
+    {
+        return SceneManager.GetActiveScene().GetRootGameObjects().SelectMany(root => root.GetComponentsInChildren<T>(true)).FirstOrDefault();
     }
 }

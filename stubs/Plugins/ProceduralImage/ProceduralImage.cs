@@ -1,5 +1,9 @@
-// Stand-in for the ProceduralImage plug-in (stubs/Plugins, see README.md): an Image whose outline
-// is drawn procedurally; here it keeps its border width (0 fills the shape).
+// Stand-in for the ProceduralImage plug-in (stubs/Plugins, see README.md): ProceduralImage, an
+// Image with a border width whose corner radii come from the modifier beside it, the modifiers'
+// base class and their ID attribute. The plug-in's own modifiers (ModifiersExtra.cs) and
+// EmptySprite are in src. Nothing is drawn.
+using System;
+
 namespace UnityEngine.UI.ProceduralImage
 {
     public class ProceduralImage : Image
@@ -9,7 +13,35 @@ namespace UnityEngine.UI.ProceduralImage
         public float BorderWidth
         {
             get { return borderWidth; }
-            set { borderWidth = value; }
+            set
+            {
+                borderWidth = value;
+                SetVerticesDirty();
+            }
+        }
+
+        /// <summary>The corner radii its modifier gives for its rect, as drawing would take them.</summary>
+        public Vector4 Radius
+        {
+            get { return GetComponent<ProceduralImageModifier>().CalculateRadius(((RectTransform)transform).rect); }
+        }
+    }
+
+    public abstract class ProceduralImageModifier : MonoBehaviour
+    {
+        protected Graphic _Graphic
+        {
+            get { return GetComponent<Graphic>(); }
+        }
+
+        public abstract Vector4 CalculateRadius(Rect imageRect);
+    }
+
+    [AttributeUsage(AttributeTargets.Class)]
+    public class ModifierIDAttribute : Attribute
+    {
+        public ModifierIDAttribute(string name)
+        {
         }
     }
 }
