@@ -146,7 +146,8 @@ public class Popup_Input : MonoBehaviour
     #region Button Control
     void ButtonSelected(Button selectedButton)
     {
-        // Taken before answering: the answer may at once show the popup again with a new source.
+        // Taken before answering, as the answer may at once show the popup again with a new
+        // source; a button wired more than once answers only the first time.
         var answered = tcs;
         tcs = null;
         answered?.SetResult(selectedButton);
