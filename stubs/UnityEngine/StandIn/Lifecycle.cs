@@ -221,7 +221,7 @@ namespace UnityEngine.StandIn
             }
         }
 
-        static void EnableObject(GameObject go)
+        internal static void EnableObject(GameObject go)
         {
             if (go.isAsset)
             {
@@ -338,12 +338,6 @@ namespace UnityEngine.StandIn
         internal static void BeginDefer()
         {
             deferDepth++;
-        }
-
-        /// <summary>A new clone's active objects wake once the clone is set up (Instantiate defers until then).</summary>
-        internal static void WakeClone(GameObject root)
-        {
-            deferred.AddRange(Subtree(root).Where(g => g.activeInHierarchy));
         }
 
         internal static void EndDefer()

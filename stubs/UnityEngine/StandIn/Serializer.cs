@@ -240,7 +240,6 @@ namespace UnityEngine.StandIn
                     root.transform.position = position.Value;
                     root.transform.rotation = rotation.Value;
                 }
-                Lifecycle.WakeClone(root);
                 return original is GameObject ? root : map[original];
             }
             finally
@@ -260,6 +259,7 @@ namespace UnityEngine.StandIn
             };
             map[source] = copy;
             map[source.transform] = copy.transform;
+            Lifecycle.EnableObject(copy);
             foreach (var c in source.components)
             {
                 if (!(c is Transform) && !c.destroyed)
