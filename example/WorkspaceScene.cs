@@ -2,9 +2,10 @@
 // manager with the user prefab and its spawn points; the pages the UI manager opens (project
 // selection with the recent list and new-project page, waiting, locating the network project,
 // pause, open scene, project vote), the player menu (session info, model list, model import, scene
-// objects, players), the feedback text, the loading page, the popups, the event system and the VR
-// rig with a desktop and a VR setup and a teleporter. Pages that read the managers when enabled
-// start inactive; the managers wake last, once their fields are set.
+// objects, players, drones, and the buttons that spawn the tools), the feedback text, the loading
+// page, the popups, the event system and the VR rig with a desktop and a VR setup and a
+// teleporter. Pages that read the managers when enabled start inactive; the managers wake last,
+// once their fields are set.
 using TMPro;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -239,7 +240,30 @@ namespace Example
             Inspector.AddPersistentListener(player.promoteButton.onClick, player, nameof(PlayerListItem.OnPromoteButtonPressed));
             Inspector.AddPersistentListener(player.kickButton.onClick, player, nameof(PlayerListItem.OnKickButtonPressed));
             players.demoPlayerListItem = player;
+
+            var tools = Widgets.Object(menu.transform, "Tools").transform;
+            Wired(tools, "MeasurementTool", "Measurement tool", menu, nameof(RelayPlayerPage.SpawnMeasurementTool));
+            Wired(tools, "CollisionDetector", "Collision detector", menu, nameof(RelayPlayerPage.SpawnCollisionDetector));
+            Wired(tools, "Drone", "Drone", menu, nameof(RelayPlayerPage.SpawnNewDrone));
+
+            var drones = Page<DronesPage>(pager, tabs, "Drones", "Drones");
+            var drone = Widgets.Add<DroneListItem>(List(drones.transform), "Drone", false);
+            drone.rawImage = Widgets.Add<RawImage>(drone.transform, "Feed");
+            drone.buttonsObject = Widgets.Object(drone.transform, "Buttons");
+            drone.controlButton = Wired(drone.buttonsObject.transform, "Control", "Control", drone, nameof(DroneListItem.OnControlDroneButtonPressed));
+            drone.viewButton = Wired(drone.buttonsObject.transform, "View", "View", drone, nameof(DroneListItem.OnViewDroneButtonPressed));
+            drone.deleteButton = Wired(drone.buttonsObject.transform, "Delete", "Delete", drone, nameof(DroneListItem.OnDeleteDroneButtonPressed));
+            drones.demoDroneListItem = drone;
+            drones.droneFeedbackText = Widgets.Text(drones.transform, "None", "No drones").gameObject;
             return menu;
+        }
+
+        /// <summary>A button whose click calls the handler.</summary>
+        static Button Wired(Transform parent, string name, string label, Object target, string handler)
+        {
+            var button = Widgets.Button(parent, name, label);
+            Inspector.AddPersistentListener(button.onClick, target, handler);
+            return button;
         }
 
         /// <summary>A page of the menu, closed, with its tab.</summary>

@@ -77,6 +77,7 @@ public class CollisionDetection : MonoBehaviour
         {
             if (colliderChild != null)
             {
+                colliderChild.RemoveCollidingObject(this);
             }
         }
     }

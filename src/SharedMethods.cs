@@ -68,6 +68,12 @@ public static class SharedMethods
         return path;
     }
 
+    /// <summary>A colour from its RGBA values.</summary>
+    public static Color ToColor(float[] rgba)
+    {
+        return new Color(rgba[0], rgba[1], rgba[2], rgba[3]);
+    }
+
     /// <summary>Runs the action on the object and every object below it, skipping the subtrees of the objects in stopAt.</summary>
     public static void RunOnChildrenRecursive(GameObject root, System.Action<GameObject> action, List<GameObject> stopAt = null)
     {

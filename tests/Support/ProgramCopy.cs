@@ -16,8 +16,11 @@ namespace Tests.Support
 {
     public sealed class ProgramCopy : IDisposable
     {
-        /// <summary>The assemblies each copy loads for itself; the framework and the packages are shared.</summary>
-        static readonly string[] ownAssemblies = { "UnityEngine", "Assembly-CSharp", "VRTK", "Plugins", "Example", "Tests" };
+        /// <summary>
+        /// The assemblies each copy loads for itself, BinaryFormatter's package among them as it keeps
+        /// the types it has resolved by name; the framework and the other packages are shared.
+        /// </summary>
+        static readonly string[] ownAssemblies = { "UnityEngine", "Assembly-CSharp", "VRTK", "Plugins", "Example", "Tests", "System.Runtime.Serialization.Formatters" };
 
         readonly AssemblyLoadContext context;
         readonly Assembly tests;

@@ -13,6 +13,7 @@ namespace VRTK
     {
         public VRTK_ControllerReference controllerReference;
         public float buttonPressure;
+        public Vector2 touchpadAxis;
     }
 
     public delegate void ControllerInteractionEventHandler(object sender, ControllerInteractionEventArgs e);
