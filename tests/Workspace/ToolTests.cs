@@ -1,8 +1,10 @@
 using System.Linq;
+using BeamNetworking;
 using Tests.Launcher;
 using Tests.Support;
 using UnityEngine;
 using UnityEngine.StandIn;
+using UnityEngine.UI;
 using VRTK;
 using Xunit;
 using static Tests.Workspace.Workspace;
@@ -12,6 +14,9 @@ namespace Tests.Workspace
     public class ToolTests : PlayerTest
     {
         const string Spawn = "click " + Menu + "Tools/", SpawnModel = "click " + Menu + "Models/List/Model(Clone)";
+
+        /// <summary>Where the drone was when marked.</summary>
+        static Transform mark;
 
         static T Ask<T>(LauncherProgram program, string method, params object[] args)
         {
@@ -68,6 +73,51 @@ namespace Tests.Workspace
             var detector = Object.FindObjectOfType<CollisionDetector>();
             return detector == null ? null : detector.Radius + " " + string.Join(" ", detector.attachedObjects.Select(a => a.name))
                 + (detector.attachIndicator.activeSelf ? " indicated" : "");
+        }
+
+        static void Mark()
+        {
+            var drone = Object.FindObjectOfType<RelayDrone>().transform;
+            mark = new GameObject("Mark").transform;
+            mark.SetPositionAndRotation(drone.position, drone.rotation);
+        }
+
+        /// <summary>How far the drone flew since it was marked, along its marked axes, and how far it turned.</summary>
+        static string Flown()
+        {
+            var drone = Object.FindObjectOfType<RelayDrone>().transform;
+            return mark.InverseTransformPoint(drone.position) + " " + Mathf.DeltaAngle(mark.eulerAngles.y, drone.eulerAngles.y).ToString("0.0");
+        }
+
+        /// <summary>Who flies the drone as this program sees it, and whether its indicator shows that player's colour.</summary>
+        static string Pilot()
+        {
+            var network = Object.FindObjectOfType<NetworkRelayDrone>();
+            var player = network == null ? null : BeamNetwork.CurrentRoom.GetPlayer(network.controller);
+            return player == null ? "" : player.NickName
+                + (network.drone.onScreenControllingIndicator.color == ((float[])player.CustomProperties["tshirtColor"]).ToColor() ? "" : " in another colour");
+        }
+
+        /// <summary>The images of the drone lists and viewers, blank where they do not show the drone's camera, and whether the camera runs.</summary>
+        static string Feeds()
+        {
+            var drone = Object.FindObjectOfType<RelayDrone>();
+            var texture = drone == null ? null : drone.viewCamera.targetTexture;
+            return string.Join(" ", Object.FindObjectsOfType<RawImage>().Where(i => i.GetComponentInParent<DroneListItem>() != null || i.GetComponent<DroneViewer>() != null)
+                .Select(i => i.name + (i.texture == texture ? "" : " blank")).OrderBy(n => n)) + (drone != null && drone.viewCamera.gameObject.activeSelf ? " live" : "");
+        }
+
+        static void Touchpad(GameObject controller, Vector2 axis)
+        {
+            var events = controller.GetComponent<VRTK_ControllerEvents>();
+            if (axis == Vector2.zero)
+            {
+                events.OnTouchpadTouchEnd(new ControllerInteractionEventArgs());
+            }
+            else
+            {
+                events.OnTouchpadAxisChanged(new ControllerInteractionEventArgs { touchpadAxis = axis });
+            }
         }
 
         /// <summary>Two programs in a session on a project with a model; alice spawns the model, then the tool.</summary>
@@ -133,6 +183,57 @@ namespace Tests.Workspace
             SaveAndReopen(session);
             Assert.True(session.Until(() => Ask<string>(alice, nameof(Detector)) == "0.2 deck indicated"));
             Assert.True(session.Until(() => Ask<string>(session.Bob, nameof(Detector)) == "0.2 deck indicated"));
+        }
+
+        [Fact]
+        public void ADroneFliesFromTheDesktopTheOtherPlayerSeesWhoFliesItAndItsListRowViewsAndDeletesItEverywhere()
+        {
+            using var session = new Session();
+            session.OpenProject("Bridge");
+            var (alice, bob) = (session.Alice, session.Bob);
+            session.Do(alice, "click Canvas/MenuButton", Spawn + "Drone");
+            Assert.Equal("alice", Ask<string>(alice, nameof(Pilot)));
+            Assert.True(session.Until(() => Ask<string>(bob, nameof(Pilot)) == "alice"));
+            Assert.Contains(Menu + "Drones/List/Drone(Clone)/Buttons/Control  button \"Control\" disabled", session.Do(bob, "click Canvas/MenuButton", "click " + Menu + "Tabs/Drones", "show"));
+
+            Ask<object>(alice, nameof(Mark));
+            session.Do(alice, "hold W", "release W", "hold LeftShift", "hold W", "release W", "release LeftShift", "hold D", "release D", "hold E", "release E");
+            Assert.Equal("(0.10, 0.10, 0.25) 0.0", Ask<string>(alice, nameof(Flown)));
+            session.Do(alice, "hold A", "release A", "hold Q", "release Q", "hold S", "release S", "mouse 10 0");
+            Assert.Equal("(0.00, 0.00, 0.15) 12.5", Ask<string>(alice, nameof(Flown)));
+            session.Do(alice, "key Escape");
+            Assert.True(session.Until(() => Ask<string>(bob, nameof(Pilot)) == ""));
+
+            Assert.Equal("Feed live", Ask<string>(bob, nameof(Feeds)));
+            session.Do(alice, "click Canvas/MenuButton", "click " + Menu + "Tabs/Drones", "click " + Menu + "Drones/List/Drone(Clone)/Buttons/View");
+            Assert.Equal("DroneViewer live", Ask<string>(alice, nameof(Feeds)));
+            Assert.True(session.Until(() => Ask<string>(bob, nameof(Feeds)) == "DroneViewer Feed live"));
+            session.Do(alice, "click Canvas/MenuButton", "click " + Menu + "Tabs/Drones", "click " + Menu + "Drones/List/Drone(Clone)/Buttons/Delete");
+            Assert.True(session.Until(() => Ask<string>(alice, nameof(Feeds)) == "" && Ask<string>(bob, nameof(Feeds)) == ""));
+            Assert.Contains(Menu + "Drones/None  text \"No drones\"", bob.Do("show"));
+        }
+
+        [Fact]
+        public void InVRTheControlCentreShowsTheDroneCameraAndItsJoysticksFlyTheDrone()
+        {
+            StartLocalSession();
+            Do("choose " + WriteProject("Harbour"), "click " + Select + "Open", "key Escape", "click " + Pause + "Desktop", "click " + Pause + "Close",
+                "click Canvas/MenuButton", Spawn + "Drone");
+            Assert.Contains("ControlCenter/Viewer/Release  button \"Release\"", Do("show"));
+            Assert.Equal("Viewer live", Feeds());
+
+            Mark();
+            Touchpad(VRTK_DeviceFinder.GetControllerLeftHand(), Vector2.up);
+            Host.RunFrames(20);
+            Touchpad(VRTK_DeviceFinder.GetControllerLeftHand(), Vector2.zero);
+            Touchpad(VRTK_DeviceFinder.GetControllerRightHand(), Vector2.right);
+            Host.RunFrames(20);
+            Touchpad(VRTK_DeviceFinder.GetControllerRightHand(), Vector2.zero);
+            Host.RunFrames(20);
+            Assert.Equal("(0.00, 0.00, 0.05) 9.0", Flown());
+
+            Assert.DoesNotContain("ControlCenter", Do("click ControlCenter/Viewer/Release", "show"));
+            Assert.False(Object.FindObjectOfType<RelayDrone>().controlling);
         }
     }
 }
