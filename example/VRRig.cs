@@ -31,12 +31,7 @@ namespace Example
             uiManager.overlayCanvas = CanvasObject(ui.transform, "OverlayCanvas", RenderMode.ScreenSpaceOverlay);
             uiManager.worldSpaceCanvas = CanvasObject(ui.transform, "WorldSpaceCanvas", RenderMode.WorldSpace);
             uiManager.worldSpaceCanvas.gameObject.AddComponent<VRTKCanvas>().createCollider = true;
-            var follow = uiManager.worldSpaceCanvas.gameObject.AddComponent<CustomFollow_VRTKHeadset>();
-            follow.deviceToFollow = CustomFollow_VRTKHeadset.DeviceToFollow.Headset;
-            follow.moment = CustomFollow.FollowMoment.Manual;
-            follow.offsetDistance = 1.5f;
-            follow.followsScale = false;
-            follow.followRotationMode = CustomFollow.FollowRotationMode.LookAwayFromObject;
+            BeforeHeadset(uiManager.worldSpaceCanvas.gameObject, 1.5f);
             var message = UIObject(uiManager.worldSpaceCanvas.transform, "LookAtDesktopMessage");
             message.AddComponent<Text>().text = "Please look at the desktop screen";
             uiManager.lookAtDesktopMessage = message.AddComponent<VRTKUIItem>();
@@ -76,6 +71,17 @@ namespace Example
             alias.AddComponent<PointerLengthManager>();
             alias.AddComponent<ControllerSettingsSwitcher2>().simulatorgrabToPointerTip = true;
             return alias;
+        }
+
+        /// <summary>Gives the object a follow that, when called, puts it that far before the headset, facing away from it.</summary>
+        public static void BeforeHeadset(GameObject go, float distance)
+        {
+            var follow = go.AddComponent<CustomFollow_VRTKHeadset>();
+            follow.deviceToFollow = CustomFollow_VRTKHeadset.DeviceToFollow.Headset;
+            follow.moment = CustomFollow.FollowMoment.Manual;
+            follow.offsetDistance = distance;
+            follow.followsScale = false;
+            follow.followRotationMode = CustomFollow.FollowRotationMode.LookAwayFromObject;
         }
 
         static GameObject Root(string name)

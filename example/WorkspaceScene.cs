@@ -2,10 +2,10 @@
 // manager with the user prefab and its spawn points; the pages the UI manager opens (project
 // selection with the recent list and new-project page, waiting, locating the network project,
 // pause, open scene, project vote), the player menu (session info, model list, model import, scene
-// objects, players, drones, and the buttons that spawn the tools), the feedback text, the loading
-// page, the popups, the event system and the VR rig with a desktop and a VR setup and a
-// teleporter. Pages that read the managers when enabled start inactive; the managers wake last,
-// once their fields are set.
+// objects, players, drones, and the buttons that spawn the tools; it steps before the headset to
+// place what it spawns), the feedback text, the loading page, the popups, the event system and the
+// VR rig with a desktop and a VR setup and a teleporter. Pages that read the managers when enabled
+// start inactive; the managers wake last, once their fields are set.
 using TMPro;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -200,7 +200,7 @@ namespace Example
         static RelayPlayerPage PlayerMenu(Transform canvas)
         {
             var menu = Widgets.Add<RelayPlayerPage>(canvas, "Menu", false);
-            menu.gameObject.AddComponent<CustomFollow>().moment = CustomFollow.FollowMoment.Manual;
+            VRRig.BeforeHeadset(menu.gameObject, 0.5f);
             var pager = menu.gameObject.AddComponent<UIPager>();
             var tabs = Widgets.Object(menu.transform, "Tabs").transform;
 
