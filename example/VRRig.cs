@@ -1,7 +1,7 @@
 // The VR rig of the workspace scene, as the scene file sets it up in Unity: the SDK manager with
 // its keyboard-and-mouse "VRSimulator" setup (the project's InputSimulator and SimulatorController),
-// the two script-alias controllers with their VRTK scripts, the SDK event scripts, and the UI state
-// manager with its canvases and cameras.
+// the two script-alias controllers with their VRTK scripts, the play area's teleporter and body
+// physics, the SDK event scripts, and the UI state manager with its canvases and cameras.
 using UnityEngine;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
@@ -23,6 +23,10 @@ namespace Example
             var scripts = Root("[VRTK_Scripts]");
             manager.scriptAliasLeftController = Controller(scripts.transform, "LeftController");
             manager.scriptAliasRightController = Controller(scripts.transform, "RightController");
+            var playArea = new GameObject("PlayArea");
+            playArea.transform.SetParent(scripts.transform, false);
+            playArea.AddComponent<NetworkTeleporter>();
+            playArea.AddComponent<PlayerBodyPhysics>();
 
             var ui = Root("VRTKUIManager");
             var uiManager = ui.AddComponent<VRTKUIManager>();

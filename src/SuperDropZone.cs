@@ -558,7 +558,7 @@ public class SuperDropZone : VRTK_SnapDropZone
 
     protected override void CheckSnappedItemExists()
     {
-        foreach (var io in CurrentSnappedObjects)
+        foreach (var io in new List<VRTK_InteractableObject>(CurrentSnappedObjects))
         {
             bool statusExists = io != null ? Statuses.ContainsKey(io) : false;
             if (io != null && statusExists && Statuses[io].isSnapped && (!CurrentSnappedObjects.Contains(io) || !io.gameObject.activeInHierarchy))

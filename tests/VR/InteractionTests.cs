@@ -31,5 +31,24 @@ namespace Tests.VR
             Assert.Equal(dropped, box.transform.position);
             Assert.Equal(new[] { "touched by RightController", "grabbed", "ungrabbed", "untouched" }, events);
         }
+
+        [Fact]
+        public void TwoQuickGrabPressesOnAnObjectDestroyItButSlowOnesDoNot()
+        {
+            Host.RunFrames(2);
+            var box = Box(Hand.position);
+            box.gameObject.AddComponent<DestroyOnDoubleGrab>();
+            Host.RunFrames(2);
+
+            Tap(KeyCode.F);
+            Host.RunFor(0.6f);
+            Tap(KeyCode.F);
+            Host.RunFor(0.6f);
+            Assert.True(box != null);
+
+            Tap(KeyCode.F);
+            Tap(KeyCode.F);
+            Assert.True(box == null);
+        }
     }
 }

@@ -2,7 +2,9 @@
 // can touch and grab. It keeps who touches and grabs it, raises its events, and around a grab saves
 // its parent, kinematic and grabbable state and restores them on release. The grab itself is done
 // by its grab-attach mechanic (a VRTK_BaseGrabAttach on the object; child-of-controller when there
-// is none). An object disabled while disableWhenIdle is set still counts as interactable.
+// is none). An object disabled while disableWhenIdle is set still counts as interactable. A snap
+// drop zone it hovers over or snaps into tells it so; it is unsnapped when it is grabbed, which puts
+// back its state from before the snap and tells the zone. A controller's use button uses it.
 using System.Collections.Generic;
 using UnityEngine;
 using VRTK.GrabAttachMechanics;
@@ -18,6 +20,12 @@ namespace VRTK
 
     public class VRTK_InteractableObject : MonoBehaviour
     {
+        public enum ValidDropTypes
+        {
+            NoDrop,
+            DropAnywhere
+        }
+
         public enum AllowedController
         {
             Both,
@@ -29,6 +37,7 @@ namespace VRTK
         public AllowedController allowedTouchControllers = AllowedController.Both;
         public bool isGrabbable;
         public bool holdButtonToGrab = true;
+        public ValidDropTypes validDrop = ValidDropTypes.DropAnywhere;
         public VRTK_BaseGrabAttach grabAttachMechanicScript;
 
         public event InteractableObjectEventHandler InteractableObjectEnabled;
@@ -54,8 +63,24 @@ namespace VRTK
 
         readonly List<GameObject> touchingObjects = new List<GameObject>();
         readonly List<GameObject> grabbingObjects = new List<GameObject>();
+        readonly List<GameObject> usingObjects = new List<GameObject>();
+        VRTK_SnapDropZone storedSnapDropZone;
+        Vector3 storedLocalScale;
         Transform trackPoint;
         bool customTrackPoint;
+
+        /// <summary>The rigidbody's kinematic state; an object without one counts as kinematic.</summary>
+        public bool isKinematic
+        {
+            get { return interactableRigidbody == null || interactableRigidbody.isKinematic; }
+            set
+            {
+                if (interactableRigidbody != null)
+                {
+                    interactableRigidbody.isKinematic = value;
+                }
+            }
+        }
 
         public virtual bool IsGrabbed(GameObject grabbedBy = null)
         {
@@ -102,6 +127,10 @@ namespace VRTK
 
         public virtual void Grabbed(VRTK_InteractGrab currentGrabbingObject)
         {
+            if (snappedInSnapDropZone)
+            {
+                ToggleSnapDropZone(storedSnapDropZone, false);
+            }
             if (grabAttachMechanicScript == null)
             {
                 grabAttachMechanicScript = gameObject.AddComponent<VRTK_ChildOfControllerGrabAttach>();
@@ -126,6 +155,56 @@ namespace VRTK
             trackPoint = null;
             LoadPreviousState();
             InteractableObjectUngrabbed?.Invoke(this, SetInteractableObjectEvent(grabbingObject));
+        }
+
+        public virtual void StartUsing(VRTK_InteractUse currentUsingObject)
+        {
+            usingObjects.Add(currentUsingObject.gameObject);
+            InteractableObjectUsed?.Invoke(this, SetInteractableObjectEvent(currentUsingObject.gameObject));
+        }
+
+        public virtual void StopUsing(VRTK_InteractUse previousUsingObject)
+        {
+            if (usingObjects.Remove(previousUsingObject.gameObject))
+            {
+                InteractableObjectUnused?.Invoke(this, SetInteractableObjectEvent(previousUsingObject.gameObject));
+            }
+        }
+
+        public virtual bool IsInSnapDropZone()
+        {
+            return snappedInSnapDropZone;
+        }
+
+        public virtual VRTK_SnapDropZone GetStoredSnapDropZone()
+        {
+            return storedSnapDropZone;
+        }
+
+        public virtual void SetSnapDropZoneHover(VRTK_SnapDropZone snapDropZone, bool state)
+        {
+            (state ? InteractableObjectEnteredSnapDropZone : InteractableObjectExitedSnapDropZone)?.Invoke(this, SetInteractableObjectEvent(snapDropZone.gameObject));
+        }
+
+        public virtual void ToggleSnapDropZone(VRTK_SnapDropZone snapDropZone, bool state)
+        {
+            snappedInSnapDropZone = state;
+            if (state)
+            {
+                storedSnapDropZone = snapDropZone;
+                InteractableObjectSnappedToDropZone?.Invoke(this, SetInteractableObjectEvent(snapDropZone.gameObject));
+            }
+            else
+            {
+                ResetDropSnapType();
+                InteractableObjectUnsnappedFromDropZone?.Invoke(this, SetInteractableObjectEvent(snapDropZone.gameObject));
+            }
+        }
+
+        /// <summary>Keeps the scale to give back on unsnap, when the zone scales what snaps in.</summary>
+        public virtual void StoreLocalScale()
+        {
+            storedLocalScale = transform.localScale;
         }
 
         /// <summary>Releases the object from whoever holds it and ends every touch.</summary>
@@ -197,6 +276,21 @@ namespace VRTK
             {
                 grabAttachMechanicScript.ProcessUpdate();
             }
+        }
+
+        /// <summary>Out of a zone: the state from before the snap comes back, unless a joint held the object, and the zone is told.</summary>
+        protected virtual void ResetDropSnapType()
+        {
+            if (storedSnapDropZone.snapType != VRTK_SnapDropZone.SnapTypes.UseJoint)
+            {
+                LoadPreviousState();
+            }
+            if (storedLocalScale != Vector3.zero)
+            {
+                transform.localScale = storedLocalScale;
+                storedLocalScale = Vector3.zero;
+            }
+            storedSnapDropZone.OnObjectUnsnappedFromDropZone(storedSnapDropZone.SetSnapDropZoneEvent(gameObject));
         }
 
         protected virtual void LoadPreviousState()

@@ -1,5 +1,6 @@
 // Stand-in for VRTK.VRTK_DestinationMarker (VRTK stand-in, see README.md): something that marks
-// destinations in the world (a pointer) and reports the target it enters and exits.
+// destinations in the world (a pointer, the body physics) and reports the target it enters and
+// exits, and the destination it sets. While enabled it is listed in VRTK_ObjectCache.
 using UnityEngine;
 
 namespace VRTK
@@ -10,6 +11,7 @@ namespace VRTK
         public Transform target;
         public RaycastHit raycastHit;
         public Vector3 destinationPosition;
+        public bool enableTeleport;
         public VRTK_ControllerReference controllerReference;
     }
 
@@ -17,11 +19,24 @@ namespace VRTK
 
     public abstract class VRTK_DestinationMarker : MonoBehaviour
     {
+        public bool enableTeleport = true;
+
         public event DestinationMarkerEventHandler DestinationMarkerEnter;
         public event DestinationMarkerEventHandler DestinationMarkerExit;
+        public event DestinationMarkerEventHandler DestinationMarkerSet;
 
         [SerializeField] protected bool headsetPositionCompensation = true;
         protected VRTK_NavMeshData navmeshData;
+
+        protected virtual void OnEnable()
+        {
+            VRTK_SharedMethods.AddListValue(VRTK_ObjectCache.registeredDestinationMarkers, this, true);
+        }
+
+        protected virtual void OnDisable()
+        {
+            VRTK_ObjectCache.registeredDestinationMarkers.Remove(this);
+        }
 
         internal void OnDestinationMarkerEnter(DestinationMarkerEventArgs e)
         {
@@ -33,6 +48,11 @@ namespace VRTK
             DestinationMarkerExit?.Invoke(this, e);
         }
 
+        internal void OnDestinationMarkerSet(DestinationMarkerEventArgs e)
+        {
+            DestinationMarkerSet?.Invoke(this, e);
+        }
+
         internal DestinationMarkerEventArgs SetDestinationMarkerEvent(RaycastHit hit)
         {
             return new DestinationMarkerEventArgs
@@ -41,6 +61,7 @@ namespace VRTK
                 target = hit.transform,
                 raycastHit = hit,
                 destinationPosition = hit.point,
+                enableTeleport = enableTeleport,
                 controllerReference = VRTK_ControllerReference.GetControllerReference(gameObject)
             };
         }

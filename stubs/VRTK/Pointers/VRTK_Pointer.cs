@@ -2,8 +2,9 @@
 // controller (or anything else, toggled from code). The activation button shows it while held, or
 // with holdButtonToActivate off, toggles it: a press shows it and the next press hides it on its
 // release. Each frame it hands its settings to its renderer, which casts the beam and reports the
-// target it enters and exits through the destination-marker events. The pointer and its renderer
-// are off while no SDK setup is loaded.
+// target it enters and exits through the destination-marker events. Releasing the button on a
+// shown pointer (in toggle mode, the release that hides it) sets the destination it points at,
+// when it points at a valid one. The pointer and its renderer are off while no SDK setup is loaded.
 using UnityEngine;
 
 namespace VRTK
@@ -28,6 +29,7 @@ namespace VRTK
         VRTK_ControllerEvents subscribedEvents;
         VRTK_ControllerEvents.ButtonAlias subscribedActivationButton;
         Transform pointerContactTarget;
+        RaycastHit pointerContactHit;
 
         public virtual bool IsPointerActive()
         {
@@ -65,8 +67,9 @@ namespace VRTK
             VRTK_SDKManager.AttemptRemoveBehaviourToToggleOnLoadedSetupChange(this);
         }
 
-        protected virtual void OnDisable()
+        protected override void OnDisable()
         {
+            base.OnDisable();
             if (IsPointerActive() && pointerRenderer != null)
             {
                 currentActivationState = 0;
@@ -167,6 +170,7 @@ namespace VRTK
                 return;
             }
             pointerContactTarget = hit.transform;
+            pointerContactHit = hit;
             OnDestinationMarkerEnter(SetDestinationMarkerEvent(hit));
         }
 
@@ -213,6 +217,10 @@ namespace VRTK
         {
             if (holdButtonToActivate || willDeactivate)
             {
+                if (IsPointerActive() && pointerContactTarget != null && pointerRenderer.IsValidCollision())
+                {
+                    OnDestinationMarkerSet(SetDestinationMarkerEvent(pointerContactHit));
+                }
                 Toggle(false);
             }
         }

@@ -58,6 +58,12 @@ namespace VRTK
             }
         }
 
+        /// <summary>The SDK's index of the referenced controller; uint.MaxValue for none.</summary>
+        public static uint GetRealIndex(VRTK_ControllerReference reference)
+        {
+            return reference != null ? reference.index : uint.MaxValue;
+        }
+
         public static bool IsValid(VRTK_ControllerReference reference)
         {
             if (reference == null)

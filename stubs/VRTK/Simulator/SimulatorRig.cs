@@ -1,5 +1,6 @@
 // Part of the VRTK stand-in (see README.md): the simulator camera rig that VRTK ships as a prefab,
-// built in code as an SDK setup of the manager. Its layout is the one the simulator reads:
+// built in code as an SDK setup of the manager, and the switch between the manager's setups. The
+// rig's layout is the one the simulator reads:
 //
 //   <setup name> (VRTK_SDKSetup)
 //     VRSimulatorCameraRig (the input simulator; the play area)
@@ -44,6 +45,12 @@ namespace VRTK.StandIn
             rig.gameObject.AddComponent(inputSimulator);
             manager.setups = manager.setups.Concat(new[] { setup }).ToArray();
             return setup;
+        }
+
+        /// <summary>Switches the manager to another of its setups, as a setup switcher would.</summary>
+        public static void Load(VRTK_SDKManager manager, VRTK_SDKSetup setup)
+        {
+            manager.LoadSetup(setup);
         }
 
         static GameObject Hand(Transform rig, string name, Vector3 position)

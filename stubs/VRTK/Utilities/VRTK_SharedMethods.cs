@@ -26,6 +26,27 @@ namespace VRTK
             return true;
         }
 
+        /// <summary>Adds the entry, or with overwriteExisting replaces it; true when the key was new.</summary>
+        public static bool AddDictionaryValue<TKey, TValue>(Dictionary<TKey, TValue> dictionary, TKey key, TValue value, bool overwriteExisting = false)
+        {
+            if (dictionary == null)
+            {
+                return false;
+            }
+            bool added = !dictionary.ContainsKey(key);
+            if (added || overwriteExisting)
+            {
+                dictionary[key] = value;
+            }
+            return added;
+        }
+
+        /// <summary>There is no editor here: it is never edit time.</summary>
+        public static bool IsEditTime()
+        {
+            return false;
+        }
+
         public static TValue GetDictionaryValue<TKey, TValue>(Dictionary<TKey, TValue> dictionary, TKey key, TValue defaultValue = default(TValue))
         {
             return dictionary != null && dictionary.TryGetValue(key, out var value) ? value : defaultValue;
