@@ -3,7 +3,9 @@
  * without a VRTK import can use them as extension methods.
  */
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 public static class SharedMethods
 {
@@ -64,5 +66,46 @@ public static class SharedMethods
             path = parent.name + "/" + path;
         }
         return path;
+    }
+
+    /// <summary>Runs the action on the object and every object below it, skipping the subtrees of the objects in stopAt.</summary>
+    public static void RunOnChildrenRecursive(GameObject root, System.Action<GameObject> action, List<GameObject> stopAt = null)
+    {
+        if (stopAt != null && stopAt.Contains(root))
+        {
+            return;
+        }
+        action(root);
+        foreach (Transform child in root.transform)
+        {
+            RunOnChildrenRecursive(child.gameObject, action, stopAt);
+        }
+    }
+
+    /// <summary>Gives every mesh under the object a mesh collider.</summary>
+    public static void CreateColliders(GameObject root)
+    {
+        foreach (MeshFilter meshFilter in root.GetComponentsInChildren<MeshFilter>(true))
+        {
+            meshFilter.gameObject.GetOrAddComponent<MeshCollider>();
+        }
+    }
+
+    /// <summary>The components of that type in the active scene (the player holds one at a time), on active and inactive objects.</summary>
+    public static T[] FindEvenInactiveComponents<T>(bool searchAllScenes) where T : Component
+    {
+        return SceneManager.GetActiveScene().GetRootGameObjects().SelectMany(root => root.GetComponentsInChildren<T>(true)).ToArray();
+    }
+
+    /// <summary>Whether the two values differ by no more than the tolerance.</summary>
+    public static bool AlmostEquals(float a, float b, float tolerance)
+    {
+        return Mathf.Abs(a - b) <= tolerance;
+    }
+
+    /// <summary>The first component of that type in the active scene, on an active or inactive object; null if none.</summary>
+    public static T FindEvenInactiveComponent<T>() where T : Component
+    {
+        return SceneManager.GetActiveScene().GetRootGameObjects().SelectMany(root => root.GetComponentsInChildren<T>(true)).FirstOrDefault();
     }
 }

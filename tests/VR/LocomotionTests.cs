@@ -100,7 +100,7 @@ namespace Tests.VR
             var walked = PlayArea.position;
             Assert.NotEqual(Vector3.zero, walked);
 
-            SimulatorRig.Load(manager, flat);
+            VRTK_SDKManager.AttemptTryLoadSDKSetup(1, false, manager.setups);
             Host.RunFrames(2);
             Assert.Equal(flat.actualBoundaries.transform, PlayArea);
             Assert.Equal(walked, PlayArea.position);

@@ -99,7 +99,7 @@ namespace Tests.VR
             tips.zoom = zoom;
             tips.hintText = new GameObject("Hints").AddComponent<TextMeshProUGUI>();
             Host.RunFrames(2);
-            SimulatorRig.Load(manager, flat);
+            VRTK_SDKManager.AttemptTryLoadSDKSetup(1, false, manager.setups);
             var camera = rig.GetComponentInChildren<Camera>(true);
             float fieldOfView = camera.fieldOfView;
 
