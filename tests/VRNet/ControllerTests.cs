@@ -7,16 +7,16 @@ namespace Tests.VRNet
         [Fact]
         public void TheControllerTypeAndButtonsReachTheAvatarControllerWhichFollowsTheOwnersHeadAndHands()
         {
-            Until(() => ann.Call<string>(M(nameof(OtherControllerState))) == "tip hidden", "bob's controller type at ann");
+            Until(() => Ask<string>(alice, nameof(OtherControllerState)) == "tip hidden", "bob's controller type at alice");
 
             Type(bob, "hold Space");
-            Until(() => ann.Call<string>(M(nameof(OtherControllerState))) == "tip shown pressed", "bob's touchpad press at ann");
+            Until(() => Ask<string>(alice, nameof(OtherControllerState)) == "tip shown pressed", "bob's touchpad press at alice");
             Type(bob, "release Space");
-            Until(() => ann.Call<string>(M(nameof(OtherControllerState))) == "tip shown", "bob's touchpad release at ann");
+            Until(() => Ask<string>(alice, nameof(OtherControllerState)) == "tip shown", "bob's touchpad release at alice");
 
             Type(bob, "hold W", "mouse 40 -20", "wait 0.2", "release W");
-            Until(() => Near(bob.Call<float[]>(M(nameof(HeadAndHand)), false), ann.Call<float[]>(M(nameof(HeadAndHand)), true)), "bob's avatar at ann to follow his head and hand");
-            Assert.Equal("", ann.Call<string>(M(nameof(Problems))) + bob.Call<string>(M(nameof(Problems))));
+            Until(() => Near(Ask<float[]>(bob, nameof(HeadAndHand), false), Ask<float[]>(alice, nameof(HeadAndHand), true)), "bob's avatar at alice to follow his head and hand");
+            Assert.Equal("", Problems());
         }
     }
 }

@@ -7,14 +7,14 @@ namespace Tests.VRNet
         [Fact]
         public void DestroyMeDestroysTheObjectInEveryProgramThroughItsOwnerWhenItIsNotMine()
         {
-            int first = ann.Call<int>(M(nameof(SpawnBox)), 0f, 1f, 1f);
-            int second = ann.Call<int>(M(nameof(SpawnBox)), 0f, 1f, 2f);
-            Until(() => bob.Call<bool>(M(nameof(Exists)), second), "the boxes at bob");
+            int first = Ask<int>(alice, nameof(SpawnBox), 0f, 1f, 1f);
+            int second = Ask<int>(alice, nameof(SpawnBox), 0f, 1f, 2f);
+            Until(() => Ask<bool>(bob, nameof(Exists), second), "the boxes at bob");
 
-            bob.Call(M(nameof(DestroyMe)), first);
-            Until(() => !ann.Call<bool>(M(nameof(Exists)), first) && !bob.Call<bool>(M(nameof(Exists)), first), "ann's box to go when bob deletes it");
-            ann.Call(M(nameof(DestroyMe)), second);
-            Until(() => !ann.Call<bool>(M(nameof(Exists)), second) && !bob.Call<bool>(M(nameof(Exists)), second), "ann's box to go when she deletes it");
+            Ask<object>(bob, nameof(DestroyMe), first);
+            Until(() => !Ask<bool>(alice, nameof(Exists), first) && !Ask<bool>(bob, nameof(Exists), first), "alice's box to go when bob deletes it");
+            Ask<object>(alice, nameof(DestroyMe), second);
+            Until(() => !Ask<bool>(alice, nameof(Exists), second) && !Ask<bool>(bob, nameof(Exists), second), "alice's box to go when she deletes it");
         }
     }
 }

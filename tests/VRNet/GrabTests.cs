@@ -1,4 +1,3 @@
-using UnityEngine;
 using Xunit;
 
 namespace Tests.VRNet
@@ -8,46 +7,46 @@ namespace Tests.VRNet
         [Fact]
         public void AGrabTakesTheObjectOverAndTheOtherProgramsAvatarHandHoldsItUntilItIsDropped()
         {
-            var hand = bob.Call<float[]>(M(nameof(HandPosition)));
-            int box = ann.Call<int>(M(nameof(SpawnBox)), hand[0], hand[1], hand[2]);
-            Until(() => bob.Call<bool>(M(nameof(Exists)), box), "the box at bob");
+            var hand = Ask<float[]>(bob, nameof(HandPosition));
+            int box = Ask<int>(alice, nameof(SpawnBox), hand[0], hand[1], hand[2]);
+            Until(() => Ask<bool>(bob, nameof(Exists), box), "the box at bob");
             Frames(3);
 
             Type(bob, "hold F");
-            Until(() => ann.Call<string>(M(nameof(Holder)), box) == "Controller of bob", "bob's avatar at ann to hold the box");
-            Assert.True(bob.Call<bool>(M(nameof(IsMine)), box));
-            Assert.Equal("RightController", bob.Call<string>(M(nameof(Holder)), box));
+            Until(() => Ask<string>(alice, nameof(Holder), box) == "Controller of bob", "bob's avatar at alice to hold the box");
+            Assert.True(Ask<bool>(bob, nameof(IsMine), box));
+            Assert.Equal("RightController", Ask<string>(bob, nameof(Holder), box));
 
             Type(bob, "hold D", "wait 0.2", "release D");
-            Until(() => Near(ann.Call<float[]>(M(nameof(Position)), box), bob.Call<float[]>(M(nameof(Position)), box)), "the box to move with bob's hand at ann");
-            Assert.False(Near(hand, bob.Call<float[]>(M(nameof(Position)), box)));
+            Until(() => Near(Ask<float[]>(alice, nameof(Position), box), Ask<float[]>(bob, nameof(Position), box)), "the box to move with bob's hand at alice");
+            Assert.False(Near(hand, Ask<float[]>(bob, nameof(Position), box)));
 
             Type(bob, "release F");
-            Until(() => ann.Call<string>(M(nameof(Holder)), box) == "", "ann's copy of bob's hand to let go");
-            Assert.Equal("", bob.Call<string>(M(nameof(Holder)), box));
-            Assert.Equal("", ann.Call<string>(M(nameof(Problems))) + bob.Call<string>(M(nameof(Problems))));
+            Until(() => Ask<string>(alice, nameof(Holder), box) == "", "alice's copy of bob's hand to let go");
+            Assert.Equal("", Ask<string>(bob, nameof(Holder), box));
+            Assert.Equal("", Problems());
         }
 
         [Fact]
         public void AnObjectSnappedIntoADropZoneIsSnappedIntoItInTheOtherProgramToo()
         {
-            var hand = bob.Call<float[]>(M(nameof(HandPosition)));
-            foreach (var copy in new[] { ann, bob })
+            var hand = Ask<float[]>(bob, nameof(HandPosition));
+            foreach (var copy in new[] { alice, bob })
             {
-                copy.Call(M(nameof(PlaceZone)), hand[0], hand[1], hand[2] + 1f);
+                Ask<object>(copy, nameof(PlaceZone), hand[0], hand[1], hand[2] + 1f);
             }
-            int box = ann.Call<int>(M(nameof(SpawnBox)), hand[0], hand[1], hand[2]);
-            Until(() => bob.Call<bool>(M(nameof(Exists)), box), "the box at bob");
+            int box = Ask<int>(alice, nameof(SpawnBox), hand[0], hand[1], hand[2]);
+            Until(() => Ask<bool>(bob, nameof(Exists), box), "the box at bob");
             Frames(3);
 
             Type(bob, "hold F");
-            Until(() => bob.Call<bool>(M(nameof(IsMine)), box), "bob to own the box he holds");
+            Until(() => Ask<bool>(bob, nameof(IsMine), box), "bob to own the box he holds");
             Type(bob, "hold W", "wait 0.18", "release W", "release F");
-            Until(() => ann.Call<string>(M(nameof(SnappedTo)), box) == "Zone", "the snap at ann");
-            Assert.Equal("Zone", bob.Call<string>(M(nameof(SnappedTo)), box));
+            Until(() => Ask<string>(alice, nameof(SnappedTo), box) == "Zone", "the snap at alice");
+            Assert.Equal("Zone", Ask<string>(bob, nameof(SnappedTo), box));
             Frames(5);
-            Assert.Equal(new[] { hand[0], hand[1], hand[2] + 1f }, ann.Call<float[]>(M(nameof(Position)), box));
-            Assert.Equal("", ann.Call<string>(M(nameof(Problems))) + bob.Call<string>(M(nameof(Problems))));
+            Assert.Equal(new[] { hand[0], hand[1], hand[2] + 1f }, Ask<float[]>(alice, nameof(Position), box));
+            Assert.Equal("", Problems());
         }
     }
 }

@@ -1,67 +1,56 @@
-// Test support for VR across the network: two copies of the program, ann's and bob's, each with the
-// VR rig, in one room on the relay stand-in, each with its user (tests/Resources/VRNetUser, the
-// avatar with its networked head and controllers). Ann's player stands two metres to the right of
-// bob's. The static methods at the bottom run inside a copy; they pass values as text and arrays,
-// as the copies' engine types differ from this program's.
+// Test support for VR across the network: the workspace in two programs on the relay stand-in
+// (Workspace.Session: alice leads, bob joins), each with its user from the user prefab, the avatar
+// with its networked head and controllers. The static methods at the bottom run inside a copy;
+// they pass values as text and arrays, as the copies' engine types differ from this program's.
 using System;
 using System.Linq;
 using BeamNetworking;
-using Example;
+using Tests.Launcher;
 using Tests.Support;
 using UnityEngine;
 using UnityEngine.StandIn;
 using VRTK;
 using Xunit;
+using WorkspaceSession = Tests.Workspace.Workspace.Session;
 
 namespace Tests.VRNet
 {
     public abstract class VRNetTest : PlayerTest, IDisposable
     {
-        readonly RelayServer.Server server = RelayServer.Server.Start(0);
-        protected readonly ProgramCopy ann;
-        protected readonly ProgramCopy bob;
+        readonly WorkspaceSession session = new WorkspaceSession();
+        protected readonly LauncherProgram alice, bob;
 
         protected VRNetTest()
         {
-            ann = new ProgramCopy("ann");
-            ann.Call(M(nameof(StartProgram)), server.Port, "ann", 2f, true);
-            Until(() => ann.Call<int>(M(nameof(Users))) == 1, "ann's user");
-            bob = new ProgramCopy("bob");
-            bob.Call(M(nameof(StartProgram)), server.Port, "bob", 0f, false);
-            Until(() => ann.Call<int>(M(nameof(Users))) == 2 && bob.Call<int>(M(nameof(Users))) == 2, "both users in both programs");
+            alice = session.Alice;
+            bob = session.Bob;
+            Until(() => Ask<int>(alice, nameof(Users)) == 2 && Ask<int>(bob, nameof(Users)) == 2, "both users in both programs");
         }
 
         public void Dispose()
         {
-            ann.Dispose();
-            bob?.Dispose();
-            server.Stop();
+            session.Dispose();
         }
 
-        protected static string M(string method)
+        protected static T Ask<T>(LauncherProgram program, string method, params object[] args)
         {
-            return typeof(VRNetTest).FullName + "." + method;
+            return program.Copy.Call<T>(typeof(VRNetTest).FullName + "." + method, args);
         }
 
         protected void Until(Func<bool> condition, string what)
         {
-            var copies = bob == null ? new[] { ann } : new[] { ann, bob };
-            Assert.True(ProgramCopy.RunUntil(condition, 10f, copies), "timed out waiting for " + what);
+            Assert.True(session.Until(condition), "timed out waiting for " + what);
         }
 
         protected void Frames(int count)
         {
-            ProgramCopy.RunFrames(count, ann, bob);
+            ProgramCopy.RunFrames(count, alice.Copy, bob.Copy);
         }
 
-        /// <summary>Types input device commands to the program, one a frame.</summary>
-        protected void Type(ProgramCopy copy, params string[] commands)
+        /// <summary>Types input device commands to the program, a frame after each.</summary>
+        protected void Type(LauncherProgram program, params string[] commands)
         {
-            foreach (var command in commands)
-            {
-                copy.Call(M(nameof(Execute)), command);
-                Frames(1);
-            }
+            session.Do(program, commands);
         }
 
         protected static bool Near(float[] a, float[] b)
@@ -69,20 +58,14 @@ namespace Tests.VRNet
             return a.Length == b.Length && a.Zip(b, (x, y) => Math.Abs(x - y)).All(d => d < 0.01f);
         }
 
-        // Run inside a copy.
-
-        static void StartProgram(int port, string name, float x, bool create)
+        protected string Problems()
         {
-            VRRig.Build();
-            new GameObject("Session").AddComponent<Session>().create = create;
-            Host.RunFrames(2);
-            VRTK_DeviceFinder.PlayAreaTransform().position = new Vector3(x, 0f, 0f);
-            BeamNetwork.NickName = name;
-            BeamNetwork.ConnectToMaster("127.0.0.1", port);
+            return Ask<string>(alice, nameof(Logged)) + Ask<string>(bob, nameof(Logged));
         }
 
-        protected static string Problems() { return string.Join("\n", Host.Log.Where(l => l.StartsWith("Exception") || l.StartsWith("Error"))); }
-        protected static void Execute(string command) { InputDevice.Execute(command); }
+        // Run inside a copy.
+
+        protected static string Logged() { return string.Join("\n", Host.Log.Where(l => l.StartsWith("Exception") || l.StartsWith("Error"))); }
         protected static int Users() { return UnityEngine.Object.FindObjectsOfType<NetworkVRTKAvatar>().Length; }
         protected static float[] Floats(Vector3 v) { return new[] { v.x, v.y, v.z }; }
         protected static float[] HandPosition() { return Floats(VRTK_DeviceFinder.GetControllerRightHand(true).transform.position); }
@@ -147,29 +130,6 @@ namespace Tests.VRNet
             }
             var holder = box.transform.parent;
             return holder.name + (holder.IsChildOf(OtherUser().transform) ? " of " + OtherUser().Owner.NickName : "");
-        }
-    }
-
-    /// <summary>Creates the room (or joins it) once connected, and puts the user in it once joined.</summary>
-    public class Session : MonoBehaviourBeamCallbacks
-    {
-        public bool create;
-
-        public override void OnConnectedToMaster()
-        {
-            if (create)
-            {
-                BeamNetwork.CreateRoom("Room", new RoomOptions { MaxPlayers = 4 });
-            }
-            else
-            {
-                BeamNetwork.JoinRoom("Room");
-            }
-        }
-
-        public override void OnJoinedRoom()
-        {
-            BeamNetwork.Instantiate("VRNetUser", VRTK_DeviceFinder.PlayAreaTransform().position, Quaternion.identity);
         }
     }
 }
