@@ -2,9 +2,11 @@
 // manager with the user prefab and its spawn points; the pages the UI manager opens (project
 // selection with the recent list and new-project page, waiting, locating the network project,
 // pause, open scene, project vote), the player menu (session info, model list, model import, scene
-// objects, players), the feedback text, the loading page, the popups, the event system and the VR
-// rig with a desktop and a VR setup and a teleporter. Pages that read the managers when enabled
-// start inactive; the managers wake last, once their fields are set.
+// objects, players), the feedback text, the loading page, the popups, the event system, the VR
+// rig with a desktop and a VR setup and a teleporter, and a table with a tray and a networked box
+// (its grabs and snaps are logged). Pages that read the managers when enabled start inactive; the
+// managers wake last, once their fields are set.
+using BeamNetworking;
 using TMPro;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -63,10 +65,32 @@ namespace Example
             // The setups in PlayerPlatform's order: the desktop simulator, then VR (the simulator
             // again here, as there is no headset, under a name that does not count as one).
             SimulatorRig.Build(VRRig.Build(), "SteamVR", typeof(InputSimulator), typeof(SimulatorController));
+            Table();
             foreach (var manager in new MonoBehaviour[] { sceneManager, ui, users })
             {
                 manager.gameObject.SetActive(true);
             }
+        }
+
+        /// <summary>A table to teleport onto, and above it a tray (a drop zone) and a box that players grab, a scene view of the network.</summary>
+        static void Table()
+        {
+            var table = new GameObject("Table").AddComponent<BoxCollider>();
+            table.transform.position = new Vector3(0.75f, 0.35f, 0.9f);
+            table.size = new Vector3(4f, 0.7f, 1.2f);
+            var tray = new GameObject("Tray").AddComponent<BoxCollider>();
+            tray.transform.position = new Vector3(0.75f, 1.45f, 0.55f);
+            tray.isTrigger = true;
+            tray.size = Vector3.one * 0.5f;
+            tray.gameObject.AddComponent<SuperDropZone>();
+            var box = Inactive<BeamView>("Box");
+            Inspector.Set(box, "viewIdField", 2);
+            box.transform.position = new Vector3(1.5f, 1.45f, 1f);
+            box.gameObject.AddComponent<BoxCollider>().size = Vector3.one * 0.1f;
+            box.gameObject.AddComponent<Rigidbody>().isKinematic = true;
+            box.gameObject.AddComponent<InteractableObject>().isGrabbable = true;
+            box.gameObject.AddComponent<IOView>().debugging = true;
+            box.gameObject.SetActive(true);
         }
 
         static T Inactive<T>(string name) where T : Component
