@@ -2,10 +2,11 @@
 // manager with the user prefab and its spawn points; the pages the UI manager opens (project
 // selection with the recent list and new-project page, waiting, locating the network project,
 // pause, open scene, project vote), the player menu (session info, model list, model import, scene
-// objects, players), the feedback text, the loading page, the popups, the event system, the VR
-// rig with a desktop and a VR setup and a teleporter, and a table with a tray and a networked box
-// (its grabs and snaps are logged). Pages that read the managers when enabled start inactive; the
-// managers wake last, once their fields are set.
+// objects, players, drones, and the buttons that spawn the tools; it steps before the headset to
+// place what it spawns), the feedback text, the loading page, the popups, the event system, the VR
+// rig with a desktop and a VR setup and a teleporter, and behind the players a table with a tray and
+// a networked box (its grabs and snaps are logged). Pages that read the managers when enabled start
+// inactive; the managers wake last, once their fields are set.
 using BeamNetworking;
 using TMPro;
 using UnityEngine;
@@ -72,20 +73,20 @@ namespace Example
             }
         }
 
-        /// <summary>A table to teleport onto, and above it a tray (a drop zone) and a box that players grab, a scene view of the network.</summary>
+        /// <summary>Behind the players, a table to teleport onto, and above it a tray (a drop zone) and a box that players grab, a scene view of the network.</summary>
         static void Table()
         {
             var table = new GameObject("Table").AddComponent<BoxCollider>();
-            table.transform.position = new Vector3(0.75f, 0.35f, 0.9f);
+            table.transform.position = new Vector3(0.75f, 0.35f, -0.9f);
             table.size = new Vector3(4f, 0.7f, 1.2f);
             var tray = new GameObject("Tray").AddComponent<BoxCollider>();
-            tray.transform.position = new Vector3(0.75f, 1.45f, 0.55f);
+            tray.transform.position = new Vector3(2.25f, 1.45f, -0.55f);
             tray.isTrigger = true;
             tray.size = Vector3.one * 0.5f;
             tray.gameObject.AddComponent<SuperDropZone>();
             var box = Inactive<BeamView>("Box");
             Inspector.Set(box, "viewIdField", 2);
-            box.transform.position = new Vector3(1.5f, 1.45f, 1f);
+            box.transform.position = new Vector3(1.5f, 1.45f, -1f);
             box.gameObject.AddComponent<BoxCollider>().size = Vector3.one * 0.1f;
             box.gameObject.AddComponent<Rigidbody>().isKinematic = true;
             box.gameObject.AddComponent<InteractableObject>().isGrabbable = true;
@@ -221,7 +222,7 @@ namespace Example
         static RelayPlayerPage PlayerMenu(Transform canvas)
         {
             var menu = Widgets.Add<RelayPlayerPage>(canvas, "Menu", false);
-            menu.gameObject.AddComponent<CustomFollow>().moment = CustomFollow.FollowMoment.Manual;
+            VRRig.BeforeHeadset(menu.gameObject, 0.5f);
             var pager = menu.gameObject.AddComponent<UIPager>();
             var tabs = Widgets.Object(menu.transform, "Tabs").transform;
 
@@ -261,7 +262,30 @@ namespace Example
             Inspector.AddPersistentListener(player.promoteButton.onClick, player, nameof(PlayerListItem.OnPromoteButtonPressed));
             Inspector.AddPersistentListener(player.kickButton.onClick, player, nameof(PlayerListItem.OnKickButtonPressed));
             players.demoPlayerListItem = player;
+
+            var tools = Widgets.Object(menu.transform, "Tools").transform;
+            Wired(tools, "MeasurementTool", "Measurement tool", menu, nameof(RelayPlayerPage.SpawnMeasurementTool));
+            Wired(tools, "CollisionDetector", "Collision detector", menu, nameof(RelayPlayerPage.SpawnCollisionDetector));
+            Wired(tools, "Drone", "Drone", menu, nameof(RelayPlayerPage.SpawnNewDrone));
+
+            var drones = Page<DronesPage>(pager, tabs, "Drones", "Drones");
+            var drone = Widgets.Add<DroneListItem>(List(drones.transform), "Drone", false);
+            drone.rawImage = Widgets.Add<RawImage>(drone.transform, "Feed");
+            drone.buttonsObject = Widgets.Object(drone.transform, "Buttons");
+            drone.controlButton = Wired(drone.buttonsObject.transform, "Control", "Control", drone, nameof(DroneListItem.OnControlDroneButtonPressed));
+            drone.viewButton = Wired(drone.buttonsObject.transform, "View", "View", drone, nameof(DroneListItem.OnViewDroneButtonPressed));
+            drone.deleteButton = Wired(drone.buttonsObject.transform, "Delete", "Delete", drone, nameof(DroneListItem.OnDeleteDroneButtonPressed));
+            drones.demoDroneListItem = drone;
+            drones.droneFeedbackText = Widgets.Text(drones.transform, "None", "No drones").gameObject;
             return menu;
+        }
+
+        /// <summary>A button whose click calls the handler.</summary>
+        static Button Wired(Transform parent, string name, string label, Object target, string handler)
+        {
+            var button = Widgets.Button(parent, name, label);
+            Inspector.AddPersistentListener(button.onClick, target, handler);
+            return button;
         }
 
         /// <summary>A page of the menu, closed, with its tab.</summary>
