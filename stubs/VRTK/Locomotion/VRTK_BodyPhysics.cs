@@ -1,8 +1,10 @@
-// Stand-in for VRTK.VRTK_BodyPhysics (VRTK stand-in, see README.md): the player's body on the play
-// area. It gives the body a collider that ignores the controllers and what they hold, finds the
-// floor under the headset each physics step (a collider off "Ignore Raycast" that the body does
-// not ignore) and lets the play area drop onto a lower floor. There are no dynamics: a fall is a
-// snap. It is off while no SDK setup is loaded.
+// Stand-in for VRTK.VRTK_BodyPhysics (VRTK stand-in, see README.md): the player's body in the play
+// area. It gives the body a collider that ignores the controllers and what they hold (a subclass
+// chooses which, InitControllerListeners) and finds the floor object under the headset: a collider
+// off "Ignore Raycast" that the body does not ignore. Each physics step it snaps the play area to
+// the floor under it (SnapToNearestFloor, which a subclass supplies; the base snaps nothing). There
+// are no dynamics here: a fall lands on the floor at once. There is no body rigidbody unless one is
+// given. It is off while no SDK setup is loaded.
 using UnityEngine;
 
 namespace VRTK
@@ -11,8 +13,6 @@ namespace VRTK
     {
         public bool enableBodyCollisions = true;
         public bool ignoreGrabbedCollisions = true;
-        public float floorHeightTolerance = 0.001f;
-        public bool retogglePhysicsOnCanFall;
         public VRTK_CustomRaycast customRaycast;
 
         protected Transform playArea;
@@ -23,20 +23,35 @@ namespace VRTK
         protected LayerMask defaultIgnoreLayer = 1 << 2;
         protected bool preventSnapToFloor;
         protected bool initialFloorDrop;
-        protected float lastFrameFloorY;
-        protected float hitFloorYDelta;
+        protected bool retogglePhysicsOnCanFall;
         protected bool storedCurrentPhysics;
         protected bool resetPhysicsAfterTeleport;
-        bool physicsEnabled = true;
+        protected float hitFloorYDelta;
+        protected float lastFrameFloorY;
+
+        /// <summary>How far above the floor the play area may float before it drops.</summary>
+        protected float floorHeightTolerance = 0.001f;
+
+        bool physicsEnabled;
 
         public virtual void ResetVelocities()
         {
             bodyRigidbody.velocity = Vector3.zero;
+            bodyRigidbody.angularVelocity = Vector3.zero;
         }
 
         public virtual bool ArePhysicsEnabled()
         {
             return physicsEnabled;
+        }
+
+        public virtual void TogglePhysics(bool state)
+        {
+            physicsEnabled = state;
+            if (bodyRigidbody != null)
+            {
+                bodyRigidbody.isKinematic = !state;
+            }
         }
 
         protected virtual void Awake()
@@ -49,10 +64,12 @@ namespace VRTK
             VRTK_SDKManager.AttemptRemoveBehaviourToToggleOnLoadedSetupChange(this);
         }
 
-        protected virtual void OnEnable()
+        protected override void OnEnable()
         {
-            SetupHeadset();
+            base.OnEnable();
             playArea = VRTK_DeviceFinder.PlayAreaTransform();
+            SetupHeadset();
+            initialFloorDrop = false;
             var body = new GameObject("[BodyCollider]");
             body.layer = 2;
             body.transform.SetParent(playArea, false);
@@ -62,13 +79,13 @@ namespace VRTK
             capsule.center = Vector3.up * capsule.height / 2f;
             bodyCollider = capsule;
             VRTK_PlayerObject.SetPlayerObject(body, VRTK_PlayerObject.ObjectTypes.Collider);
-            initialFloorDrop = false;
             InitControllerListeners(VRTK_DeviceFinder.GetControllerLeftHand(), true);
             InitControllerListeners(VRTK_DeviceFinder.GetControllerRightHand(), true);
         }
 
-        protected virtual void OnDisable()
+        protected override void OnDisable()
         {
+            base.OnDisable();
             InitControllerListeners(VRTK_DeviceFinder.GetControllerLeftHand(), false);
             InitControllerListeners(VRTK_DeviceFinder.GetControllerRightHand(), false);
             if (bodyCollider != null)
@@ -77,13 +94,15 @@ namespace VRTK
             }
         }
 
-        /// <summary>The floor is what a ray straight down from the headset meets first, unless the body ignores it.</summary>
         protected virtual void FixedUpdate()
         {
-            var down = new Ray(headset.position, -playArea.up);
-            bool hit = VRTK_CustomRaycast.Raycast(customRaycast, down, out var floor, defaultIgnoreLayer, Mathf.Infinity, QueryTriggerInteraction.Ignore);
-            currentValidFloorObject = hit && !Physics.GetIgnoreCollision(bodyCollider, floor.collider) ? floor.collider.gameObject : null;
-            SnapToNearestFloor();
+            if (playArea != null)
+            {
+                var down = new Ray(headset.position, -playArea.up);
+                bool hit = VRTK_CustomRaycast.Raycast(customRaycast, down, out var floor, defaultIgnoreLayer, Mathf.Infinity, QueryTriggerInteraction.Ignore);
+                currentValidFloorObject = hit && !Physics.GetIgnoreCollision(bodyCollider, floor.collider) ? floor.collider.gameObject : null;
+                SnapToNearestFloor();
+            }
         }
 
         protected virtual void SetupHeadset()
@@ -91,11 +110,11 @@ namespace VRTK
             headset = VRTK_DeviceFinder.HeadsetTransform();
         }
 
-        protected virtual void InitControllerListeners(GameObject mappedController, bool state)
+        protected virtual void SnapToNearestFloor()
         {
         }
 
-        protected virtual void SnapToNearestFloor()
+        protected virtual void InitControllerListeners(GameObject mappedController, bool state)
         {
         }
 
@@ -128,23 +147,18 @@ namespace VRTK
             return Mathf.Abs(currentY - lastFrameFloorY) > floorHeightTolerance;
         }
 
-        /// <summary>A drop needs a floor the body does not ignore, at a height other than last step's.</summary>
-        protected virtual bool ValidDrop(bool withinMaxDistance, RaycastHit rayCollidedWith, float floorY)
+        /// <summary>A drop is valid onto a floor found below the play area, further down than the tolerance.</summary>
+        protected virtual bool ValidDrop(bool withValidFloor, RaycastHit floorHit, float floorY)
         {
-            return withinMaxDistance && !Physics.GetIgnoreCollision(bodyCollider, rayCollidedWith.collider) && FloorHeightChanged(floorY);
+            return withValidFloor && playArea.position.y - floorY > floorHeightTolerance;
         }
 
-        protected virtual void TogglePhysics(bool state)
+        /// <summary>Lands the play area on the floor, then puts the physics back as they were before the fall.</summary>
+        protected virtual void HandleFall(float floorY, RaycastHit floorHit)
         {
-            physicsEnabled = state;
-        }
-
-        /// <summary>The play area lands on the floor at once, and physics goes back as it was.</summary>
-        protected virtual void HandleFall(float floorY, RaycastHit rayCollidedWith)
-        {
-            var position = playArea.position;
-            playArea.position = new Vector3(position.x, floorY, position.z);
+            playArea.position = new Vector3(playArea.position.x, floorY, playArea.position.z);
             TogglePhysics(storedCurrentPhysics);
+            ResetVelocities();
         }
     }
 }
