@@ -8,7 +8,7 @@ namespace Tests.Transformables
     {
         static void Type(string field, string text)
         {
-            Assert.Equal("", InputDevice.Execute("type Workspace/ManualInput/Fields/" + field + " " + text));
+            Assert.Equal("", InputDevice.Execute("type Site/ManualInput/Fields/" + field + " " + text));
             Host.RunFrames(2);
         }
 
@@ -21,11 +21,11 @@ namespace Tests.Transformables
             Assert.Equal(1.5f, t.transform.localPosition.x);
             UndoRedo(t, before);
 
-            Click("Workspace/Menu/ManualInput");
+            Click("Site/Menu/ManualInput");
             var y = t.transform.localPosition.y;
             Type("Position/Y", "abc");
             Assert.Equal(y, t.transform.localPosition.y);
-            Assert.Equal(y.ToString(), TextScreen.Find("Workspace/ManualInput/Fields/Position/Y").GetComponent<TMPro.TMP_InputField>().text);
+            Assert.Equal(y.ToString(), TextScreen.Find("Site/ManualInput/Fields/Position/Y").GetComponent<TMPro.TMP_InputField>().text);
 
             Type("Rotation/Y", "90");
             Assert.Equal(90f, t.transform.localEulerAngles.y, 3);

@@ -20,7 +20,7 @@ namespace Tests.Transformables
             Assert.False(menu.redoButton.interactable);
             Assert.Null(tools.currentTool);
 
-            Click("Workspace/Menu/Rotate");
+            Click("Site/Menu/Rotate");
             Assert.False(menu.IsOpen);
             Assert.True(tools.currentTool.name == "Rotate" && tools.currentTool.IsActive);
             Drag(new Vector3(0.4f, 0, 0), new Vector3(0, 0, 0.2f));
@@ -28,7 +28,7 @@ namespace Tests.Transformables
             Assert.True(menu.undoButton.interactable);
             Assert.False(menu.redoButton.interactable);
 
-            Click("Workspace/Menu/Done");
+            Click("Site/Menu/Done");
             Assert.False(t.IsSelected());
             Assert.False(menu.IsOpen);
             Assert.Same(menu.transform, menu.menuGameObject.transform.parent);

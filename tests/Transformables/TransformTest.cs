@@ -1,11 +1,9 @@
-// Test support for transformable objects: the workspace scene's rig and event system, an offline
-// session with a stand-in of the user's avatar (its hand view is what the controllers report to
-// the network, as the user prefab sets it up), and RelayTransformableObjects spawned through the
-// network with a cube for a model. The left hand is switched on, as a headset with two controllers
-// has it (the simulator drives the right one only).
+// Test support for transformable objects: the workspace scene in a local session (its rig, and the
+// user whose controller views the hands report to the network), and RelayTransformableObjects
+// spawned through the network with a cube for a model. The left hand is switched on, as a headset
+// with two controllers has it (the simulator drives the right one only).
 using System;
 using BeamNetworking;
-using Example;
 using Tests.VR;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -14,23 +12,13 @@ using Xunit;
 
 namespace Tests.Transformables
 {
-    public abstract class TransformTest : RigTest, IDisposable
+    public abstract class TransformTest : RigTest
     {
-        protected TransformTest()
+        protected TransformTest() : base(false)
         {
-            Widgets.EventSystem();
-            Host.RunFrames(2);
+            Workspace.Workspace.StartLocalSession();
+            Assert.True(Host.RunUntil(() => Alias.GetComponent<BeamViewReference>() != null));
             VRTK_DeviceFinder.GetControllerLeftHand(true).SetActive(true);
-            BeamNetwork.OfflineMode = true;
-            BeamNetwork.CreateRoom("Room");
-            var avatar = BeamNetwork.Instantiate("TestAvatar", Vector3.zero, Quaternion.identity).GetComponent<BeamView>();
-            Alias.AddComponent<BeamViewReference>().beamView = avatar;
-            VRTK_DeviceFinder.GetControllerLeftHand().AddComponent<BeamViewReference>().beamView = avatar;
-        }
-
-        public void Dispose()
-        {
-            BeamNetwork.OfflineMode = false;
         }
 
         protected static InteractTransform Select
@@ -42,25 +30,30 @@ namespace Tests.Transformables
         protected static TransformableObject Spawn(Vector3 position)
         {
             var spawned = BeamNetwork.Instantiate("RelayTransformableObject", position, Quaternion.identity);
-            var model = new GameObject("Model", typeof(MeshRenderer));
-            // Each its own material name: the transparent twins are kept by name (slip S9, left alone).
-            model.GetComponent<Renderer>().sharedMaterial = new Material(Shader.Find("Standard")) { name = Guid.NewGuid().ToString() };
-            model.AddComponent<BoxCollider>().size = Vector3.one * 0.2f;
-            model.transform.SetParent(spawned.transform, false);
+            AddModel(spawned);
             Host.RunFrames(2);
             return spawned.GetComponent<TransformableObject>();
         }
 
-        /// <summary>A selected object under a moved workspace, with the tool chosen from its menu.</summary>
+        internal static void AddModel(GameObject transformable)
+        {
+            var model = new GameObject("Model", typeof(MeshRenderer));
+            // Each its own material name: the transparent twins are kept by name (slip S9, left alone).
+            model.GetComponent<Renderer>().sharedMaterial = new Material(Shader.Find("Standard")) { name = Guid.NewGuid().ToString() };
+            model.AddComponent<BoxCollider>().size = Vector3.one * 0.2f;
+            model.transform.SetParent(transformable.transform, false);
+        }
+
+        /// <summary>A selected object under a moved parent, with the tool chosen from its menu.</summary>
         protected static TransformableObject Begin(string tool)
         {
-            var workspace = new GameObject("Workspace").transform;
-            workspace.position = new Vector3(1, 0, 0);
+            var site = new GameObject("Site").transform;
+            site.position = new Vector3(1, 0, 0);
             var t = Spawn(Hand.position);
-            t.transform.SetParent(workspace, true);
+            t.transform.SetParent(site, true);
             Tap(KeyCode.Mouse0);
             OpenMenu(t);
-            Click("Workspace/Menu/" + tool);
+            Click("Site/Menu/" + tool);
             return t;
         }
 
@@ -79,10 +72,10 @@ namespace Tests.Transformables
             OpenMenu(t);
             Assert.True(menu.undoButton.interactable);
             Assert.False(menu.redoButton.interactable);
-            Click("Workspace/Menu/Undo");
+            Click("Site/Menu/Undo");
             Same(before, t.transform);
             Assert.Equal(earlierSteps, menu.undoButton.interactable);
-            Click("Workspace/Menu/Redo");
+            Click("Site/Menu/Redo");
             Same(after, t.transform);
         }
 

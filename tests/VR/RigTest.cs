@@ -1,5 +1,6 @@
-// Test support for the VR rig: each test builds the workspace scene's rig as the example does,
-// lets the simulator setup load, and works the keyboard and mouse through the player's input.
+// Test support for the VR rig: each test builds the workspace scene's rig as the example does (or
+// has the workspace scene build it), lets the simulator setup load, and works the keyboard and
+// mouse through the player's input.
 using Example;
 using Tests.Support;
 using UnityEngine;
@@ -12,9 +13,12 @@ namespace Tests.VR
     {
         protected readonly VRTK_SDKManager manager;
 
-        protected RigTest()
+        protected RigTest(bool buildRig = true)
         {
-            manager = VRRig.Build();
+            if (buildRig)
+            {
+                manager = VRRig.Build();
+            }
         }
 
         protected static Transform Hand
