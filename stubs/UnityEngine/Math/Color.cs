@@ -36,8 +36,6 @@ namespace UnityEngine
         // Unity documents its yellow as (1, 0.92, 0.016, 1).
         public static Color yellow { get { return new Color(1f, 0.92156863f, 0.015686275f, 1f); } }
         public static Color cyan { get { return new Color(0f, 1f, 1f, 1f); } }
-        public static Color magenta { get { return new Color(1f, 0f, 1f, 1f); } }
-        public static Color gray { get { return new Color(0.5f, 0.5f, 0.5f, 1f); } }
         public static Color grey { get { return new Color(0.5f, 0.5f, 0.5f, 1f); } }
         public static Color clear { get { return new Color(0f, 0f, 0f, 0f); } }
 
@@ -136,36 +134,6 @@ namespace UnityEngine
         }
 
         // H, S and V in 0..1 (V above 1 for HDR colours).
-        public static void RGBToHSV(Color rgbColor, out float H, out float S, out float V)
-        {
-            float max = Math.Max(rgbColor.r, Math.Max(rgbColor.g, rgbColor.b));
-            float min = Math.Min(rgbColor.r, Math.Min(rgbColor.g, rgbColor.b));
-            float delta = max - min;
-            V = max;
-            S = max > 0f ? delta / max : 0f;
-            if (delta <= 0f)
-            {
-                H = 0f;
-                return;
-            }
-            if (max == rgbColor.r)
-            {
-                H = (rgbColor.g - rgbColor.b) / delta;
-            }
-            else if (max == rgbColor.g)
-            {
-                H = 2f + (rgbColor.b - rgbColor.r) / delta;
-            }
-            else
-            {
-                H = 4f + (rgbColor.r - rgbColor.g) / delta;
-            }
-            H /= 6f;
-            if (H < 0f)
-            {
-                H += 1f;
-            }
-        }
 
         public static Color operator +(Color a, Color b)
         {

@@ -98,30 +98,15 @@ namespace UnityEngine
             return (float)Math.Floor(f);
         }
 
-        public static float Ceil(float f)
-        {
-            return (float)Math.Ceiling(f);
-        }
-
         // Halves go to the even number, as Unity documents.
         public static float Round(float f)
         {
             return (float)Math.Round(f);
         }
 
-        public static int FloorToInt(float f)
-        {
-            return (int)Math.Floor(f);
-        }
-
         public static int CeilToInt(float f)
         {
             return (int)Math.Ceiling(f);
-        }
-
-        public static int RoundToInt(float f)
-        {
-            return (int)Math.Round(f);
         }
 
         public static float Clamp(float value, float min, float max)
@@ -253,20 +238,6 @@ namespace UnityEngine
             return a + (b - a) * t;
         }
 
-        public static float InverseLerp(float a, float b, float value)
-        {
-            if (a != b)
-            {
-                return Clamp01((value - a) / (b - a));
-            }
-            return 0f;
-        }
-
-        public static float LerpAngle(float a, float b, float t)
-        {
-            return a + DeltaAngle(a, b) * Clamp01(t);
-        }
-
         public static float MoveTowards(float current, float target, float maxDelta)
         {
             if (Abs(target - current) <= maxDelta)
@@ -274,16 +245,6 @@ namespace UnityEngine
                 return target;
             }
             return current + Sign(target - current) * maxDelta;
-        }
-
-        public static float MoveTowardsAngle(float current, float target, float maxDelta)
-        {
-            float delta = DeltaAngle(current, target);
-            if (-maxDelta < delta && delta < maxDelta)
-            {
-                return target;
-            }
-            return MoveTowards(current, current + delta, maxDelta);
         }
 
         // Shortest difference between two angles in degrees, in (-180, 180].
@@ -320,22 +281,9 @@ namespace UnityEngine
             return output;
         }
 
-        public static float SmoothStep(float from, float to, float t)
-        {
-            t = Clamp01(t);
-            t = -2f * t * t * t + 3f * t * t;
-            return to * t + from * (1f - t);
-        }
-
         public static float Repeat(float t, float length)
         {
             return Clamp(t - Floor(t / length) * length, 0f, length);
-        }
-
-        public static float PingPong(float t, float length)
-        {
-            t = Repeat(t, length * 2f);
-            return length - Abs(t - length);
         }
 
         public static bool Approximately(float a, float b)

@@ -241,14 +241,6 @@ namespace UnityEngine
             return new Vector4(this[0, index], this[1, index], this[2, index], this[3, index]);
         }
 
-        public void SetColumn(int index, Vector4 column)
-        {
-            this[0, index] = column.x;
-            this[1, index] = column.y;
-            this[2, index] = column.z;
-            this[3, index] = column.w;
-        }
-
         public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)
         {
             float x = q.x, y = q.y, z = q.z, w = q.w;
@@ -270,15 +262,6 @@ namespace UnityEngine
         }
 
         // Full projective transform of a point, divided by w.
-        public Vector3 MultiplyPoint(Vector3 point)
-        {
-            float x = m00 * point.x + m01 * point.y + m02 * point.z + m03;
-            float y = m10 * point.x + m11 * point.y + m12 * point.z + m13;
-            float z = m20 * point.x + m21 * point.y + m22 * point.z + m23;
-            float w = m30 * point.x + m31 * point.y + m32 * point.z + m33;
-            w = 1f / w;
-            return new Vector3(x * w, y * w, z * w);
-        }
 
         // Affine transform of a point: the bottom row is taken as (0, 0, 0, 1).
         public Vector3 MultiplyPoint3x4(Vector3 point)

@@ -42,27 +42,7 @@ namespace UnityEngine
             set { m_Distance = value; }
         }
 
-        public void SetNormalAndPosition(Vector3 inNormal, Vector3 inPoint)
-        {
-            m_Normal = inNormal.normalized;
-            m_Distance = -Vector3.Dot(m_Normal, inPoint);
-        }
-
         // Signed: positive on the side the normal points to.
-        public float GetDistanceToPoint(Vector3 point)
-        {
-            return Vector3.Dot(m_Normal, point) + m_Distance;
-        }
-
-        public bool GetSide(Vector3 point)
-        {
-            return GetDistanceToPoint(point) > 0f;
-        }
-
-        public Vector3 ClosestPointOnPlane(Vector3 point)
-        {
-            return point - m_Normal * GetDistanceToPoint(point);
-        }
 
         // False with enter 0 for a ray parallel to the plane, and false with a negative enter for a
         // ray pointing away from it.

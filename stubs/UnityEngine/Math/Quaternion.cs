@@ -107,26 +107,6 @@ namespace UnityEngine
             return Euler(euler.x, euler.y, euler.z);
         }
 
-        public void ToAngleAxis(out float angle, out Vector3 axis)
-        {
-            Quaternion q = Normalize(this);
-            if (q.w < 0f)
-            {
-                q = new Quaternion(-q.x, -q.y, -q.z, -q.w);
-            }
-            double w = Math.Min(q.w, 1f);
-            angle = (float)(2.0 * Math.Acos(w) * Mathf.Rad2Deg);
-            double s = Math.Sqrt(1.0 - w * w);
-            if (s < 1e-6)
-            {
-                axis = Vector3.right;
-            }
-            else
-            {
-                axis = new Vector3((float)(q.x / s), (float)(q.y / s), (float)(q.z / s));
-            }
-        }
-
         // The rotation whose z axis is 'forward' and whose y axis lies in the plane of 'forward' and 'upwards'.
         public static Quaternion LookRotation(Vector3 forward, Vector3 upwards)
         {
@@ -224,16 +204,6 @@ namespace UnityEngine
                 a.y + (b.y - a.y) * t,
                 a.z + (b.z - a.z) * t,
                 a.w + (b.w - a.w) * t));
-        }
-
-        public static Quaternion RotateTowards(Quaternion from, Quaternion to, float maxDegreesDelta)
-        {
-            float angle = Angle(from, to);
-            if (angle == 0f)
-            {
-                return to;
-            }
-            return SlerpUnclamped(from, to, Math.Min(1f, maxDegreesDelta / angle));
         }
 
         public static Quaternion operator *(Quaternion lhs, Quaternion rhs)

@@ -132,11 +132,6 @@ namespace UnityEngine
             return current + toVector / distance * maxDistanceDelta;
         }
 
-        public static Vector2 Reflect(Vector2 inDirection, Vector2 inNormal)
-        {
-            return inDirection - inNormal * (2f * Dot(inNormal, inDirection));
-        }
-
         // Unsigned angle in degrees, 0..180.
         public static float Angle(Vector2 from, Vector2 to)
         {
@@ -154,16 +149,6 @@ namespace UnityEngine
         {
             float angle = Angle(from, to);
             return angle * Mathf.Sign(from.x * to.y - from.y * to.x);
-        }
-
-        public static Vector2 ClampMagnitude(Vector2 vector, float maxLength)
-        {
-            float sqrMag = vector.sqrMagnitude;
-            if (sqrMag > maxLength * maxLength)
-            {
-                return vector / (float)Math.Sqrt(sqrMag) * maxLength;
-            }
-            return vector;
         }
 
         public static Vector2 Min(Vector2 lhs, Vector2 rhs)

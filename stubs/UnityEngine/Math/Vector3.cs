@@ -179,11 +179,6 @@ namespace UnityEngine
             return vector - planeNormal * (Dot(vector, planeNormal) / sqrMag);
         }
 
-        public static Vector3 Reflect(Vector3 inDirection, Vector3 inNormal)
-        {
-            return inDirection - inNormal * (2f * Dot(inNormal, inDirection));
-        }
-
         // Unsigned angle in degrees, 0..180.
         public static float Angle(Vector3 from, Vector3 to)
         {
@@ -201,16 +196,6 @@ namespace UnityEngine
         {
             float angle = Angle(from, to);
             return angle * Mathf.Sign(Dot(axis, Cross(from, to)));
-        }
-
-        public static Vector3 ClampMagnitude(Vector3 vector, float maxLength)
-        {
-            float sqrMag = vector.sqrMagnitude;
-            if (sqrMag > maxLength * maxLength)
-            {
-                return vector / (float)Math.Sqrt(sqrMag) * maxLength;
-            }
-            return vector;
         }
 
         public static Vector3 Min(Vector3 lhs, Vector3 rhs)
