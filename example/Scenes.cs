@@ -1,4 +1,5 @@
-// The scenes of the build, as Unity's build settings list them: 0 the launcher, 1 the workspace.
+// The scenes of the build, as Unity's build settings list them: 0 the launcher, 1 the workspace;
+// the legacy program's build holds its one scene at 0.
 using UnityEngine.StandIn;
 
 namespace Example
@@ -10,6 +11,12 @@ namespace Example
         {
             Host.RegisterScene(0, "Launcher", () => LauncherScene.Build(port));
             Host.RegisterScene(1, "Relay Workspace", WorkspaceScene.Build);
+        }
+
+        /// <summary>Registers the legacy program's scene, the older networking layer.</summary>
+        public static void RegisterLegacy()
+        {
+            Host.RegisterScene(0, "Legacy", LegacyScene.Build);
         }
     }
 }

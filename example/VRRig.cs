@@ -12,8 +12,8 @@ namespace Example
 {
     public static class VRRig
     {
-        /// <summary>Builds the rig; every part wakes at the end, in the order the scene holds them.</summary>
-        public static VRTK_SDKManager Build()
+        /// <summary>Builds the rig (the legacy scene's has no UI state manager); every part wakes at the end, in the order the scene holds them.</summary>
+        public static VRTK_SDKManager Build(bool withUIManager = true)
         {
             var sdk = Root("[VRTK_SDKManager]");
             var manager = sdk.AddComponent<VRTK_SDKManager>();
@@ -28,6 +28,12 @@ namespace Example
             playArea.AddComponent<NetworkTeleporter>();
             playArea.AddComponent<TransformingPlayerBodyPhysics>();
 
+            if (!withUIManager)
+            {
+                sdk.SetActive(true);
+                scripts.SetActive(true);
+                return manager;
+            }
             var ui = Root("VRTKUIManager");
             var uiManager = ui.AddComponent<VRTKUIManager>();
             uiManager.simulatorUICamera = CameraObject(ui.transform, "SimulatorUICamera");

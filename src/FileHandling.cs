@@ -8,7 +8,7 @@ public static class FileHandling {
     public static bool CheckCurrentVersion(string folderpath) {
         try {
             AppVersion ver;
-            ver = JsonUtility.FromJson<AppVersion>(File.ReadAllText(folderpath));
+            ver = Helper.FromJson<AppVersion>(Helper.StringFromFile(folderpath));
             return ver.version == "1.0";
         }
         catch(System.Exception e) {
@@ -61,7 +61,8 @@ public static class FileHandling {
     }
 
     public static void CopyModelToTemporarySave(string path, int mID) {
-        string otherLocation = string.Format("{0}{1}{2}", Application.dataPath, "Models", mID.ToString());
+        string otherLocation = Path.Combine(Application.dataPath, "Models", mID.ToString());
+        Directory.CreateDirectory(otherLocation);
         CopyFile(path, otherLocation);
         string binPath = path.Substring(0, path.Length - 4) + "bin";
         if(File.Exists(binPath)) {

@@ -64,7 +64,7 @@ public static class NetworkDataProtocol {
         string str = Helper.ToJson(obj);
         return FormMessage(messageType, playerID, str);
     }
-    public static string FormMessage(string messageType, int playerID, string str) {
+    public static string FormMessage(string messageType, int playerID, string str = "") {
         return $"{ messageType }{ INDICATOR_PARAMETER }{ playerID }{ INDICATOR_PARAMETER }{ str }{ INDICATOR_COMMAND }";
     }
 

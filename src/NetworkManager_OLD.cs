@@ -978,3 +978,5 @@ public class NetworkManager_OLD : MonoBehaviour
     }
 
 }
+
+public enum e_NetworkType { Undefined, Client, Host }

@@ -58,3 +58,5 @@ public class NetworkObject : MonoBehaviour
     }
     #endregion
 }
+
+public enum NetworkObjectType { Assembly, Drone, Model }

@@ -163,7 +163,7 @@ public class UI_Client : MonoBehaviour {
             ActivateUICamera(false);
 
             // Delete Models
-            string pathString = string.Format("{0}{1}", Application.dataPath, "Models");
+            string pathString = Path.Combine(Application.dataPath, "Models");
             // Recursive delete, so model files left from an earlier session go too; a missing
             // folder is simply skipped.
             if (Directory.Exists(pathString))
@@ -418,7 +418,7 @@ public class UI_Client : MonoBehaviour {
 
         // The working Models folder is cleared and recreated on every load, so only this scene's
         // models remain in it.
-        string pathString = string.Format("{0}{1}", Application.dataPath, "Models");
+        string pathString = Path.Combine(Application.dataPath, "Models");
         if (Directory.Exists(pathString))
         {
             Directory.Delete(pathString, true);
@@ -672,7 +672,7 @@ public class UI_Client : MonoBehaviour {
             // The working Models folder is copied only when at least one model is loaded;
             // otherwise the save gets no Models folder.
             if (modelSaved) {
-                string sourcePath = string.Format("{0}{1}", Application.dataPath, "Models");
+                string sourcePath = Path.Combine(Application.dataPath, "Models");
                 string targetPath = string.Format("{0}/{1}", folderpath, "Models");
                 FileHandling.CopyDirectory(sourcePath, targetPath, true);
             }
