@@ -1,8 +1,9 @@
 // Scene 0 of the legacy program, the older networking layer: UI_Client with its main menu (server
 // address, port and name, and the ways to start), its options menu and popup; NetworkManager_OLD
 // with its player, object and assembly prefabs, player colours, and its popup and client scene
-// load events wired to UI_Client; a drone; the event system and the VR rig, whose camera rig is the
-// player controller. UI_Client and the manager wake last, once their fields are set.
+// load events wired to UI_Client; a drone; the event system and the VR rig, whose headset camera is
+// the player controller that the menu camera and the drone camera take turns with. UI_Client and the
+// manager wake last, once their fields are set.
 using UnityEngine;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
@@ -52,7 +53,7 @@ namespace Example
             Drone();
             Widgets.EventSystem();
             var rig = VRRig.Build(false);
-            ui.playerController = rig.setups[0].transform.Find("VRSimulatorCameraRig").gameObject;
+            ui.playerController = rig.setups[0].transform.Find("VRSimulatorCameraRig/Neck/Camera").gameObject;
             manager.SetActive(true);
             uiObject.SetActive(true);
         }
