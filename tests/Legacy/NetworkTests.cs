@@ -1,0 +1,90 @@
+// The legacy program across the network, on the legacy server stand-in: alice hosts her scene
+// folder and bob joins with his copy of it; each sees the other's avatar; an assembly alice holds
+// and moves moves on bob's side in her colour; the drone she pilots moves for bob, and M resets the
+// scene; a second host is told off by a popup.
+using System;
+using Tests.Support;
+using Xunit;
+
+namespace Tests.Legacy
+{
+    public class NetworkTests : PlayerTest, IDisposable
+    {
+        readonly LegacyServer.Server server = LegacyServer.Server.Start(0);
+        readonly Legacy.Program alice = new Legacy.Program("alice"), bob = new Legacy.Program("bob");
+
+        bool Until(Func<bool> condition)
+        {
+            return ProgramCopy.RunUntil(condition, 20, alice.Copy, bob.Copy);
+        }
+
+        string Drone(Legacy.Program program)
+        {
+            string objects = program.Ask<string>(nameof(Legacy.Objects));
+            return objects.Substring(0, objects.IndexOf(')') + 1);
+        }
+
+        /// <summary>Alice hosts Demo, bob joins; both see the other's avatar, named and in its player's colour.</summary>
+        void Join()
+        {
+            alice.Do("choose " + alice.Ask<string>(nameof(Legacy.WriteScene), "Demo"));
+            alice.Start("alice", server.Port, "LoadHostScene");
+            Assert.True(Until(() => alice.Ask<int>(nameof(Legacy.PlayerID)) > 0));
+            bob.Ask<string>(nameof(Legacy.WriteScene), "Demo");
+            bob.Start("bob", server.Port, "StartClient");
+            Assert.True(Until(() => bob.Ask<int>(nameof(Legacy.PlayerID)) > 0));
+            int alicePlayer = alice.Ask<int>(nameof(Legacy.PlayerID)), bobPlayer = bob.Ask<int>(nameof(Legacy.PlayerID));
+            Assert.True(Until(() => alice.Ask<string>(nameof(Legacy.Avatars)) == "bob " + alice.Ask<string>(nameof(Legacy.PlayerColor), bobPlayer, 1f)
+                && bob.Ask<string>(nameof(Legacy.Avatars)) == "alice " + bob.Ask<string>(nameof(Legacy.PlayerColor), alicePlayer, 1f)));
+        }
+
+        [Fact]
+        public void HostAndClientSeeEachOthersAvatars()
+        {
+            Join();
+            Assert.Contains("1 Assembly (1.00, 0.00, 2.00) movable, 2 Model mesh", bob.Ask<string>(nameof(Legacy.Objects)));
+        }
+
+        [Fact]
+        public void AnAssemblyHeldAndMovedByOneMovesOnTheOtherInTheHoldersColour()
+        {
+            Join();
+            alice.Ask<object>(nameof(Legacy.Select), 1);
+            alice.Ask<object>(nameof(Legacy.Move), 1, 3f);
+            string colour = bob.Ask<string>(nameof(Legacy.PlayerColor), alice.Ask<int>(nameof(Legacy.PlayerID)), 0.5f);
+            Assert.True(Until(() => bob.Ask<string>(nameof(Legacy.Objects)).Contains("1 Assembly (3.00, 0.00, 2.00), ")
+                && bob.Ask<string>(nameof(Legacy.Tint), 1) == colour));
+        }
+
+        [Fact]
+        public void ThePilotedDroneMovesForTheOtherAndMResetsTheScene()
+        {
+            Join();
+            string start = Drone(bob);
+            alice.Do("key I", "hold W");
+            Assert.True(Until(() => Drone(bob) != start));
+            alice.Do("release W", "key I");
+            Assert.True(Until(() => Drone(bob) == Drone(alice)));
+            alice.Do("key M");
+            Assert.True(Until(() => Drone(alice) == start && Drone(bob) == start));
+        }
+
+        [Fact]
+        public void ASecondHostIsToldByAPopup()
+        {
+            alice.Do("choose " + alice.Ask<string>(nameof(Legacy.WriteScene), "Demo"));
+            alice.Start("alice", server.Port, "LoadHostScene");
+            Assert.True(Until(() => alice.Ask<int>(nameof(Legacy.PlayerID)) > 0));
+            bob.Do("choose " + bob.Ask<string>(nameof(Legacy.WriteScene), "Demo"));
+            bob.Start("bob", server.Port, "LoadHostScene");
+            Assert.True(Until(() => bob.Do("show").Contains("Canvas/PopUp/Text  text \"The Server you attempted to join already had a Host present")));
+        }
+
+        public void Dispose()
+        {
+            alice.Dispose();
+            bob.Dispose();
+            server.Stop();
+        }
+    }
+}
