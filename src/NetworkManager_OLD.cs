@@ -425,7 +425,9 @@ public class NetworkManager_OLD : MonoBehaviour
             {
                 if (localSaveData.modelTimestamp.Equals(sceneInfo.modelTimestamp))
                 {
-                    ClientSceneLoadEvent.Invoke(path);
+                    // A client that loaded this scene itself (LoadClientScene) does not load it again.
+                    if (saveData.name != name)
+                        ClientSceneLoadEvent.Invoke(path);
 
                     return true;
                 }

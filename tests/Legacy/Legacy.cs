@@ -55,6 +55,12 @@ namespace Tests.Legacy
                 : " " + p.Value.transform.position + (p.Value.GetComponent<TransformableObject>() != null ? " movable" : ""))));
         }
 
+        /// <summary>Who holds the drone (object 0): a player id, or -1.</summary>
+        public static int DroneHolder()
+        {
+            return NetworkManager_OLD.instance.networkObjects[0].holderID;
+        }
+
         public static void Select(int id)
         {
             var assembly = NetworkManager_OLD.instance.networkObjects[id].gameObject;

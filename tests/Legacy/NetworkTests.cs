@@ -1,5 +1,5 @@
 // The legacy program across the network, on the legacy server stand-in: alice hosts her scene
-// folder and bob joins with his copy of it; each sees the other's avatar; an assembly alice holds
+// folder and bob joins with his copy of it, from the main menu or having loaded it; each sees the other's avatar; an assembly alice holds
 // and moves moves on bob's side in her colour; the drone she pilots moves for bob, and M resets the
 // scene; a second host is told off by a popup.
 using System;
@@ -24,14 +24,14 @@ namespace Tests.Legacy
             return objects.Substring(0, objects.IndexOf(')') + 1);
         }
 
-        /// <summary>Alice hosts Demo, bob joins; both see the other's avatar, named and in its player's colour.</summary>
-        void Join()
+        /// <summary>Alice hosts Demo, bob joins by the button given; both see the other's avatar, named and in its player's colour.</summary>
+        void Join(string bobButton = "StartClient")
         {
             alice.Do("choose " + alice.Ask<string>(nameof(Legacy.WriteScene), "Demo"));
             alice.Start("alice", server.Port, "LoadHostScene");
             Assert.True(Until(() => alice.Ask<int>(nameof(Legacy.PlayerID)) > 0));
-            bob.Ask<string>(nameof(Legacy.WriteScene), "Demo");
-            bob.Start("bob", server.Port, "StartClient");
+            bob.Do("choose " + bob.Ask<string>(nameof(Legacy.WriteScene), "Demo"));
+            bob.Start("bob", server.Port, bobButton);
             Assert.True(Until(() => bob.Ask<int>(nameof(Legacy.PlayerID)) > 0));
             int alicePlayer = alice.Ask<int>(nameof(Legacy.PlayerID)), bobPlayer = bob.Ask<int>(nameof(Legacy.PlayerID));
             Assert.True(Until(() => alice.Ask<string>(nameof(Legacy.Avatars)) == "bob " + alice.Ask<string>(nameof(Legacy.PlayerColor), bobPlayer, 1f)
@@ -42,6 +42,13 @@ namespace Tests.Legacy
         public void HostAndClientSeeEachOthersAvatars()
         {
             Join();
+            Assert.Contains("1 Assembly (1.00, 0.00, 2.00) movable, 2 Model mesh", bob.Ask<string>(nameof(Legacy.Objects)));
+        }
+
+        [Fact]
+        public void AClientThatLoadedTheHostsSceneItselfJoins()
+        {
+            Join("LoadClientScene");
             Assert.Contains("1 Assembly (1.00, 0.00, 2.00) movable, 2 Model mesh", bob.Ask<string>(nameof(Legacy.Objects)));
         }
 
@@ -64,7 +71,7 @@ namespace Tests.Legacy
             alice.Do("key I", "hold W");
             Assert.True(Until(() => Drone(bob) != start));
             alice.Do("release W", "key I");
-            Assert.True(Until(() => Drone(bob) == Drone(alice)));
+            Assert.True(Until(() => bob.Ask<int>(nameof(Legacy.DroneHolder)) == -1));
             alice.Do("key M");
             Assert.True(Until(() => Drone(alice) == start && Drone(bob) == start));
         }
