@@ -10,7 +10,7 @@ namespace Tests.VRNet
             var hand = Ask<float[]>(bob, nameof(HandPosition));
             int box = Ask<int>(alice, nameof(SpawnBox), hand[0], hand[1], hand[2]);
             Until(() => Ask<bool>(bob, nameof(Exists), box), "the box at bob");
-            Frames(3);
+            Until(() => Ask<bool>(bob, nameof(Touched), box), "bob's hand to touch the box");
 
             Type(bob, "hold F");
             Until(() => Ask<string>(alice, nameof(Holder), box) == "Controller of bob", "bob's avatar at alice to hold the box");

@@ -72,6 +72,7 @@ namespace Tests.VRNet
         protected static int SpawnBox(float x, float y, float z) { return BeamView.Get(BeamNetwork.Instantiate("VRNetBox", new Vector3(x, y, z), Quaternion.identity)).ViewID; }
         protected static bool Exists(int view) { return BeamView.Find(view) != null; }
         protected static bool IsMine(int view) { return BeamView.Find(view).IsMine; }
+        protected static bool Touched(int view) { return BeamView.Find(view).GetComponent<VRTK.VRTK_InteractableObject>().GetTouchingObjects().Count > 0; }
         protected static float[] Position(int view) { return Floats(BeamView.Find(view).transform.position); }
         protected static void PlaceZone(float x, float y, float z)
         {
