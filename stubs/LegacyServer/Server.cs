@@ -30,7 +30,6 @@ namespace LegacyServer
         private readonly List<Connection> connections = new List<Connection>();
         private readonly SortedDictionary<int, string> assemblies = new SortedDictionary<int, string>();
         private readonly SortedDictionary<int, string> drones = new SortedDictionary<int, string>();
-        private readonly SortedDictionary<int, string> objects = new SortedDictionary<int, string>();
         private Connection host;
         private string sceneInfo;
         private int lastId;
@@ -169,9 +168,6 @@ namespace LegacyServer
                 case "DroneCreate":
                     Store(this.drones, payload);
                     break;
-                case "ObjectCreate":
-                    Store(this.objects, payload);
-                    break;
                 case "ResetScene":
                     StringBuilder reset = new StringBuilder();
                     foreach (string assembly in this.assemblies.Values)
@@ -201,7 +197,6 @@ namespace LegacyServer
                 this.sceneInfo = null;
                 this.assemblies.Clear();
                 this.drones.Clear();
-                this.objects.Clear();
                 this.QueueToOthers(connection, Form("HostDisconnect", "x"));
             }
         }
