@@ -2,8 +2,9 @@
  * Runs one client connection over a TcpClient. Every command is framed as a header (send time,
  * length, command byte) plus payload, put in a queue, and written one per SendOutgoingCommands
  * call. Received bytes gather in a MemoryStream on the read-callback thread, where HandleData
- * splits off whole frames. It answers Ping and FetchTime at once and queues the rest for
- * DispatchIncomingCommands, which the owner calls to deserialize them and notify the listener.
+ * splits off whole frames. It answers Ping and FetchTime at once and queues the rest, under a lock
+ * since the two threads share the queue, for DispatchIncomingCommands, which the owner calls to
+ * deserialize them and notify the listener.
  * After the server's Connect reply, the class fetches the server time and starts a background
  * ping; StopConnection resets the shared timing state and both queues.
  */
@@ -346,7 +347,7 @@ namespace BeamNetworking
 					incoming.Seek(-1L, SeekOrigin.Current);
 					byte[] message = new byte[length];
 					incoming.Read (message, 0, length);
-					incomingMessageQueue.Enqueue (message);
+					lock (incomingMessageQueue) incomingMessageQueue.Enqueue (message);
 					break;
 				case CommandCode.Ping:
 					// The echo carries the local time this client put into the ping; for example,
@@ -381,12 +382,13 @@ namespace BeamNetworking
 		/// Handles one message per call; true tells the caller that more may be waiting.
 		/// </summary>
 		public virtual bool DispatchIncomingCommands() {
-			if(incomingMessageQueue == null || incomingMessageQueue.Count == 0) {
-				return false;
-			}
-
 			using (MemoryStream packet = new MemoryStream()) {
-				messageBuffer = incomingMessageQueue.Dequeue();
+				lock (incomingMessageQueue) {
+					if(incomingMessageQueue.Count == 0) {
+						return false;
+					}
+					messageBuffer = incomingMessageQueue.Dequeue();
+				}
 				packet.Write (messageBuffer, 0, messageBuffer.Length);
 
 				DeserializeMessageAndCallback(packet);
@@ -462,7 +464,7 @@ namespace BeamNetworking
 			incoming = null;
 			stream = null;
 			receiveBuffer = null;
-			this.incomingMessageQueue.Clear();
+			lock (this.incomingMessageQueue) this.incomingMessageQueue.Clear();
 			this.outgoingMessageQueue.Clear();
 
 			this.timeBase = 0;
