@@ -44,15 +44,21 @@ namespace Tests.Transformables
             Assert.Equal("", Problems());
         }
 
+        /// <summary>With the left hand as the program has it (the simulator switches it off), each press focuses or unfocuses.</summary>
         [Fact]
-        public void TheFocusButtonFocusesTheObjectForBothHandsAndBobSeesAlicesHandAtIt()
+        public void TheFocusButtonFocusesTheObjectForBothHandsAndUnfocusesItAtEachPressAndBobSeesAlicesHandAtIt()
         {
-            Here<object>(alice, nameof(BothHands));
             int view = SpawnAtAlice();
-            Type(alice, "key F1");
-            Frames(2);
-            Assert.True(Here<bool>(alice, nameof(FocusedByBothHands), view));
+            Type(alice, "key Mouse0", "key F1");
+            Until(() => Here<bool>(alice, nameof(FocusedByBothHands), view), "the focus");
             Until(() => Here<string>(bob, nameof(Selection), view).StartsWith("Controller of alice"), "alice's avatar hand at the object at bob");
+
+            Type(alice, "key F1");
+            Until(() => !Here<bool>(alice, nameof(Focused), view), "the unfocus");
+            Type(alice, "key F1");
+            Until(() => Here<bool>(alice, nameof(FocusedByBothHands), view), "the second focus");
+            Type(alice, "click Menu/Done");
+            Until(() => !Here<bool>(alice, nameof(Selected), view), "the release");
             Assert.Equal("", Problems());
         }
 
@@ -67,7 +73,6 @@ namespace Tests.Transformables
 
         static void AddModel(int view) { TransformTest.AddModel(BeamView.Find(view).gameObject); }
         static void Step(float x, float y, float z) { VRTK_DeviceFinder.PlayAreaTransform().position += new Vector3(x, y, z); }
-        static void BothHands() { VRTK_DeviceFinder.GetControllerLeftHand(true).SetActive(true); }
 
         /// <summary>The hand that selects the object here and its player, with the object's tint: "Controller of alice RGBA(…)".</summary>
         static string Selection(int view)
@@ -85,6 +90,9 @@ namespace Tests.Transformables
             colour.a = 0.5f;
             return colour.ToString();
         }
+
+        static bool Selected(int view) { return BeamView.Find(view).GetComponent<TransformableObject>().IsSelected(); }
+        static bool Focused(int view) { return BeamView.Find(view).GetComponent<FocusableObject>().IsFocused(); }
 
         static bool FocusedByBothHands(int view)
         {

@@ -20,7 +20,7 @@ namespace Tests.VR
             var beam = Alias.GetComponent<StraightPointerRenderer2>();
 
             Host.RunFrames(3);
-            Assert.Equal(new[] { "loaded VRSimulator", "simulator loaded", "ready Right", "simulator ready RightController" }, events);
+            Assert.Equal(new[] { "loaded VRSimulator", "simulator loaded", "ready Left", "simulator ready LeftController", "ready Right", "simulator ready RightController" }, events);
             Assert.Equal(1f, beam.standardLength);
             Assert.Equal(0.25f, beam.grabLength);
             Assert.True(Alias.GetComponent<VRTK_Pointer>().grabToPointerTip);

@@ -1,6 +1,7 @@
 // Stand-in for VRTK.VRTK_ControllerReference (VRTK stand-in, see README.md): one hand of the
 // loaded setup, seen as its script alias, its actual controller and its model. A reference is valid
-// while its actual controller is active.
+// while the loaded setup's controller SDK knows its actual controller, switched off or not (the
+// project's simulator switches off the hand it does not drive, and still focuses with it).
 using UnityEngine;
 
 namespace VRTK
@@ -71,7 +72,7 @@ namespace VRTK
                 return false;
             }
             var actualController = reference.actual;
-            return actualController != null && actualController.activeInHierarchy && reference.index != uint.MaxValue;
+            return actualController != null && reference.index != uint.MaxValue;
         }
     }
 }
