@@ -7,9 +7,9 @@ public class KeyCombo
 {
     [HideInInspector] public KeyComboListener keyComboListener;
     public List<KeyCode> keys;
-    public UnityEvent OnKeyComboDown;
-    public UnityEvent OnKeyCombo;
-    public UnityEvent OnKeyComboUp;
+    public UnityEvent OnKeyComboDown = new UnityEvent();
+    public UnityEvent OnKeyCombo = new UnityEvent();
+    public UnityEvent OnKeyComboUp = new UnityEvent();
     public bool pressed = false;
     public bool listening = true;
 

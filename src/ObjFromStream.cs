@@ -10,9 +10,11 @@ using UnityEngine;
 
 public class ObjFromStream : MonoBehaviour
 {
+    public string modelAddress = "https://models.example/data/obj/lamp.obj";
+
     void Start()
     {
-        WWW www = new WWW("https://models.example/data/obj/lamp.obj");
+        WWW www = new WWW(modelAddress);
 
         while (www.isDone == false)
         {

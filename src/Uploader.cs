@@ -9,13 +9,15 @@ using UnityEngine.Networking;
 
 public class Uploader : MonoBehaviour
 {
+    public string uploadAddress = "https://uploads.example/teleport/index.php";
+
     public IEnumerator Upload(string s)
     {
         print(s);
         byte[] bytes = File.ReadAllBytes(s);
         WWWForm form = new WWWForm();
         form.AddBinaryData("fileToUpload", bytes, s, "text/txt");
-        UnityWebRequest www = UnityWebRequest.Post("https://uploads.example/teleport/index.php", form);
+        UnityWebRequest www = UnityWebRequest.Post(uploadAddress, form);
         yield return www.SendWebRequest();
         if (www.isNetworkError)
         {

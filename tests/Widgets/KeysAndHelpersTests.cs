@@ -1,4 +1,4 @@
-// Key combos and keystroke sequences typed on the input device, the runtime timer, coroutines
+// Key combos (from a prefab and made in code) and keystroke sequences typed on the input device, the runtime timer, coroutines
 // run from static code, and the test object instantiator's buttons.
 using System.Collections;
 using System.Collections.Generic;
@@ -38,6 +38,18 @@ namespace Tests.UIWidgets
             Keys("hold S", "release S", "hold LeftControl");
             Assert.Empty(raised);
             Keys("hold S", "release S", "release LeftControl");
+            Assert.Equal(new[] { "down", "held", "up" }, raised);
+        }
+
+        [Fact]
+        public void AKeyComboMadeInCodeFiresDownHeldAndUpToTheListenersItsCallerAdds()
+        {
+            var combo = new KeyCombo(new List<KeyCode> { KeyCode.LeftAlt, KeyCode.X });
+            combo.OnKeyComboDown.AddListener(() => raised.Add("down"));
+            combo.OnKeyCombo.AddListener(() => raised.Add("held"));
+            combo.OnKeyComboUp.AddListener(() => raised.Add("up"));
+
+            Keys("hold LeftAlt", "hold X", "release X", "release LeftAlt");
             Assert.Equal(new[] { "down", "held", "up" }, raised);
         }
 

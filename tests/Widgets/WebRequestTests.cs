@@ -1,16 +1,13 @@
-// Uploader and ObjFromStream name fixed hosts that cannot be reached here, so their paths run with
-// the same classes on local input: the upload to a server on this machine, the OBJ from a file URL.
-using System.Collections;
-using System.Collections.Generic;
+// Uploader and ObjFromStream pointed at a server on this machine: a file of the user's posted as
+// fileToUpload, and a refused connection reported; an OBJ served here built into its object.
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading.Tasks;
-using Dummiesman;
 using Tests.Support;
 using UnityEngine;
-using UnityEngine.Networking;
 using UnityEngine.StandIn;
 using Xunit;
 
@@ -18,65 +15,57 @@ namespace Tests.UIWidgets
 {
     public class WebRequestTests : PlayerTest
     {
-        readonly List<string> log = new List<string>();
-
-        IEnumerator Upload(string url, string file)
-        {
-            var form = new WWWForm();
-            form.AddBinaryData("fileToUpload", File.ReadAllBytes(file), file, "text/txt");
-            var request = UnityWebRequest.Post(url, form);
-            yield return request.SendWebRequest();
-            log.Add(request.isNetworkError ? request.error : "Uploaded");
-        }
-
-        [Fact]
-        public void TheUploadPathPostsTheFileAsFileToUploadAndReportsAnUnreachableServer()
+        /// <summary>A server on a free port of this machine answering each request with the body given; its address ends with a slash.</summary>
+        static HttpListener Serve(string answer, out string address, TaskCompletionSource<string> received = null)
         {
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
-            string url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/index.php";
+            address = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
             probe.Stop();
-            using var server = new HttpListener { Prefixes = { url.Replace("index.php", "") } };
+            var server = new HttpListener { Prefixes = { address } };
             server.Start();
-            string received = null;
             Task.Run(() =>
             {
                 var context = server.GetContext();
-                string body = new StreamReader(context.Request.InputStream).ReadToEnd();
+                received?.SetResult(new StreamReader(context.Request.InputStream).ReadToEnd());
+                byte[] body = Encoding.UTF8.GetBytes(answer);
+                context.Response.OutputStream.Write(body, 0, body.Length);
                 context.Response.Close();
-                received = body;
             });
+            return server;
+        }
+
+        [Fact]
+        public void UploaderPostsTheFileAsFileToUploadAndReportsARefusedConnection()
+        {
+            var received = new TaskCompletionSource<string>();
+            using var server = Serve("", out string address, received);
             string file = Path.Combine(Application.persistentDataPath, "notes.txt");
             Directory.CreateDirectory(Application.persistentDataPath);
             File.WriteAllText(file, "measured 2.5 m");
             var uploader = new GameObject("Uploader").AddComponent<Uploader>();
+            uploader.uploadAddress = address + "index.php";
 
-            uploader.StartCoroutine(Upload(url, file));
-            Assert.True(Host.RunUntil(() => log.Count == 1 && received != null));
-            Assert.Equal("Uploaded", log[0]);
-            Assert.Contains("name=fileToUpload; filename=", received);
-            Assert.Contains("measured 2.5 m", received);
+            uploader.StartCoroutine(uploader.Upload(file));
+            Assert.True(Host.RunUntil(() => Host.Log.Contains("Uploaded") && received.Task.IsCompleted));
+            Assert.Contains("name=fileToUpload; filename=", received.Task.Result);
+            Assert.Contains("measured 2.5 m", received.Task.Result);
 
             server.Stop();
-            uploader.StartCoroutine(Upload(url, file));
-            Assert.True(Host.RunUntil(() => log.Count == 2));
-            Assert.NotEqual("Uploaded", log[1]);
+            int logged = Host.Log.Length;
+            uploader.StartCoroutine(uploader.Upload(file));
+            Assert.True(Host.RunUntil(() => Host.Log.Length == logged + 2));
+            Assert.Contains("refused", Host.Log.Last());
         }
 
         [Fact]
-        public void TheObjStreamPathBuildsTheModelFromAFileUrl()
+        public void ObjFromStreamBuildsTheObjectOfAnObjServedHere()
         {
-            string file = Path.Combine(Application.persistentDataPath, "lamp.obj");
-            Directory.CreateDirectory(Application.persistentDataPath);
-            File.WriteAllText(file, "o Lamp\nv 0 0 0\nv 1 0 0\nv 0 1 0\nf 1 2 3\n");
+            using var server = Serve("o Lamp\nv 0 0 0\nv 1 0 0\nv 0 1 0\nf 1 2 3\n", out string address);
+            new GameObject("Loader").AddComponent<ObjFromStream>().modelAddress = address + "lamp.obj";
 
-            var www = new WWW(new System.Uri(file).AbsoluteUri);
-            while (!www.isDone)
-            {
-                System.Threading.Thread.Sleep(1);
-            }
-            var model = new OBJLoader().Load(new MemoryStream(Encoding.UTF8.GetBytes(www.text)));
-            Assert.Equal(3, model.GetComponentInChildren<MeshFilter>().mesh.vertices.Length);
+            Assert.True(Host.RunUntil(() => GameObject.Find("WavefrontObject/Lamp") != null));
+            Assert.Equal(3, GameObject.Find("WavefrontObject/Lamp").GetComponent<MeshFilter>().mesh.vertices.Length);
         }
     }
 }
