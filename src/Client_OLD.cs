@@ -153,7 +153,7 @@ public class Client_OLD : MonoBehaviour
                 manager.ReceiveCommands(responseData);
                 if(initialConnection)//break after first connection
                 {
-                    ForceClientDisconnect();
+                    client.Close();
                 }
                 connected = client.Connected;
             }
@@ -191,12 +191,13 @@ public class Client_OLD : MonoBehaviour
                 Debug.LogErrorFormat("Exception closing client: {0}", e.StackTrace);
             }
         }
-        return true;
+        return clientRunning;
     }
     #endregion
 
     public void ForceClientDisconnect()
     {
+        clientRunning = false;
         try
         {
             client.Close();

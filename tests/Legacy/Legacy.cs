@@ -97,7 +97,14 @@ namespace Tests.Legacy
             return string.Join(", ", UnityEngine.Object.FindObjectsOfType<NetworkPlayer>().Select(p => p.usernameText.text + " " + p.meshRenderer.material.color));
         }
 
-        static void Stop()
+        /// <summary>The log lines that start so.</summary>
+        public static string[] Logged(string start)
+        {
+            return Host.Log.Where(line => line.StartsWith(start)).ToArray();
+        }
+
+        /// <summary>Ends the program's connection to the server, as its quitting would.</summary>
+        public static void Stop()
         {
             UnityEngine.Object.FindObjectOfType<Client_OLD>()?.ForceClientDisconnect();
         }

@@ -1,8 +1,10 @@
 // The legacy program across the network, on the legacy server stand-in: alice hosts her scene
 // folder and bob joins with his copy of it, from the main menu or having loaded it; each sees the other's avatar; an assembly alice holds
 // and moves moves on bob's side in her colour; the drone she pilots moves for bob, and M resets the
-// scene; a second host is told off by a popup.
+// scene; a second host is refused once and asks no more, so that when the first leaves a new
+// host can be had.
 using System;
+using System.Linq;
 using Tests.Support;
 using Xunit;
 
@@ -77,14 +79,29 @@ namespace Tests.Legacy
         }
 
         [Fact]
-        public void ASecondHostIsToldByAPopup()
+        public void ASecondHostIsRefusedOnceAndNotMadeHostWhenTheFirstLeaves()
         {
+            using var carol = new Legacy.Program("carol");
+            bool All(Func<bool> condition) => ProgramCopy.RunUntil(condition, 20, alice.Copy, bob.Copy, carol.Copy);
+            string onMainMenu = Legacy.Main + "LoadHostScene";
             alice.Do("choose " + alice.Ask<string>(nameof(Legacy.WriteScene), "Demo"));
             alice.Start("alice", server.Port, "LoadHostScene");
             Assert.True(Until(() => alice.Ask<int>(nameof(Legacy.PlayerID)) > 0));
+            string scene = carol.Ask<string>(nameof(Legacy.WriteScene), "Demo");
+            carol.Start("carol", server.Port, "StartClient");
+            Assert.True(All(() => carol.Ask<int>(nameof(Legacy.PlayerID)) > 0));
             bob.Do("choose " + bob.Ask<string>(nameof(Legacy.WriteScene), "Demo"));
             bob.Start("bob", server.Port, "LoadHostScene");
-            Assert.True(Until(() => bob.Do("show").Contains("Canvas/PopUp/Text  text \"The Server you attempted to join already had a Host present")));
+            Assert.True(All(() => bob.Do("show").Contains("Canvas/PopUp/Text  text \"The Server you attempted to join already had a Host present")));
+
+            alice.Ask<object>(nameof(Legacy.Stop));
+            Assert.True(All(() => carol.Do("show").Contains("Canvas/PopUp/Text  text \"The Host of this server has disconnected")));
+            Assert.True(All(() => bob.Do("show").Contains(onMainMenu) && carol.Do("show").Contains(onMainMenu)));
+            carol.Do("choose " + scene);
+            carol.Start("carol", server.Port, "LoadHostScene");
+            Assert.True(All(() => carol.Ask<string[]>(nameof(Legacy.Logged), "Received: ").Any(line => line.Contains("AssignHost|0|true"))));
+            Assert.Single(bob.Ask<string[]>(nameof(Legacy.Logged), "Sent: "));
+            Assert.Empty(bob.Ask<string[]>(nameof(Legacy.Logged), "Error: "));
         }
 
         public void Dispose()
