@@ -460,7 +460,7 @@ namespace BeamNetworking
                     foreach (object[] state in (object[])eventData.CustomData)
                     {
                         BeamView view = BeamView.Find((int)state[0]);
-                        if (view != null && !view.IsMine)
+                        if (view != null && !view.IsMine && view.Synchronization != ViewSynchronization.Off)
                         {
                             view.DeserializeTransform((float[])state[1]);
                         }

@@ -1,7 +1,7 @@
 /*
  * Identifies a networked GameObject by view ID and tracks who owns it. The owner (or, when the
  * owner is gone, the master client) controls the view: only it sends the view's transform, which
- * RunViewUpdate picks up while Synchronization is not Off. RPCs called on the view run the
+ * RunViewUpdate picks up, and the others take it, while Synchronization is not Off. RPCs called on the view run the
  * [BeamRPC] methods of the components on its GameObject, on the clients the target names.
  * Ownership changes arrive through SetOwnerInternal, which tells the view's callback targets and
  * the global ownership callbacks.

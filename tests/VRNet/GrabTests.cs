@@ -1,3 +1,4 @@
+using System.Linq;
 using Xunit;
 
 namespace Tests.VRNet
@@ -17,9 +18,10 @@ namespace Tests.VRNet
             Assert.True(Ask<bool>(bob, nameof(IsMine), box));
             Assert.Equal("RightController", Ask<string>(bob, nameof(Holder), box));
 
-            Type(bob, "hold D", "wait 0.2", "release D");
+            Type(bob, "hold D");
+            Until(() => !Near(hand, Ask<float[]>(bob, nameof(Position), box)), "the box to move with bob's hand");
+            Type(bob, "release D");
             Until(() => Near(Ask<float[]>(alice, nameof(Position), box), Ask<float[]>(bob, nameof(Position), box)), "the box to move with bob's hand at alice");
-            Assert.False(Near(hand, Ask<float[]>(bob, nameof(Position), box)));
 
             Type(bob, "release F");
             Until(() => Ask<string>(alice, nameof(Holder), box) == "", "alice's copy of bob's hand to let go");
@@ -41,11 +43,13 @@ namespace Tests.VRNet
 
             Type(bob, "hold F");
             Until(() => Ask<bool>(bob, nameof(IsMine), box), "bob to own the box he holds");
-            Type(bob, "hold W", "wait 0.18", "release W", "release F");
+            Type(bob, "hold W");
+            Until(() => Ask<bool>(bob, nameof(OverZone), box), "bob's box over the zone");
+            Type(bob, "release W", "release F");
             Until(() => Ask<string>(alice, nameof(SnappedTo), box) == "Zone", "the snap at alice");
             Assert.Equal("Zone", Ask<string>(bob, nameof(SnappedTo), box));
-            Frames(5);
-            Assert.Equal(new[] { hand[0], hand[1], hand[2] + 1f }, Ask<float[]>(alice, nameof(Position), box));
+            var centre = new[] { hand[0], hand[1], hand[2] + 1f };
+            Until(() => centre.SequenceEqual(Ask<float[]>(alice, nameof(Position), box)), "the box at the zone's centre at alice");
             Assert.Equal("", Problems());
         }
     }

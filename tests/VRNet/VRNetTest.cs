@@ -84,6 +84,8 @@ namespace Tests.VRNet
             zone.AddComponent<SuperDropZone>();
         }
 
+        protected static bool OverZone(int view) { return GameObject.Find("Zone").GetComponent<SuperDropZone>().IsObjectHovering(BeamView.Find(view).gameObject); }
+
         /// <summary>The drop zone the box is snapped into, empty when none.</summary>
         protected static string SnappedTo(int view)
         {

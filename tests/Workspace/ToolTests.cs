@@ -143,9 +143,10 @@ namespace Tests.Workspace
             Assert.Contains("MeasurementTool/Display/Length  text \"0.50 m\"", alice.Do("show"));
 
             Ask<object>(alice, nameof(IntoHand), "MeasurementTool", "Endpoint0");
-            session.Do(alice, "show", "hold F", "hold D", "wait 0.1", "release D");
+            session.Do(alice, "show", "hold F", "hold D");
+            Assert.True(session.Until(() => Ask<string>(alice, nameof(Reading)) != "0.50 m "));
+            session.Do(alice, "release D");
             string held = Ask<string>(alice, nameof(Reading));
-            Assert.NotEqual("0.50 m ", held);
             Ask<object>(alice, nameof(Cover), "deck", "MeasurementTool", "Endpoint0");
             session.Do(alice, "show", "release F");
             Assert.Equal(held + "deck", Ask<string>(alice, nameof(Reading)));
