@@ -60,7 +60,7 @@ namespace Example
             return manager;
         }
 
-        /// <summary>A script-alias controller: events, touch, grab and use, select (on the trigger, as grab has the grip) and focus, the beam with its UI pointer, and the pointer settings.</summary>
+        /// <summary>A script-alias controller: events, touch, grab and use, select (on the trigger, as grab has the grip) and focus, the beam with its UI pointer (pressing on the grip, as a trigger press releases what the hands select), and the pointer settings.</summary>
         static GameObject Controller(Transform parent, string name)
         {
             var alias = new GameObject(name);
@@ -79,6 +79,7 @@ namespace Example
             pointer.grabToPointerTip = true;
             var uiPointer = alias.AddComponent<UIPointer>();
             uiPointer.activeWithPointer = true;
+            uiPointer.selectionButton = VRTK_ControllerEvents.ButtonAlias.GripPress;
             uiPointer.usePointerRendererLength = true;
             alias.AddComponent<PointerLengthManager>();
             alias.AddComponent<ControllerSettingsSwitcher2>().simulatorgrabToPointerTip = true;

@@ -5,8 +5,10 @@
 // objects, players, drones, and the buttons that spawn the tools; it steps before the headset to
 // place what it spawns), the feedback text, the loading page, the popups, the event system, the VR
 // rig with a desktop and a VR setup and a teleporter, and behind the players a table with a tray and
-// a networked box (its grabs and snaps are logged). Pages that read the managers when enabled start
-// inactive; the managers wake last, once their fields are set.
+// a networked box (its grabs and snaps are logged; a double grab deletes it; the gaze that follows
+// the headset sees it) and a ball with a radial menu, and the floor with the fall protection below
+// it. Pages that read the managers when enabled start inactive; the managers wake last, once their
+// fields are set.
 using BeamNetworking;
 using TMPro;
 using UnityEngine;
@@ -65,15 +67,19 @@ namespace Example
             Widgets.EventSystem();
             // The setups in PlayerPlatform's order: the desktop simulator, then VR (the simulator
             // again here, as there is no headset, under a name that does not count as one).
-            SimulatorRig.Build(VRRig.Build(), "SteamVR", typeof(InputSimulator), typeof(SimulatorController));
+            var sdk = VRRig.Build();
+            SimulatorRig.Build(sdk, "SteamVR", typeof(InputSimulator), typeof(SimulatorController));
             Table();
+            Floor();
+            RadialMenus(sdk);
+            Gaze();
             foreach (var manager in new MonoBehaviour[] { sceneManager, ui, users })
             {
                 manager.gameObject.SetActive(true);
             }
         }
 
-        /// <summary>Behind the players, a table to teleport onto, and above it a tray (a drop zone) and a box that players grab, a scene view of the network.</summary>
+        /// <summary>Behind the players, a table to teleport onto, and above it a tray (a drop zone) and a box that players grab, a scene view of the network, deleted by a double grab and watched by the gaze.</summary>
         static void Table()
         {
             var table = new GameObject("Table").AddComponent<BoxCollider>();
@@ -91,7 +97,48 @@ namespace Example
             box.gameObject.AddComponent<Rigidbody>().isKinematic = true;
             box.gameObject.AddComponent<InteractableObject>().isGrabbable = true;
             box.gameObject.AddComponent<IOView>().debugging = true;
+            box.gameObject.AddComponent<DestroyOnDoubleGrab>();
+            box.gameObject.AddComponent<DestroyMe>();
+            box.gameObject.AddComponent<GazeTrackerObject>().gazeObjectID = "Box";
             box.gameObject.SetActive(true);
+        }
+
+        /// <summary>The floor the players stand on, and far below it the trigger of the fall protection, which puts a player who falls off back at the respawn point.</summary>
+        static void Floor()
+        {
+            var floor = new GameObject("Floor").AddComponent<BoxCollider>();
+            floor.transform.position = new Vector3(2.25f, -0.05f, 0f);
+            floor.size = new Vector3(8f, 0.1f, 6f);
+            var fall = new GameObject("FallProtection").AddComponent<BoxCollider>();
+            fall.transform.position = new Vector3(2.25f, -5f, 0f);
+            fall.size = new Vector3(100f, 2f, 100f);
+            fall.isTrigger = true;
+            fall.gameObject.AddComponent<FallProtection>().respawnPoint = new GameObject("RespawnPoint").transform;
+        }
+
+        /// <summary>Above the table, a ball that holds the radial menu: set up once the SDK has loaded, the controllers' menu button opens it, and the pointer's tip on the ball picks its buttons.</summary>
+        static void RadialMenus(VRTK.VRTK_SDKManager sdk)
+        {
+            var ball = new GameObject("MenuBall").AddComponent<SphereCollider>();
+            ball.transform.position = new Vector3(0f, 1.45f, -1f);
+            ball.radius = 0.05f;
+            var menus = new GameObject("RadialMenus").AddComponent<RadialMenuManager>();
+            menus.menus.Add(new RadialMenuObject { menuName = "Menu" });
+            menus.radialMenuPrefab = Resources.Load<GameObject>("RadialMenu");
+            Inspector.AddPersistentListener(sdk.GetComponent<SDKEvents>().onSDKLoaded, menus, nameof(RadialMenuManager.Initialize), ball.gameObject.AddComponent<InteractableObject>());
+        }
+
+        /// <summary>A gaze that follows the headset: what lies up to three metres before it is in gaze.</summary>
+        static void Gaze()
+        {
+            var gaze = new GameObject("Gaze");
+            gaze.layer = 2;
+            var view = gaze.AddComponent<BoxCollider>();
+            view.isTrigger = true;
+            view.center = new Vector3(0f, 0f, 1.5f);
+            view.size = new Vector3(0.5f, 0.5f, 3f);
+            gaze.AddComponent<FollowVRTKHeadset>().moment = VRTK.VRTK_TransformFollow.FollowMoment.OnUpdate;
+            gaze.AddComponent<GazeTracker>();
         }
 
         static T Inactive<T>(string name) where T : Component

@@ -39,7 +39,7 @@ public class DestroyOnDoubleGrab : MonoBehaviour
 	{
 		if (deleteMe != null) {
 			interactable.ForceStopInteracting ();
-		} else {
+		} else if (!interactable.holdButtonToGrab) {
 			deleteMe = StartCoroutine (Waiting ());
 		}
 	}

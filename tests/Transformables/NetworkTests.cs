@@ -66,7 +66,7 @@ namespace Tests.Transformables
         }
 
         static void AddModel(int view) { TransformTest.AddModel(BeamView.Find(view).gameObject); }
-        static void Step(float x, float y, float z) { VRTK_DeviceFinder.PlayAreaTransform().position += new Vector3(x, y, z); }
+        static void Step(float x, float y, float z) { TransformTest.Move(new Vector3(x, y, z)); }
         static void BothHands() { VRTK_DeviceFinder.GetControllerLeftHand(true).SetActive(true); }
 
         /// <summary>The hand that selects the object here and its player, with the object's tint: "Controller of alice RGBA(…)".</summary>

@@ -82,8 +82,15 @@ namespace Tests.Transformables
         /// <summary>Moves the player (and so the hands) by the offset, over a few frames.</summary>
         protected static void Walk(Vector3 offset)
         {
-            VRTK_DeviceFinder.PlayAreaTransform().position += offset;
+            Move(offset);
             Host.RunFrames(3);
+        }
+
+        /// <summary>Moves the player along the floor and the head (with the hand before it) up or down, as the floor keeps the player on it.</summary>
+        internal static void Move(Vector3 offset)
+        {
+            VRTK_DeviceFinder.PlayAreaTransform().position += new Vector3(offset.x, 0, offset.z);
+            VRTK_DeviceFinder.HeadsetTransform().parent.position += new Vector3(0, offset.y, 0);
         }
 
         /// <summary>The focus button focuses the object, which opens its menu (a second press unfocuses).</summary>

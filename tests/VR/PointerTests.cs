@@ -56,7 +56,7 @@ namespace Tests.VR
 
             Tap(KeyCode.Space);
             Assert.Contains(buttonObject, Alias.GetComponent<VRTK_UIPointer>().pointerEventData.hovered);
-            Tap(KeyCode.Mouse0);
+            Tap(KeyCode.F);
             Assert.Equal(1, clicks);
         }
     }

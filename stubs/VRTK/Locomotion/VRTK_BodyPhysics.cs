@@ -3,8 +3,9 @@
 // chooses which, InitControllerListeners) and finds the floor object under the headset: a collider
 // off "Ignore Raycast" that the body does not ignore. Each physics step it snaps the play area to
 // the floor under it (SnapToNearestFloor, which a subclass supplies; the base snaps nothing). There
-// are no dynamics here: a fall lands on the floor at once. There is no body rigidbody unless one is
-// given. It is off while no SDK setup is loaded.
+// are no dynamics here: a fall lands on the floor at once; only a body that has stood on a floor and
+// has none under it any more (it walked off the edge) falls, as gravity takes it, until there is one.
+// There is no body rigidbody unless one is given. It is off while no SDK setup is loaded.
 using UnityEngine;
 
 namespace VRTK
@@ -32,7 +33,11 @@ namespace VRTK
         /// <summary>How far above the floor the play area may float before it drops.</summary>
         protected float floorHeightTolerance = 0.001f;
 
+        const float Gravity = 9.81f;
+
         bool physicsEnabled;
+        bool stoodOnFloor;
+        float fallSpeed;
 
         public virtual void ResetVelocities()
         {
@@ -102,6 +107,17 @@ namespace VRTK
                 bool hit = VRTK_CustomRaycast.Raycast(customRaycast, down, out var floor, defaultIgnoreLayer, Mathf.Infinity, QueryTriggerInteraction.Ignore);
                 currentValidFloorObject = hit && !Physics.GetIgnoreCollision(bodyCollider, floor.collider) ? floor.collider.gameObject : null;
                 SnapToNearestFloor();
+                Fall(hit);
+            }
+        }
+
+        void Fall(bool overFloor)
+        {
+            stoodOnFloor |= overFloor;
+            fallSpeed = overFloor ? 0f : fallSpeed + Gravity * Time.fixedDeltaTime;
+            if (stoodOnFloor)
+            {
+                playArea.position -= playArea.up * fallSpeed * Time.fixedDeltaTime;
             }
         }
 
