@@ -45,7 +45,7 @@ namespace Example
             ui.popup = Popup(canvas);
             ui.inputPopup = InputPopup(canvas);
             ui.selectProjectPage.newProjectPage.popup = ui.popup;
-            VotingPage(canvas, ui.popup);
+            ui.openProjectVotingPage = VotingPage(canvas, ui.popup);
             var menu = PlayerMenu(canvas);
             Inspector.AddPersistentListener(Widgets.Button(canvas, "MenuButton", "Menu").onClick, menu, nameof(RelayPlayerPage.ToggleMenu));
             ui.feedbackText = sceneManager.feedbackText = FeedbackText(canvas, "Feedback");
@@ -196,8 +196,8 @@ namespace Example
             return popup;
         }
 
-        /// <summary>The project vote: a row per other player, accept and decline for them, open and cancel for the one who asks; a scene view carries its calls.</summary>
-        static void VotingPage(Transform canvas, Popup popup)
+        /// <summary>The project vote: a row per other player, accept and decline for them, open and cancel for the one who asks; a scene view carries its calls, so the page starts open (its view awake) and the UI manager closes it.</summary>
+        static OpenProjectVotingPage VotingPage(Transform canvas, Popup popup)
         {
             var page = Widgets.Add<OpenProjectVotingPage>(canvas, "Vote", false);
             Inspector.Set(page.gameObject.AddComponent<BeamNetworking.BeamView>(), "viewIdField", 1);
@@ -216,6 +216,8 @@ namespace Example
             Inspector.AddPersistentListener(page.decline.onClick, page, nameof(OpenProjectVotingPage.OnDeclineButtonPressed));
             Inspector.AddPersistentListener(page.openProject.onClick, page, nameof(OpenProjectVotingPage.OnOpenProjectButtonPressed));
             Inspector.AddPersistentListener(page.cancel.onClick, page, nameof(OpenProjectVotingPage.OnCancelButtonPressed));
+            page.gameObject.SetActive(true);
+            return page;
         }
 
         /// <summary>The player menu, closed until toggled: tabs for its pages, which are the session info, the model list, the model import, the scene objects and the players.</summary>

@@ -30,6 +30,14 @@ public class OpenProjectVotingPage : MonoBehaviourBeam
         get { return gameObject.activeSelf; }
     }
 
+    /// <summary>The chooser's start of the vote on the project it chose: the page opens on every player.</summary>
+    public void StartVote(RelayProject project)
+    {
+        beamView.RPC(nameof(Open), RpcTarget.All, BeamNetwork.LocalPlayer.ActorNumber, project.Info);
+        nextProjectPath = project.projectFolder;
+    }
+
+    [BeamRPC]
     public void Open(int sender, System.Collections.Hashtable nextProjectInfo)
     {
         this.nextProjectInfo = nextProjectInfo;
@@ -199,9 +207,10 @@ public class OpenProjectVotingPage : MonoBehaviourBeam
     }
 
     [BeamRPC]
-    private void RPC_OpenProject()
+    private async void RPC_OpenProject()
     {
         RelayProject project = new RelayProject(nextProjectPath);
-        RelayWorkspaceUIManager.instance.OpenProjectAsync(project);
+        await RelayWorkspaceUIManager.instance.OpenProjectAsync(project);
+        Close();
     }
 }

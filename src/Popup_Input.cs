@@ -56,9 +56,9 @@ public class Popup_Input : MonoBehaviour
         // Each of the three buttons is passed to SharedMethods.AddListValue with buttons, then
         // every listed button is wired to ButtonSelected; OnDisable removes all listeners when the
         // popup hides.
-        SharedMethods.AddListValue(buttons, submitButton);
-        SharedMethods.AddListValue(buttons, cancelButton);
-        SharedMethods.AddListValue(buttons, closeButton);
+        SharedMethods.AddListValue(buttons, submitButton, true);
+        SharedMethods.AddListValue(buttons, cancelButton, true);
+        SharedMethods.AddListValue(buttons, closeButton, true);
 
         foreach (var b in buttons)
         {
@@ -146,11 +146,10 @@ public class Popup_Input : MonoBehaviour
     #region Button Control
     void ButtonSelected(Button selectedButton)
     {
-        // Taken before answering, as the answer may at once show the popup again with a new
-        // source; a button wired more than once answers only the first time.
+        // Taken before answering: the answer may at once show the popup again with a new source.
         var answered = tcs;
         tcs = null;
-        answered?.SetResult(selectedButton);
+        answered.SetResult(selectedButton);
     }
     #endregion
 }

@@ -101,16 +101,13 @@ public class RelaySceneManager : MonoBehaviourBeamCallbacks
             currentProject = project;
             NewScene();
             List<RelayModel> toBeDeleted = new List<RelayModel>(loadedModels);
-            foreach (RelayModel model in project.models)
-            {
-                if (ModelIsLoaded(model))
-                    toBeDeleted.Remove(model);
-                else
-                    await LoadModel(model);
-            }
             foreach (RelayModel model in toBeDeleted)
             {
                 UnloadModel(model);
+            }
+            foreach (RelayModel model in project.models)
+            {
+                await LoadModel(model);
             }
 
             Resources.UnloadUnusedAssets();

@@ -24,6 +24,8 @@ public class RelayWorkspaceUIManager : MonoBehaviourBeamCallbacks
     public WaitingPage waitingPage;
     [Header("Open Network Project Page")]
     public OpenNetworkProjectPage2 openNetworkProjectPage;
+    [Header("Open Project Voting Page")]
+    public OpenProjectVotingPage openProjectVotingPage;
     [Header("Pause Page")]
     public PausePage pausePage;
     [Header("Open Scene Page")]
@@ -72,6 +74,7 @@ public class RelayWorkspaceUIManager : MonoBehaviourBeamCallbacks
 
         pausePage.Close();
         openScenePage.Close();
+        openProjectVotingPage.Close();
     }
     private void Start()
     {
@@ -241,6 +244,13 @@ public class RelayWorkspaceUIManager : MonoBehaviourBeamCallbacks
             feedbackText.ShowFeedback("Selected Project is already open", FeedbackText.FeedbackType.Info);
             return false;
         }
+        // The leader's change of project, while others are in the session, goes to their vote;
+        // the vote's own opening comes back here while its page is still open.
+        if(BeamNetwork.IsMasterClient && RelaySceneManager.instance.ProjectIsLoaded && BeamNetwork.CurrentRoom.PlayerCount > 1 && !openProjectVotingPage.IsOpen)
+        {
+            openProjectVotingPage.StartVote(project);
+            return true;
+        }
         if(RelaySceneManager.instance.ProjectIsLoaded
             && !await CheckSceneSaveAsync())
             return false;
@@ -395,6 +405,10 @@ public class RelayWorkspaceUIManager : MonoBehaviourBeamCallbacks
             {
                 return;
             }
+            // A project the vote is opening here, or has opened, needs no locating.
+            Hashtable info = propertiesThatChanged[networkProjectKey] as Hashtable;
+            if(openProjectVotingPage.IsOpen || (info != null && (string)info["name"] == RelaySceneManager.instance.currentProject?.Name))
+                return;
             if(waitingPage.IsOpen)
                 waitingPage.Close();
 

@@ -79,15 +79,16 @@ namespace BeamNetworking
         }
 
         /// <summary>
-        /// The owner while it is in the room, otherwise the master client. It is worked out on
-        /// every read from the current room.
+        /// The owner, or the master client for a view with no owner. An owner who left stays the
+        /// controller until BeamHandler clears it, so the views the leaver made, destroyed at the
+        /// end of the frame, do not become the master's.
         /// </summary>
         public int ControllerActorNr
         {
             get
             {
                 Room room = BeamNetwork.CurrentRoom;
-                if (room == null || room.GetPlayer(this.ownerActorNr) != null)
+                if (room == null || this.ownerActorNr != 0)
                 {
                     return this.ownerActorNr;
                 }

@@ -24,6 +24,7 @@ namespace Tests.Workspace
             session.Do(session.Bob, "click Canvas/MenuButton", "click " + Menu + "Tabs/Players", "click " + Rows + "[0]/Kick");
             Assert.True(session.Until(() => session.Alice.State.StartsWith("0")));
             Assert.True(session.Until(() => !session.Ask<string>(session.Bob, nameof(PlayerRows)).Contains("alice")));
+            Assert.Equal("", session.Ask<string>(session.Bob, nameof(Exceptions)));
         }
 
         [Fact]
@@ -36,6 +37,7 @@ namespace Tests.Workspace
 
             Assert.True(session.Until(() => session.Alice.State.StartsWith("0") && session.Ask<bool>(session.Bob, nameof(IsLeader))));
             Assert.Contains("Canvas/Feedback/Text  text \"You are now the Session Leader\"", session.Bob.Do("show"));
+            Assert.Equal("", session.Ask<string>(session.Bob, nameof(Exceptions)));
         }
     }
 }

@@ -21,6 +21,21 @@ namespace Tests.Workspace
         }
 
         [Fact]
+        public void ChangingToAProjectWhoseModelsShareTheOpenOnesNamesLoadsTheNewProjectsModels()
+        {
+            StartLocalSession();
+            Do("choose " + WriteProject("Bridge", "Deck", "Pillar"), "click " + Select + "Open");
+            Assert.True(Host.RunUntil(() => Project() == "Bridge: Deck, Pillar"));
+            string harbour = WriteProject("Harbour", "Deck", "Pillar");
+
+            Do("key Escape", "click " + Pause + "ChangeProject", "choose " + harbour, "click " + Select + "Open");
+            Assert.True(Host.RunUntil(() => Project() == "Harbour: Deck, Pillar" && RelaySceneManager.instance.ProjectIsLoaded));
+            Assert.All(RelaySceneManager.instance.loadedModels, model => Assert.StartsWith(harbour, model.path));
+            Do("click " + Pause + "SaveAs", "type Canvas/PopupInput/Input Layout", "click Canvas/PopupInput/Submit");
+            Assert.True(File.Exists(Path.Combine(harbour, "Layout.rscene")));
+        }
+
+        [Fact]
         public void ANewProjectIsCreatedOfflineAndOpensAgainFromTheRecentListAfterARestart()
         {
             string data = Path.Combine(Path.GetTempPath(), "workspace-tests", Path.GetRandomFileName());

@@ -51,6 +51,27 @@ namespace Tests.Workspace
         }
 
         [Fact]
+        public void TheSceneNamePromptShownThreeTimesTakesOneAnswerForEachClick()
+        {
+            string project = WriteProject("Harbour");
+            StartLocalSession();
+            Do("choose " + project, "click " + Select + "Open");
+            Assert.True(Host.RunUntil(() => Project() == "Harbour: "));
+
+            Do("key Escape", "click " + Pause + "SaveAs");
+            for (int shown = 1; shown < 3; shown++)
+            {
+                Assert.Contains("Canvas/Popup/Message  text \"Invalid File Name\"", Do("type Canvas/PopupInput/Input bad/name", "click Canvas/PopupInput/Submit", "show"));
+                Do("click Canvas/Popup/Buttons/Button(Clone)");
+            }
+            Do("type Canvas/PopupInput/Input Layout", "click Canvas/PopupInput/Submit");
+
+            Assert.True(File.Exists(Path.Combine(project, "Layout.rscene")));
+            Assert.DoesNotContain("Canvas/Popup", Do("show"));
+            Assert.DoesNotContain(Host.Log, line => line.StartsWith("Error") || line.StartsWith("Exception"));
+        }
+
+        [Fact]
         public void EscapeOpensThePausePageWhoseDesktopToggleSwitchesTheLoadedSetup()
         {
             StartLocalSession();

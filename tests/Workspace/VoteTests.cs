@@ -6,21 +6,33 @@ namespace Tests.Workspace
 {
     public class VoteTests : PlayerTest
     {
+        const string Vote = "Canvas/Vote/";
+
         [Fact]
-        public void TheVoteOnAProjectRunsToItsOpeningOnEveryPlayer()
+        public void TheLeadersChangeOfProjectGoesToAVoteThatOpensItOnEveryPlayerOnceAllAccept()
         {
             using var session = new Session();
-            session.Ask<object>(session.Alice, nameof(StartVote), "Plaza");
-            session.Ask<object>(session.Bob, nameof(StartVote), "Plaza");
-            Assert.Contains("Canvas/Vote/OpenProject  button \"Open project\" disabled", session.Alice.Do("show"));
+            session.OpenProject("Bridge", "deck");
+            string plaza = WriteProject("Plaza", "gate");
 
-            session.Do(session.Bob, "click Canvas/Vote/Accept", "choose " + WriteProject("Plaza"), "click Canvas/Popup/Buttons/Button(Clone)[0]");
-            Assert.True(session.Until(() => session.Alice.Do("show").Contains("Canvas/Vote/OpenProject  button \"Open project\"\n")));
-            Assert.Contains("Canvas/Vote/List/Player(Clone)/Status  text \"Accepted\"", session.Alice.Do("show"));
-            session.Do(session.Alice, "click Canvas/Vote/OpenProject");
+            session.Do(session.Alice, "key Escape", "click " + Pause + "ChangeProject", "choose " + plaza, "click " + Select + "Open");
+            Assert.True(session.Until(() => session.Bob.Do("show").Contains(Vote + "Message  text \"Opening Plaza\"")));
+            Assert.Contains(Vote + "OpenProject  button \"Open project\" disabled", session.Alice.Do("show"));
+            session.Do(session.Bob, "click " + Vote + "Decline");
+            Assert.True(session.Until(() => session.Alice.Do("show").Contains(Vote + "List/Player(Clone)/Status  text \"Declined\"")));
+            session.Do(session.Alice, "click " + Vote + "Cancel");
+            Assert.True(session.Until(() => !session.Bob.Do("show").Contains(Vote)));
 
-            Assert.True(session.Until(() => session.Ask<string>(session.Bob, nameof(Project)) == "Plaza: "));
-            Assert.Contains("Canvas/Feedback/Text  text \"Selected folder is not a valid Project folder\"", session.Alice.Do("show"));
+            session.Do(session.Alice, "click " + Pause + "ChangeProject", "choose " + plaza, "click " + Select + "Open");
+            Assert.True(session.Until(() => session.Bob.Do("show").Contains(Vote + "Accept")));
+            session.Do(session.Bob, "click " + Vote + "Accept", "choose " + WriteProject("Plaza", "gate"), "click Canvas/Popup/Buttons/Button(Clone)[0]");
+            Assert.True(session.Until(() => session.Alice.Do("show").Contains(Vote + "OpenProject  button \"Open project\"\n")));
+            session.Do(session.Alice, "click " + Vote + "OpenProject");
+
+            Assert.True(session.Until(() => !session.Alice.Do("show").Contains(Vote) && session.Ask<string>(session.Bob, nameof(Project)) == "Plaza: gate"));
+            session.Do(session.Alice, "click Canvas/MenuButton", "click " + Menu + "Tabs/Models", "click " + Menu + "Models/List/Model(Clone)");
+            Assert.True(session.Until(() => session.Ask<string>(session.Bob, nameof(SceneObjects)) == ": gate Model in Transformable, Transformable Transformable"));
+            Assert.DoesNotContain("Canvas/Locate", session.Bob.Do("show"));
         }
     }
 }

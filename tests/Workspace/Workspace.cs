@@ -105,11 +105,10 @@ namespace Tests.Workspace
                 + (row.promoteButton.gameObject.activeSelf ? " promote" : "") + (row.kickButton.gameObject.activeSelf ? " kick" : "")));
         }
 
-        /// <summary>Opens the vote on the project of that name, for the leader, as the leader's choice would.</summary>
-        public static void StartVote(string name)
+        /// <summary>The exceptions logged so far, one a line.</summary>
+        public static string Exceptions()
         {
-            var info = new System.Collections.Hashtable { { "name", name }, { "models", new string[0] } };
-            SharedMethods.FindEvenInactiveComponents<OpenProjectVotingPage>(false).Single().Open(BeamNetwork.MasterClient.ActorNumber, info);
+            return string.Join("\n", Host.Log.Where(line => line.StartsWith("Exception")));
         }
 
         public static bool IsLeader()
