@@ -24,18 +24,21 @@ namespace Tests.Support
 
         readonly AssemblyLoadContext context;
         readonly Assembly tests;
+        readonly SynchronizationContext player;
 
         public ProgramCopy(string name)
         {
             context = new CopyContext(name);
             tests = context.LoadFromAssemblyPath(typeof(ProgramCopy).Assembly.Location);
-            Call(typeof(ProgramCopy).FullName + "." + nameof(StartCopy));
+            player = Call<SynchronizationContext>(typeof(ProgramCopy).FullName + "." + nameof(StartCopy));
         }
 
-        static void StartCopy()
+        /// <summary>Starts the copy's player and returns its main thread's SynchronizationContext.</summary>
+        static SynchronizationContext StartCopy()
         {
             Host.Reset();
             Host.EchoLog = false;
+            return SynchronizationContext.Current;
         }
 
         /// <summary>Runs a static method of this test assembly ("Namespace.Class.Method") inside the copy.</summary>
@@ -44,9 +47,12 @@ namespace Tests.Support
             int dot = method.LastIndexOf('.');
             var type = tests.GetType(method.Substring(0, dot), true);
             var target = type.GetMethod(method.Substring(dot + 1), BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
-            // The copy's player installs its own SynchronizationContext on this thread; this
-            // program's is put back afterwards.
+            // The code runs as the copy's main thread between frames: under its player's
+            // SynchronizationContext, so that what it starts (async continuations) comes back to
+            // the copy's frame loop, not to this program's or the test runner's. This program's
+            // is put back afterwards.
             var ours = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(player);
             using (context.EnterContextualReflection())
             {
                 try
