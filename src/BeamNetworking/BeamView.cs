@@ -1,10 +1,10 @@
 /*
- * Identifies a networked GameObject by view ID and tracks who owns it. The owner (or, when the
- * owner is gone, the master client) controls the view: only it sends the view's transform, which
- * RunViewUpdate picks up, and the others take it, while Synchronization is not Off. RPCs called on the view run the
- * [BeamRPC] methods of the components on its GameObject, on the clients the target names.
- * Ownership changes arrive through SetOwnerInternal, which tells the view's callback targets and
- * the global ownership callbacks.
+ * Identifies a networked GameObject by view ID and tracks who owns it. The owner (or, for a view
+ * with no owner, the master client) controls the view: only it sends the view's transform, which
+ * RunViewUpdate picks up, and the others take it, while Synchronization is not Off. RPCs called
+ * on the view run the [BeamRPC] methods of the components on its GameObject, on the clients the
+ * target names. Ownership changes arrive through SetOwnerInternal, which tells the view's
+ * callback targets and the global ownership callbacks.
  */
 using System.Collections.Generic;
 using System.Linq;
