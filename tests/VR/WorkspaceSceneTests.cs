@@ -29,6 +29,21 @@ namespace Tests.VR
         }
 
         [Fact]
+        public void APlayerTeleportedOntoTheTableStaysOnItsTop()
+        {
+            var playArea = VRTK_DeviceFinder.PlayAreaTransform();
+            Do("mouse 180 0");
+            for (int step = 0; step < 15; step++)
+            {
+                Do("hold A", "release A");
+            }
+            Do("key Space", "mouse 0 -60", "key Space");
+            Assert.True(Host.RunUntil(() => playArea.position.y > 0.5f));
+            Host.RunFor(1f);
+            Assert.Equal(0.7f, playArea.position.y, 3);
+        }
+
+        [Fact]
         public void TheMenuButtonOpensTheRadialMenuOfTheBallAndClosesIt()
         {
             var menu = Object.FindObjectOfType<RadialMenu>();

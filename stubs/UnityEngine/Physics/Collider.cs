@@ -89,7 +89,9 @@ namespace UnityEngine
             var direction = toLocal.MultiplyVector(ray.direction);
             distance = 0f;
             normal = Vector3.zero;
-            if (box.Contains(origin))
+            // From inside the box a ray misses it; from a face (within rounding) into the box it hits that face at distance 0.
+            const float onFace = 1e-5f;
+            if (new Bounds(box.center, box.size - Vector3.one * (2f * onFace)).Contains(origin))
             {
                 return false;
             }
@@ -121,11 +123,11 @@ namespace UnityEngine
                 }
                 far = Mathf.Min(far, t2);
             }
-            if (near > far || near < 0f || near > maxDistance)
+            if (near > far || near < -onFace || near > maxDistance)
             {
                 return false;
             }
-            distance = near;
+            distance = Mathf.Max(near, 0f);
             normal = WorldNormal(localNormal);
             return true;
         }
