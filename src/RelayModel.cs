@@ -60,7 +60,8 @@ public class RelayModel
         if(File.Exists(modelInfoFile))
         {
             modelInfo = RelayModelInfo.FromFile(modelInfoFile);
-            return;
+            if (modelInfo != null)
+                return;
         }
         modelInfo = new RelayModelInfo(modelInfoFile);
     }

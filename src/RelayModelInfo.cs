@@ -28,7 +28,7 @@ public class RelayModelInfo
         {
             try
             {
-                BinaryFormatter bf = new BinaryFormatter();
+                BinaryFormatter bf = new BinaryFormatter { Binder = new BeamNetworking.AllowedTypesBinder() };
                 using (FileStream fs = File.OpenRead(path))
                 {
                     RelayModelInfo relayModelInfo = (RelayModelInfo)bf.Deserialize(fs);

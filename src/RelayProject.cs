@@ -213,7 +213,7 @@ public class RelayProject {
 
         try
         {
-            BinaryFormatter bf = new BinaryFormatter();
+            BinaryFormatter bf = new BinaryFormatter { Binder = new BeamNetworking.AllowedTypesBinder() };
             using (FileStream fs = File.OpenRead(sceneFile))
             {
                 RelayScene scene = (RelayScene)bf.Deserialize(fs);

@@ -14,7 +14,7 @@ namespace BeamNetworking
 
         public BFProtocol()
         {
-            bF = new BinaryFormatter();
+            bF = new BinaryFormatter { Binder = new AllowedTypesBinder() };
         }
 
         public override byte DeserializeByte(Stream din)

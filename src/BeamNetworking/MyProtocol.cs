@@ -14,7 +14,7 @@ namespace BeamNetworking
 
         public MyProtocol()
         {
-            bF = new BinaryFormatter();
+            bF = new BinaryFormatter { Binder = new AllowedTypesBinder() };
         }
 
         #region Deserialize Methods

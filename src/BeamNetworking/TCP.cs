@@ -328,7 +328,12 @@ namespace BeamNetworking
 				if(incoming.Length < TCP.headerLength)
 					return false;
 
-				timestampOfLastReceive = protocol.DeserializeInt (incoming);
+				int timestamp = protocol.DeserializeInt (incoming);
+				// Until the FetchTime reply gives the offset, the first frame's time stands for the
+				// server's clock, so a server whose clock runs behind does not seem silent.
+				if(timestampOfLastReceive == 0)
+					serverTimeOffset = timestamp - LocalTime;
+				timestampOfLastReceive = timestamp;
 				int length = protocol.DeserializeInt (incoming);
 				if(length < 1)
 					throw new InvalidDataException("Invalid command length: " + length);

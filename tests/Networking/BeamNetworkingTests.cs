@@ -5,6 +5,9 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading.Tasks;
 using BeamNetworking;
 using Tests.Support;
 using UnityEngine;
@@ -83,6 +86,57 @@ namespace Tests.Networking
             Sees(b, "joined:2");
             Sees(a, "entered:bob");
             Assert.Equal("1:ann,2:bob", b.Call<string>(M(nameof(Players))));
+        }
+
+        [Fact]
+        public void AClientStaysConnectedToAServerWhoseClockRunsBehindItsOwn()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            Task.Run(() => RelayWithClockBehind(listener.AcceptTcpClient(), server.Port));
+            var copy = new ProgramCopy("ann");
+            copies.Add(copy);
+            copy.Call(M(nameof(StartClient)), ((IPEndPoint)listener.LocalEndpoint).Port, "ann");
+            Sees(copy, "connected");
+            listener.Stop();
+        }
+
+        /// <summary>
+        /// Passes frames between a client and the server, the server's stamped 20 s earlier than its
+        /// clock, and each time reply (FetchTime) after the frame that follows it.
+        /// </summary>
+        static void RelayWithClockBehind(TcpClient client, int serverPort)
+        {
+            using var toServer = new TcpClient();
+            toServer.Connect(IPAddress.Loopback, serverPort);
+            client.GetStream().CopyToAsync(toServer.GetStream());
+            byte[] timeReply = null;
+            try
+            {
+                while (true)
+                {
+                    var frame = new byte[9];
+                    toServer.GetStream().ReadExactly(frame);
+                    Array.Resize(ref frame, 8 + BitConverter.ToInt32(frame, 4));
+                    toServer.GetStream().ReadExactly(frame, 9, frame.Length - 9);
+                    BitConverter.TryWriteBytes(frame.AsSpan(0, 4), BitConverter.ToInt32(frame, 0) - 1000000000 - 20000);
+                    if (frame[8] == CommandCode.FetchTime)
+                    {
+                        timeReply = frame;
+                        continue;
+                    }
+                    client.GetStream().Write(frame);
+                    if (timeReply != null)
+                    {
+                        client.GetStream().Write(timeReply);
+                        timeReply = null;
+                    }
+                }
+            }
+            catch (Exception)
+            {
+                client.Dispose();
+            }
         }
 
         [Fact]

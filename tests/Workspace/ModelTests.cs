@@ -31,6 +31,20 @@ namespace Tests.Workspace
         }
 
         [Fact]
+        public void AModelWhoseInfoFileCannotBeReadLoadsAtScaleOne()
+        {
+            string project = WriteProject("Harbour", "crane");
+            File.WriteAllText(Path.Combine(project, "Models", "crane", "info.rminfo"), "scale 2");
+            StartLocalSession();
+            Do("choose " + project, "click " + Select + "Open");
+            Assert.True(Host.RunUntil(() => Project() == "Harbour: crane"));
+
+            Do("click Canvas/MenuButton", "click " + Menu + "Tabs/Import");
+            Assert.Contains(Menu + "Import/List/Model(Clone)/Scale  input \"1\"", Do("show"));
+            Assert.Equal(Vector3.one, RelaySceneManager.instance.loadedModels.Single().GameObject.transform.localScale);
+        }
+
+        [Fact]
         public void AModelSpawnedFromTheModelListAppearsInBothScenesAndInTheSceneObjectList()
         {
             using var session = new Session();
