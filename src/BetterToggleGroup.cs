@@ -67,9 +67,10 @@ public class BetterToggleGroup : MonoBehaviour
 
 	public virtual void Select(Toggle toggle, bool forceEvent = false)
 	{
-		if(!toggle.isOn || forceEvent)
-			onValueChanged.Invoke();
+		bool changed = !toggle.isOn || forceEvent;
 		toggle.isOn = true;
+		if(changed)
+			onValueChanged.Invoke();
 	}
 
 	public virtual Toggle[] GetActiveToggles()

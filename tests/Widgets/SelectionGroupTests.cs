@@ -59,22 +59,22 @@ namespace Tests.UIWidgets
         }
 
         [Fact]
-        public void BetterToggleGroupSwitchesToTheClickedToggleAndRaisesItsEvent()
+        public void BetterToggleGroupSwitchesToTheClickedToggleAndRaisesItsEventOnTheNewSelection()
         {
             var holder = W.Object(canvas, "Group", false);
             var group = holder.AddComponent<BetterToggleGroup>();
             group.toggles = Toggles(holder.transform, 3);
             group.selectOnStart = 1;
-            group.onValueChanged.AddListener(() => raised.Add("changed"));
+            group.onValueChanged.AddListener(() => raised.Add("changed to " + group.GetCurrentSelection()));
             holder.SetActive(true);
             Assert.Contains("Canvas/Group/T1  toggle on", Show());
+            Assert.Equal("changed to 1", raised.Distinct().Single());
 
             raised.Clear();
             InputDevice.Execute("click Canvas/Group/T2");
             Assert.Contains("Canvas/Group/T1  toggle off", Show());
             Assert.Contains("Canvas/Group/T2  toggle on", Show());
-            Assert.Equal(2, group.GetCurrentSelection());
-            Assert.Equal(new[] { "changed" }, raised);
+            Assert.Equal(new[] { "changed to 2" }, raised);
         }
 
         [Fact]
