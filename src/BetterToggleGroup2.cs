@@ -61,7 +61,7 @@ public class BetterToggleGroup2 : MonoBehaviour
 
 	public virtual void Select(int toggle)
 	{
-		if(toggle > 0 && toggle < toggles.Count)
+		if(toggle >= 0 && toggle < toggles.Count)
 			Select(toggles[toggle]);
 	}
 

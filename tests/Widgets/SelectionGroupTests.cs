@@ -98,6 +98,18 @@ namespace Tests.UIWidgets
         }
 
         [Fact]
+        public void BetterToggleGroup2WithNoStartSelectionSelectsItsFirstToggle()
+        {
+            var holder = W.Object(canvas, "Group", false);
+            var group = holder.AddComponent<BetterToggleGroup2>();
+            group.toggles.AddRange(Toggles(holder.transform, 2));
+            holder.SetActive(true);
+            Host.RunFrame();
+            Assert.Contains("Canvas/Group/T0  toggle on \"option 0\" disabled", Show());
+            Assert.Contains("Canvas/Group/T1  toggle off", Show());
+        }
+
+        [Fact]
         public void AButtonWiredToToggleTriggerFlipsItsValueOnEachClick()
         {
             var button = W.Button(canvas, "Mute", "mute");
