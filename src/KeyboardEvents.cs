@@ -13,7 +13,7 @@ public class KeyboardEvents : MonoBehaviour
 
     public bool listening;
 
-    public Event e;
+    public Event e = new Event();
 
     private void Update()
     {

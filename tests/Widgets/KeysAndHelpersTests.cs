@@ -1,5 +1,6 @@
-// Key combos (from a prefab and made in code) and keystroke sequences typed on the input device, the runtime timer, coroutines
-// run from static code, and the test object instantiator's buttons.
+// Key combos (from a prefab and made in code) and keystroke sequences typed on the input device,
+// the logged key events, the runtime timer, coroutines run from static code, and the test object
+// instantiator's buttons.
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -51,6 +52,16 @@ namespace Tests.UIWidgets
 
             Keys("hold LeftAlt", "hold X", "release X", "release LeftAlt");
             Assert.Equal(new[] { "down", "held", "up" }, raised);
+        }
+
+        [Fact]
+        public void KeyboardEventsLogsTheKeyEventsOfEachFrame()
+        {
+            new GameObject("Keyboard").AddComponent<KeyboardEvents>();
+
+            Keys("key A");
+            Assert.True(Host.RunUntil(() => Host.Log.Length >= 2));
+            Assert.Equal(new[] { "Event:KeyDown KeyCode:A", "Event:KeyUp KeyCode:A" }, Host.Log);
         }
 
         [Fact]

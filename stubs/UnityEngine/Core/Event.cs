@@ -64,6 +64,12 @@ namespace UnityEngine
             type = EventType.Used;
         }
 
+        /// <summary>The event's type and key, as a log line shows them.</summary>
+        public override string ToString()
+        {
+            return $"Event:{type} KeyCode:{keyCode}";
+        }
+
         /// <summary>A key-down event from a key string: a single character ("a", "*"), a keypad key ("[5]", "[.]", "[enter]") or a KeyCode name ("backspace").</summary>
         public static Event KeyboardEvent(string key)
         {
