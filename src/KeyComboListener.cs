@@ -65,7 +65,7 @@ public class KeyComboListener : MonoBehaviour
                 }
             }
 
-            foreach (KeyCombo keyCombo in keyCombos)
+            foreach (KeyCombo keyCombo in new List<KeyCombo>(keyCombos))
             {
                 if (keyCombo.keyComboListener == null)
                 {

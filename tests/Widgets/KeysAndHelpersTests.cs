@@ -55,6 +55,18 @@ namespace Tests.UIWidgets
         }
 
         [Fact]
+        public void AKeyComboThatQuitsOnItsPressLeavesTheOthersOnTheSameKeysListening()
+        {
+            var once = new KeyCombo(new List<KeyCode> { KeyCode.LeftAlt, KeyCode.X });
+            var always = new KeyCombo(new List<KeyCode> { KeyCode.LeftAlt, KeyCode.X });
+            once.OnKeyComboDown.AddListener(() => { raised.Add("once"); once.Quit(); });
+            always.OnKeyComboDown.AddListener(() => raised.Add("always"));
+
+            Keys("hold LeftAlt", "hold X", "release X", "hold X", "release X", "release LeftAlt");
+            Assert.Equal(new[] { "once", "always", "always" }, raised);
+        }
+
+        [Fact]
         public void KeyboardEventsLogsTheKeyEventsOfEachFrame()
         {
             new GameObject("Keyboard").AddComponent<KeyboardEvents>();
