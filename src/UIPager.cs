@@ -213,13 +213,19 @@ public class UIPager : MonoBehaviour
     protected virtual void Start()
     {
         // awake is already set if OnEnable's OpenPage ran first; this covers a page whose
-        // serialized open was true, where that OpenPage did nothing.
+        // serialized open was true, where that OpenPage did nothing, so its sub-pages are also
+        // registered here while it is open.
         if (!awake)
         {
             awake = true;
             if (subPages != null && subPages.Count > 0 && startingSubPage >= 0 && startingSubPage < subPages.Count)
             {
                 OpenSubPage(startingSubPage);
+            }
+
+            if (open && subPages != null && subPages.Count > 0)
+            {
+                RegisterSubPages(true);
             }
         }
     }

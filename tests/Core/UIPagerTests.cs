@@ -7,12 +7,15 @@ namespace Tests.Core
 {
     public class UIPagerTests : PlayerTest
     {
-        [Fact]
-        public void OpeningAPageOpensItsFirstSubPageAndClosingEachAdvancesUntilTheParentCloses()
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void OpeningAPageOpensItsFirstSubPageAndClosingEachAdvancesUntilTheParentCloses(bool savedOpen)
         {
             var parent = new GameObject("menu");
             parent.SetActive(false);
             var menu = parent.AddComponent<UIPager>();
+            Inspector.Set(menu, "open", savedOpen);
             var pages = new UIPager[3];
             for (int i = 0; i < pages.Length; i++)
             {
@@ -23,7 +26,15 @@ namespace Tests.Core
                 menu.subPages.Add(pages[i]);
             }
 
-            menu.Open = true;
+            // A page saved open is opened by activating its object; its Start opens the first sub-page.
+            if (savedOpen)
+            {
+                parent.SetActive(true);
+            }
+            else
+            {
+                menu.Open = true;
+            }
             Host.RunFrame();
             Assert.True(parent.activeSelf);
             Assert.Equal(0, menu.currentSubPage);
