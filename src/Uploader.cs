@@ -19,7 +19,7 @@ public class Uploader : MonoBehaviour
         form.AddBinaryData("fileToUpload", bytes, s, "text/txt");
         UnityWebRequest www = UnityWebRequest.Post(uploadAddress, form);
         yield return www.SendWebRequest();
-        if (www.isNetworkError)
+        if (www.isNetworkError || www.isHttpError)
         {
             Debug.Log(www.error);
         }

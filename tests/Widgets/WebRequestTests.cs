@@ -1,5 +1,6 @@
 // Uploader and ObjFromStream pointed at a server on this machine: a file of the user's posted as
-// fileToUpload, and a refused connection reported; an OBJ served here built into its object.
+// fileToUpload, a server error and a refused connection reported; an OBJ served here built into
+// its object.
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -15,8 +16,8 @@ namespace Tests.UIWidgets
 {
     public class WebRequestTests : PlayerTest
     {
-        /// <summary>A server on a free port of this machine answering each request with the body given; its address ends with a slash.</summary>
-        static HttpListener Serve(string answer, out string address, TaskCompletionSource<string> received = null)
+        /// <summary>A server on a free port of this machine answering each request with the body and status given; its address ends with a slash.</summary>
+        static HttpListener Serve(string answer, out string address, TaskCompletionSource<string> received = null, int status = 200)
         {
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
@@ -29,6 +30,7 @@ namespace Tests.UIWidgets
                 var context = server.GetContext();
                 received?.SetResult(new StreamReader(context.Request.InputStream).ReadToEnd());
                 byte[] body = Encoding.UTF8.GetBytes(answer);
+                context.Response.StatusCode = status;
                 context.Response.OutputStream.Write(body, 0, body.Length);
                 context.Response.Close();
             });
@@ -36,7 +38,7 @@ namespace Tests.UIWidgets
         }
 
         [Fact]
-        public void UploaderPostsTheFileAsFileToUploadAndReportsARefusedConnection()
+        public void UploaderPostsTheFileAsFileToUploadAndReportsAServerErrorAndARefusedConnection()
         {
             var received = new TaskCompletionSource<string>();
             using var server = Serve("", out string address, received);
@@ -56,6 +58,12 @@ namespace Tests.UIWidgets
             uploader.StartCoroutine(uploader.Upload(file));
             Assert.True(Host.RunUntil(() => Host.Log.Length == logged + 2));
             Assert.Contains("refused", Host.Log.Last());
+
+            using var failing = Serve("", out address, status: 500);
+            uploader.uploadAddress = address + "index.php";
+            uploader.StartCoroutine(uploader.Upload(file));
+            Assert.True(Host.RunUntil(() => Host.Log.Length == logged + 4));
+            Assert.Equal("HTTP/1.1 500 Internal Server Error", Host.Log.Last());
         }
 
         [Fact]

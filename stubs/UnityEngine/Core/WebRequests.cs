@@ -1,7 +1,8 @@
 // Stand-in for UnityEngine's web requests (Unity engine stand-in, see README.md): WWWForm, the
 // older WWW (file and http URLs, yieldable, text and a PNG texture) and
 // UnityEngine.Networking.UnityWebRequest (Post of a form, SendWebRequest yieldable, network
-// errors). Requests go out through HttpClient; a WWW of a file URL reads the file at once.
+// and HTTP errors). Requests go out through HttpClient; a WWW of a file URL reads the
+// file at once.
 using System;
 using System.IO;
 using System.Net.Http;
@@ -92,6 +93,9 @@ namespace UnityEngine.Networking
         /// <summary>True when the server could not be reached.</summary>
         public bool isNetworkError { get; private set; }
 
+        /// <summary>True when the server answered with an error status (400 and above).</summary>
+        public bool isHttpError { get; private set; }
+
         public string error { get; private set; }
 
         /// <summary>Sends the request; the operation is done (on the frame loop when sent from it) once the answer or the failure is in.</summary>
@@ -106,7 +110,12 @@ namespace UnityEngine.Networking
         {
             try
             {
-                (await WWW.client.PostAsync(url, body)).Dispose();
+                using var response = await WWW.client.PostAsync(url, body);
+                if ((int)response.StatusCode >= 400)
+                {
+                    isHttpError = true;
+                    error = $"HTTP/{response.Version} {(int)response.StatusCode} {response.ReasonPhrase}";
+                }
             }
             catch (HttpRequestException e)
             {
