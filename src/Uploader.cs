@@ -27,5 +27,6 @@ public class Uploader : MonoBehaviour
         {
             Debug.Log("Uploaded");
         }
+        www.Dispose();
     }
 }

@@ -1,7 +1,7 @@
 // Stand-in for UnityEngine's web requests (Unity engine stand-in, see README.md): WWWForm, the
 // older WWW (file and http URLs, yieldable, text and a PNG texture) and
 // UnityEngine.Networking.UnityWebRequest (Post of a form, SendWebRequest yieldable, network
-// and HTTP errors). Requests go out through HttpClient; a WWW of a file URL reads the
+// and HTTP errors, Dispose). Requests go out through HttpClient; a WWW of a file URL reads the
 // file at once.
 using System;
 using System.IO;
@@ -74,7 +74,7 @@ namespace UnityEngine.Networking
     {
     }
 
-    public class UnityWebRequest
+    public class UnityWebRequest : IDisposable
     {
         readonly string url;
         readonly HttpContent body;
@@ -123,6 +123,11 @@ namespace UnityEngine.Networking
                 error = e.Message;
             }
             operation.Complete();
+        }
+
+        public void Dispose()
+        {
+            body.Dispose();
         }
     }
 }
