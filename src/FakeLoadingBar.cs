@@ -67,7 +67,7 @@ public class FakeLoadingBar : MonoBehaviour
         while (progress < 1f)
         {
             elapsedTime += Time.deltaTime;
-            progress = elapsedTime / time;
+            progress = Mathf.Min(elapsedTime / time, 1f);
             fillBar.transform.localScale = new Vector3(progress, 1f, 1f);
             yield return null;
         }
