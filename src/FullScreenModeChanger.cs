@@ -46,7 +46,9 @@ public class FullScreenModeChanger : MonoBehaviour
     
     public void ToggleMaximized() 
     {
-        Screen.SetResolution(Screen.currentResolution.width, Screen.currentResolution.height, FullScreenMode.Windowed);
+        FullScreenMode m = Screen.fullScreenMode == FullScreenMode.MaximizedWindow ? FullScreenMode.Windowed : FullScreenMode.MaximizedWindow;
+
+        Screen.SetResolution(Screen.currentResolution.width, Screen.currentResolution.height, m);
     }
 
     public void SetFullScreenMode(int mode) 
