@@ -18,6 +18,7 @@ using UnityEngine.EventSystems;
 public class CanvasSampleOpenFileImage : MonoBehaviour, IPointerDownHandler
 {
     public RawImage output;
+    private Texture2D loadedTexture;
 
     public void OnPointerDown (PointerEventData eventData)
     {
@@ -44,6 +45,10 @@ public class CanvasSampleOpenFileImage : MonoBehaviour, IPointerDownHandler
     {
         var loader = new WWW(url);
         yield return loader;
-        output.texture = loader.texture;
+        if (loadedTexture != null)
+        {
+            Destroy(loadedTexture);
+        }
+        output.texture = loadedTexture = loader.texture;
     }
 }
