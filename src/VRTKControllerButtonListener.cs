@@ -41,7 +41,7 @@ public class VRTKControllerButtonListener : MonoBehaviour {
 
     IEnumerator WaitAndListen()
     {
-        while (listened.Count == 0)
+        while (listened.Count < 2)
         {
             yield return new WaitForEndOfFrame();
             Listen();
@@ -63,7 +63,7 @@ public class VRTKControllerButtonListener : MonoBehaviour {
             {
                 if (listened.Contains(ce))
                 {
-                    return;
+                    continue;
                 }
                 foreach (ButtonListener bl in buttonListeners)
                 {

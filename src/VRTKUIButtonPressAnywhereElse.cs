@@ -22,9 +22,9 @@ public class VRTKUIButtonPressAnywhereElse : MonoBehaviour {
         Unlisten(); //Unhook
     }
 
-    IEnumerator WaitAndListen() //Will keep checking for the existance of the controllers till we find one
+    IEnumerator WaitAndListen() //Will keep checking for the existance of the controllers till we find both
     {
-        while (listened.Count == 0)
+        while (listened.Count < 2)
         {
             yield return new WaitForEndOfFrame();
             Listen();
@@ -42,7 +42,7 @@ public class VRTKUIButtonPressAnywhereElse : MonoBehaviour {
                 VRTK_ControllerEvents controller = controllerPair.GetComponentInChildren<VRTK_ControllerEvents>(); //Fetch handles to the controller components
                 if (controller != null)
                 {
-                    if(listened.Contains(controller)) { return; } //Already listened to (don't need to relisten)
+                    if(listened.Contains(controller)) { continue; } //Already listened to (don't need to relisten)
                     foreach (VRTK_ControllerEvents.ButtonAlias button in buttons)
                     {
                         controller.SubscribeToButtonAliasEvent(button, true, OnControllerButtonPressed);

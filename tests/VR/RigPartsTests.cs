@@ -89,6 +89,27 @@ namespace Tests.VR
         }
 
         [Fact]
+        public void TheListenersAlsoHearAControllerThatComesUpAfterTheOther()
+        {
+            Alias.SetActive(false);
+            var listener = new GameObject("Listener").AddComponent<VRTKControllerButtonListener>();
+            var listened = new ButtonListener { buttonAlias = VRTK_ControllerEvents.ButtonAlias.TriggerPress, startEvent = true, buttonPressed = new ControllerInteractionEvent() };
+            int triggers = 0;
+            listened.buttonPressed.AddListener((sender, e) => triggers++);
+            listener.buttonListeners.Add(listened);
+            var popup = new GameObject("Popup").AddComponent<VRTKUIButtonPressAnywhereElse>();
+            int dismissed = 0;
+            popup.ControllerInteractedWithNotMe.AddListener(() => dismissed++);
+            Host.RunFrames(2);
+            Alias.SetActive(true);
+            Host.RunFrames(2);
+
+            Tap(KeyCode.Mouse0);
+            Assert.Equal(1, triggers);
+            Assert.Equal(1, dismissed);
+        }
+
+        [Fact]
         public void OnTheFlatSimulatorControlZoomsTheCameraAndMShowsTheControlHints()
         {
             var flat = SimulatorRig.Build(manager, "PSimulator", typeof(SDK_PSimInputSimulator), typeof(SimulatorController));
