@@ -293,7 +293,8 @@ public class VRTKUIManager : MonoBehaviour
                     for (int i = 0; i < itemCopy.Count; i++)
                     {
                         VRTKUIItem uItem = itemCopy[i];
-                        CloseItem(uItem); //This should = same a uItem.gameObject.SetActive(false) (and its OnDisable!)
+                        CloseItem(uItem); //Drop it from the state list, then hide it (its OnDisable finds it closed already)
+                        uItem.gameObject.SetActive(false);
                     }
 
                 }

@@ -29,5 +29,30 @@ namespace Tests.VR
             Assert.True(controllerEvents.enabled);
             Assert.Equal(CursorLockMode.Locked, Cursor.lockState);
         }
+
+        [Fact]
+        public void AForceFocusWorldSpaceItemHidesTheItemsOpenBeforeIt()
+        {
+            UnityEngine.StandIn.Host.RunFrames(2);
+            var open = WorldSpaceItem("Help", false);
+            var focused = WorldSpaceItem("Step", true);
+
+            open.SetActive(true);
+            focused.SetActive(true);
+            Assert.False(open.activeSelf);
+            Assert.True(focused.activeSelf);
+            Assert.Equal(new[] { focused.GetComponent<VRTKUIItem>() }, VRTKUIManager.instance.worldSpaceItems);
+        }
+
+        static GameObject WorldSpaceItem(string name, bool forceFocus)
+        {
+            var item = new GameObject(name, typeof(RectTransform));
+            item.SetActive(false);
+            item.transform.SetParent(VRTKUIManager.instance.worldSpaceCanvas.transform, false);
+            var uiItem = item.AddComponent<VRTKUIItem>();
+            uiItem.location = VRTKUIItemLocation.WorldSpace;
+            uiItem.forceFocus = forceFocus;
+            return item;
+        }
     }
 }
