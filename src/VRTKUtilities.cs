@@ -66,7 +66,7 @@ public static class VRTKUtilities
     public static Vector3 TrueClosestPoint(this Collider c,Vector3 position)
     {
         RaycastHit rh;
-        Physics.Raycast(c.transform.position, (Vector3.zero - (position - c.transform.position).normalized), out rh);
+        c.Raycast(new Ray(position, c.transform.position - position), out rh, Mathf.Infinity);
         return rh.point;
     }
     #endregion

@@ -110,6 +110,16 @@ namespace Tests.VR
         }
 
         [Fact]
+        public void TheTrueClosestPointOfAColliderIsOnItsSideFacingThePoint()
+        {
+            var box = Box(new Vector3(50f, 0f, 0f)).GetComponent<BoxCollider>();
+            Box(new Vector3(50f, 0f, -3f));
+
+            var point = box.TrueClosestPoint(new Vector3(50f, 0f, 3f));
+            Assert.True(point == new Vector3(50f, 0f, 0.05f), point.ToString());
+        }
+
+        [Fact]
         public void OnTheFlatSimulatorControlZoomsTheCameraAndMShowsTheControlHints()
         {
             var flat = SimulatorRig.Build(manager, "PSimulator", typeof(SDK_PSimInputSimulator), typeof(SimulatorController));

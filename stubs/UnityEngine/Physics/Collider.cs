@@ -60,6 +60,18 @@ namespace UnityEngine
             return false;
         }
 
+        /// <summary>A ray against this collider alone.</summary>
+        public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
+        {
+            hitInfo = default;
+            if (!Live || !Raycast(ray, maxDistance, out var distance, out var normal))
+            {
+                return false;
+            }
+            hitInfo = new RaycastHit { m_Point = ray.GetPoint(distance), m_Normal = normal, m_Distance = distance, m_Collider = this };
+            return true;
+        }
+
         /// <summary>The distance along the (unit) ray to the shape's surface, with the world normal there.</summary>
         internal virtual bool Raycast(Ray ray, float maxDistance, out float distance, out Vector3 normal)
         {
