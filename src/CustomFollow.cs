@@ -118,9 +118,6 @@ public class CustomFollow : MonoBehaviour
     )]
     public float maxAllowedPerFrameSizeDifference = 0.003f;
 
-    [Header("Follow Settings")]
-
-    
     public enum FollowMoment
     {
         Manual      = 0x0,
@@ -131,6 +128,8 @@ public class CustomFollow : MonoBehaviour
         OnPreRender = 0x5,
         OnPreCull   = 0x6,
     }
+
+    [Header("Follow Settings")]
 
     [Tooltip(
         "The moment at which to follow."

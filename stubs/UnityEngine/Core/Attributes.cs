@@ -18,6 +18,7 @@ namespace UnityEngine
     {
     }
 
+    [AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = true)]
     public class HeaderAttribute : PropertyAttribute
     {
         public readonly string header;
