@@ -41,7 +41,7 @@ public class CustomFollowInputController : MonoBehaviour
 
             if (allowDistanceChange) 
             {
-                float newDistance = customFollow.offsetDistance - (Input.mouseScrollDelta.y * 0.05f);
+                float newDistance = customFollow.offsetDistance - (Input.mouseScrollDelta.y * scrollMultiplier);
                 newDistance = Mathf.Clamp(newDistance, distanceMinMax.x, distanceMinMax.y);
                 customFollow.offsetDistance = newDistance;
             }

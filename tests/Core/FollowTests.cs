@@ -77,7 +77,7 @@ namespace Tests.Core
             Host.RunFrame();
 
             Assert.Equal(new Vector2(-8 * 0.5f * 0.25f, 20 * 0.5f * 0.75f), follow.directionAngles);
-            Assert.Equal(1.2f, follow.offsetDistance, 4);
+            Assert.Equal(1f + 4 * input.scrollMultiplier, follow.offsetDistance, 4);
             Assert.Equal(CursorLockMode.Confined, Cursor.lockState);
         }
 
