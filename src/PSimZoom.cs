@@ -142,7 +142,7 @@ public class PSimZoom : MonoBehaviour
     protected virtual void UpdateFOV()
     {
         float startFOV = zoomMode ? zoomFOV : standardFOV;
-        simulatorCamera.fieldOfView = Mathf.MoveTowards(simulatorCamera.fieldOfView, startFOV, zoomTransitionSpeed);
+        simulatorCamera.fieldOfView = Mathf.MoveTowards(simulatorCamera.fieldOfView, startFOV, zoomTransitionSpeed * Time.deltaTime);
     }
     #endregion
     #endregion

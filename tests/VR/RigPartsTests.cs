@@ -136,17 +136,15 @@ namespace Tests.VR
 
             Tap(KeyCode.LeftControl);
             InputState.Scroll(1);
-            Host.RunFor(1f);
+            Assert.True(Host.RunUntil(() => camera.fieldOfView == 50f));
             Assert.True(zoom.zoomMode);
             Assert.Equal(0.35f, camera.transform.localPosition.z, 3);
-            Assert.Equal(50f, camera.fieldOfView);
             Tap(KeyCode.M);
             Assert.Contains("Increase/Decrease Zoom", tips.hintText.text);
 
             Tap(KeyCode.LeftControl);
-            Host.RunFor(1f);
+            Assert.True(Host.RunUntil(() => camera.fieldOfView == fieldOfView));
             Assert.Equal(0f, camera.transform.localPosition.z, 3);
-            Assert.Equal(fieldOfView, camera.fieldOfView);
             Assert.Contains("Sprint Modifier: <b>LeftShift</b>", tips.hintText.text);
         }
     }
