@@ -89,6 +89,37 @@ namespace Tests.VR
         }
 
         [Fact]
+        public void TheListenersAlsoHearAControllerThatComesUpAfterTheOther()
+        {
+            Alias.SetActive(false);
+            var listener = new GameObject("Listener").AddComponent<VRTKControllerButtonListener>();
+            var listened = new ButtonListener { buttonAlias = VRTK_ControllerEvents.ButtonAlias.TriggerPress, startEvent = true, buttonPressed = new ControllerInteractionEvent() };
+            int triggers = 0;
+            listened.buttonPressed.AddListener((sender, e) => triggers++);
+            listener.buttonListeners.Add(listened);
+            var popup = new GameObject("Popup").AddComponent<VRTKUIButtonPressAnywhereElse>();
+            int dismissed = 0;
+            popup.ControllerInteractedWithNotMe.AddListener(() => dismissed++);
+            Host.RunFrames(2);
+            Alias.SetActive(true);
+            Host.RunFrames(2);
+
+            Tap(KeyCode.Mouse0);
+            Assert.Equal(1, triggers);
+            Assert.Equal(1, dismissed);
+        }
+
+        [Fact]
+        public void TheTrueClosestPointOfAColliderIsOnItsSideFacingThePoint()
+        {
+            var box = Box(new Vector3(50f, 0f, 0f)).GetComponent<BoxCollider>();
+            Box(new Vector3(50f, 0f, -3f));
+
+            var point = box.TrueClosestPoint(new Vector3(50f, 0f, 3f));
+            Assert.True(point == new Vector3(50f, 0f, 0.05f), point.ToString());
+        }
+
+        [Fact]
         public void OnTheFlatSimulatorControlZoomsTheCameraAndMShowsTheControlHints()
         {
             var flat = SimulatorRig.Build(manager, "PSimulator", typeof(SDK_PSimInputSimulator), typeof(SimulatorController));
@@ -105,17 +136,15 @@ namespace Tests.VR
 
             Tap(KeyCode.LeftControl);
             InputState.Scroll(1);
-            Host.RunFor(1f);
+            Assert.True(Host.RunUntil(() => camera.fieldOfView == 50f));
             Assert.True(zoom.zoomMode);
             Assert.Equal(0.35f, camera.transform.localPosition.z, 3);
-            Assert.Equal(50f, camera.fieldOfView);
             Tap(KeyCode.M);
             Assert.Contains("Increase/Decrease Zoom", tips.hintText.text);
 
             Tap(KeyCode.LeftControl);
-            Host.RunFor(1f);
+            Assert.True(Host.RunUntil(() => camera.fieldOfView == fieldOfView));
             Assert.Equal(0f, camera.transform.localPosition.z, 3);
-            Assert.Equal(fieldOfView, camera.fieldOfView);
             Assert.Contains("Sprint Modifier: <b>LeftShift</b>", tips.hintText.text);
         }
     }
