@@ -432,8 +432,6 @@ public class SuperDropZone : VRTK_SnapDropZone
             Statuses[interactableObject].isBeingSnapped = true;
             Statuses[interactableObject].isSnapped = true;
 
-            if (DropZoneIsFull()) isSnapped = true;
-
             OnObjectDroppedInDropZone(SetSnapDropZoneEvent(interactableObject.gameObject));
             if (!SharedMethods.AddListValue(CurrentSnappedObjects, interactableObject, true))
             {
@@ -444,6 +442,9 @@ public class SuperDropZone : VRTK_SnapDropZone
                 interactableObject.transform.parent = previousParent;
                 interactableObject.isKinematic = previousKinematic;
             }
+
+            if (DropZoneIsFull()) isSnapped = true;
+
             if (cloneNewOnUnsnap)
             {
                 CreatePermanentClone();

@@ -36,6 +36,19 @@ namespace Tests.VR
             Host.RunFrames(2);
         }
 
+        /// <summary>A box at the hand, which the hand takes a step forward into the zone there and lets go of.</summary>
+        static InteractableObject SnappedByHand()
+        {
+            var box = Body(Hand.position);
+            Host.RunFrames(2);
+            Tap(KeyCode.F);
+            Walk(Vector3.forward * 0.9f);
+            Tap(KeyCode.F);
+            Host.RunFrames(2);
+            Assert.True(box.IsInSnapDropZone());
+            return box;
+        }
+
         [Fact]
         public void AnObjectReleasedOverTheZoneSnapsInAndUnsnapsWhenGrabbedOutWhileTheZoneHighlightsAndReports()
         {
@@ -65,6 +78,17 @@ namespace Tests.VR
             Assert.False(box.IsInSnapDropZone());
             Assert.Empty(zone.CurrentSnappedObjects);
             Assert.Equal(new[] { "entered", "snapped", "unsnapped", "entered", "exited" }, events);
+        }
+
+        [Fact]
+        public void AnAlwaysHighlightedZoneHidesItsHighlightWhileAnObjectIsSnappedIn()
+        {
+            Host.RunFrames(2);
+            var zone = Zone(Hand.position + Vector3.forward, true);
+            zone.highlightAlwaysActive = true;
+            var outline = zone.transform.Find("HighlightContainer/HighlightObject").gameObject;
+            SnappedByHand();
+            Assert.False(outline.activeSelf);
         }
 
         [Fact]
