@@ -222,6 +222,7 @@ public class SuperDropZone : VRTK_SnapDropZone
         foreach( VRTK_InteractableObject io in new List<VRTK_InteractableObject>(CurrentSnappedObjects))
         {
             io.gameObject.SetActive(true);
+            CurrentSnappedObjects.Remove(io);
             ForceSnap(io);
         }
         skipTransition = false;
@@ -464,7 +465,7 @@ public class SuperDropZone : VRTK_SnapDropZone
 
                 if (!Application.isPlaying || skipTransition)
                 {
-                    CompleteSnap(interactableObject, highlightContainer, newScale);
+                    CompleteSnap(interactableObject, targetSettings, newScale);
                 }
                 else
                 {

@@ -8,7 +8,7 @@ namespace Tests.VR
 {
     public class DropZoneTests : RigTest
     {
-        static SuperDropZone Zone(Vector3 position, bool snapObjects)
+        static SuperDropZone Zone(Vector3 position, bool snapObjects, params VRTK_InteractableObject[] snapped)
         {
             var zoneObject = new GameObject("Zone");
             zoneObject.SetActive(false);
@@ -19,6 +19,7 @@ namespace Tests.VR
             var zone = zoneObject.AddComponent<SuperDropZone>();
             zone.snapObjects = snapObjects;
             zone.highlightObjectPrefab = new GameObject("Outline");
+            zone.CurrentSnappedObjects.AddRange(snapped);
             zoneObject.SetActive(true);
             return zone;
         }
@@ -89,6 +90,20 @@ namespace Tests.VR
             var outline = zone.transform.Find("HighlightContainer/HighlightObject").gameObject;
             SnappedByHand();
             Assert.False(outline.activeSelf);
+        }
+
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void AnObjectSavedAsSnappedIsSnappedInAtStartToTheCentreOrWhereItLiesWithoutSnapping(bool snapObjects)
+        {
+            var centre = new Vector3(0f, 1f, 2f);
+            var box = Body(centre + Vector3.right * 0.1f);
+            var zone = Zone(centre, snapObjects, box);
+            Host.RunFrames(2);
+            Assert.True(box.IsInSnapDropZone());
+            Assert.Equal(new[] { box }, zone.CurrentSnappedObjects);
+            Assert.Equal(snapObjects ? centre : centre + Vector3.right * 0.1f, box.transform.position);
         }
 
         [Fact]
