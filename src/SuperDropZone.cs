@@ -268,6 +268,11 @@ public class SuperDropZone : VRTK_SnapDropZone
             {
                 StopCoroutine(status.checkCanSnapRoutine);
             }
+            if (status.checkCanUnsnapRoutine != null)
+            {
+                StopCoroutine(status.checkCanUnsnapRoutine);
+                status.checkCanUnsnapRoutine = null;
+            }
         }
         if (overridePreviousStateAtEndOfFrameRoutine != null)
         {
@@ -320,6 +325,7 @@ public class SuperDropZone : VRTK_SnapDropZone
             if (Statuses[io].checkCanUnsnapRoutine != null)
             {
                 StopCoroutine(Statuses[io].checkCanUnsnapRoutine);
+                Statuses[io].checkCanUnsnapRoutine = null;
             }
             CheckCanSnap(io);
         }
@@ -735,7 +741,7 @@ public class SuperDropZone : VRTK_SnapDropZone
                     }
                     else
                     {
-                        if (unsnapOnExit)
+                        if (unsnapOnExit && Statuses[io].checkCanUnsnapRoutine == null)
                             Statuses[io].checkCanUnsnapRoutine = StartCoroutine(WaitToCheckCanUnsnap(io, unsnapTimeAfterExit));
                     }
                 }
@@ -859,6 +865,7 @@ public class SuperDropZone : VRTK_SnapDropZone
     protected virtual IEnumerator WaitToCheckCanUnsnap(VRTK_InteractableObject interactableObject, float duration)
     {
         yield return new WaitForSeconds(duration);
+        if (Statuses.ContainsKey(interactableObject)) Statuses[interactableObject].checkCanUnsnapRoutine = null;
         CheckCanUnsnap(interactableObject);
         yield break;
     }

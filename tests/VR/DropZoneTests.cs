@@ -107,6 +107,25 @@ namespace Tests.VR
         }
 
         [Fact]
+        public void WithUnsnapOnExitAnObjectPushedOutOfTheZoneIsLetGoOnlyIfItStaysOut()
+        {
+            Host.RunFrames(2);
+            var zone = Zone(Hand.position + Vector3.forward, true);
+            zone.unsnapOnExit = true;
+            var box = SnappedByHand();
+
+            box.transform.position += Vector3.up;
+            Host.RunFor(zone.unsnapTimeAfterExit / 2);
+            box.transform.position -= Vector3.up;
+            Host.RunFor(zone.unsnapTimeAfterExit);
+            Assert.True(box.IsInSnapDropZone());
+
+            box.transform.position += Vector3.up;
+            Assert.True(Host.RunUntil(() => !box.IsInSnapDropZone()));
+            Assert.Empty(zone.CurrentSnappedObjects);
+        }
+
+        [Fact]
         public void WithoutSnappingTheZoneHoldsSeveralObjectsWhereTheyAreDroppedAndLetsGoOfOneThatIsDeactivated()
         {
             Host.RunFrames(2);
