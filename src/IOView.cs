@@ -53,6 +53,10 @@ public class IOView : MonoBehaviourBeam, IOnBeamViewOwnerChange, IBeamViewCallba
 
         // Start Listening for Interactable Object Events
         ListenToInteractableObject(true);
+
+        // If tracking was suspended while disabled: Wait again to resume it
+        if (resumeConditions.Count > 0)
+            trackingCoroutine = StartCoroutine(WaitToResumeTracking(resumeConditions[0]));
     }
 
     void Start ()
@@ -72,6 +76,13 @@ public class IOView : MonoBehaviourBeam, IOnBeamViewOwnerChange, IBeamViewCallba
     {
         // Stop Listening for Interactable Object Events
         ListenToInteractableObject(false);
+
+        // Stop waiting to resume tracking [OnEnable waits again]
+        if (trackingCoroutine != null)
+        {
+            StopCoroutine(trackingCoroutine);
+            trackingCoroutine = null;
+        }
 
         beamView.RemoveCallbackTarget(this);
         BeamNetwork.RemoveCallbackTarget(this);
