@@ -501,8 +501,12 @@ public class IOView : MonoBehaviourBeam, IOnBeamViewOwnerChange, IBeamViewCallba
         if (debugging)
             Debug.Log(interactableObject.name + " - Snap not confirmed", this);
 
-        // Unsnap interactableObject
-        interactableObject.GetStoredSnapDropZone().ForceUnsnap();
+        // Unsnap interactableObject [If still snapped]
+        VRTK_SnapDropZone snapDropZone = interactableObject.IsInSnapDropZone() ? interactableObject.GetStoredSnapDropZone() : null;
+        if (snapDropZone is SuperDropZone)
+            ((SuperDropZone)snapDropZone).ForceUnsnap(interactableObject);
+        else if (snapDropZone != null)
+            snapDropZone.ForceUnsnap();
     }
 
     #endregion - State Options -
