@@ -53,6 +53,10 @@ public class IOView : MonoBehaviourBeam, IOnBeamViewOwnerChange, IBeamViewCallba
 
         // Start Listening for Interactable Object Events
         ListenToInteractableObject(true);
+
+        // If tracking was suspended while disabled: Wait again to resume it
+        if (resumeConditions.Count > 0)
+            trackingCoroutine = StartCoroutine(WaitToResumeTracking(resumeConditions[0]));
     }
 
     void Start ()
@@ -72,6 +76,13 @@ public class IOView : MonoBehaviourBeam, IOnBeamViewOwnerChange, IBeamViewCallba
     {
         // Stop Listening for Interactable Object Events
         ListenToInteractableObject(false);
+
+        // Stop waiting to resume tracking [OnEnable waits again]
+        if (trackingCoroutine != null)
+        {
+            StopCoroutine(trackingCoroutine);
+            trackingCoroutine = null;
+        }
 
         beamView.RemoveCallbackTarget(this);
         BeamNetwork.RemoveCallbackTarget(this);
@@ -490,8 +501,12 @@ public class IOView : MonoBehaviourBeam, IOnBeamViewOwnerChange, IBeamViewCallba
         if (debugging)
             Debug.Log(interactableObject.name + " - Snap not confirmed", this);
 
-        // Unsnap interactableObject
-        interactableObject.GetStoredSnapDropZone().ForceUnsnap();
+        // Unsnap interactableObject [If still snapped]
+        VRTK_SnapDropZone snapDropZone = interactableObject.IsInSnapDropZone() ? interactableObject.GetStoredSnapDropZone() : null;
+        if (snapDropZone is SuperDropZone)
+            ((SuperDropZone)snapDropZone).ForceUnsnap(interactableObject);
+        else if (snapDropZone != null)
+            snapDropZone.ForceUnsnap();
     }
 
     #endregion - State Options -

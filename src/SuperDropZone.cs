@@ -222,6 +222,7 @@ public class SuperDropZone : VRTK_SnapDropZone
         foreach( VRTK_InteractableObject io in new List<VRTK_InteractableObject>(CurrentSnappedObjects))
         {
             io.gameObject.SetActive(true);
+            CurrentSnappedObjects.Remove(io);
             ForceSnap(io);
         }
         skipTransition = false;
@@ -266,6 +267,11 @@ public class SuperDropZone : VRTK_SnapDropZone
             if (status.checkCanSnapRoutine != null)
             {
                 StopCoroutine(status.checkCanSnapRoutine);
+            }
+            if (status.checkCanUnsnapRoutine != null)
+            {
+                StopCoroutine(status.checkCanUnsnapRoutine);
+                status.checkCanUnsnapRoutine = null;
             }
         }
         if (overridePreviousStateAtEndOfFrameRoutine != null)
@@ -319,6 +325,7 @@ public class SuperDropZone : VRTK_SnapDropZone
             if (Statuses[io].checkCanUnsnapRoutine != null)
             {
                 StopCoroutine(Statuses[io].checkCanUnsnapRoutine);
+                Statuses[io].checkCanUnsnapRoutine = null;
             }
             CheckCanSnap(io);
         }
@@ -432,8 +439,6 @@ public class SuperDropZone : VRTK_SnapDropZone
             Statuses[interactableObject].isBeingSnapped = true;
             Statuses[interactableObject].isSnapped = true;
 
-            if (DropZoneIsFull()) isSnapped = true;
-
             OnObjectDroppedInDropZone(SetSnapDropZoneEvent(interactableObject.gameObject));
             if (!SharedMethods.AddListValue(CurrentSnappedObjects, interactableObject, true))
             {
@@ -444,6 +449,9 @@ public class SuperDropZone : VRTK_SnapDropZone
                 interactableObject.transform.parent = previousParent;
                 interactableObject.isKinematic = previousKinematic;
             }
+
+            if (DropZoneIsFull()) isSnapped = true;
+
             if (cloneNewOnUnsnap)
             {
                 CreatePermanentClone();
@@ -463,7 +471,7 @@ public class SuperDropZone : VRTK_SnapDropZone
 
                 if (!Application.isPlaying || skipTransition)
                 {
-                    CompleteSnap(interactableObject, highlightContainer, newScale);
+                    CompleteSnap(interactableObject, targetSettings, newScale);
                 }
                 else
                 {
@@ -733,7 +741,7 @@ public class SuperDropZone : VRTK_SnapDropZone
                     }
                     else
                     {
-                        if (unsnapOnExit)
+                        if (unsnapOnExit && Statuses[io].checkCanUnsnapRoutine == null)
                             Statuses[io].checkCanUnsnapRoutine = StartCoroutine(WaitToCheckCanUnsnap(io, unsnapTimeAfterExit));
                     }
                 }
@@ -857,6 +865,7 @@ public class SuperDropZone : VRTK_SnapDropZone
     protected virtual IEnumerator WaitToCheckCanUnsnap(VRTK_InteractableObject interactableObject, float duration)
     {
         yield return new WaitForSeconds(duration);
+        if (Statuses.ContainsKey(interactableObject)) Statuses[interactableObject].checkCanUnsnapRoutine = null;
         CheckCanUnsnap(interactableObject);
         yield break;
     }

@@ -8,7 +8,7 @@ namespace Tests.VR
 {
     public class DropZoneTests : RigTest
     {
-        static SuperDropZone Zone(Vector3 position, bool snapObjects)
+        static SuperDropZone Zone(Vector3 position, bool snapObjects, params VRTK_InteractableObject[] snapped)
         {
             var zoneObject = new GameObject("Zone");
             zoneObject.SetActive(false);
@@ -19,6 +19,7 @@ namespace Tests.VR
             var zone = zoneObject.AddComponent<SuperDropZone>();
             zone.snapObjects = snapObjects;
             zone.highlightObjectPrefab = new GameObject("Outline");
+            zone.CurrentSnappedObjects.AddRange(snapped);
             zoneObject.SetActive(true);
             return zone;
         }
@@ -34,6 +35,19 @@ namespace Tests.VR
         {
             VRTK_DeviceFinder.PlayAreaTransform().position += by;
             Host.RunFrames(2);
+        }
+
+        /// <summary>A box at the hand, which the hand takes a step forward into the zone there and lets go of.</summary>
+        static InteractableObject SnappedByHand()
+        {
+            var box = Body(Hand.position);
+            Host.RunFrames(2);
+            Tap(KeyCode.F);
+            Walk(Vector3.forward * 0.9f);
+            Tap(KeyCode.F);
+            Host.RunFrames(2);
+            Assert.True(box.IsInSnapDropZone());
+            return box;
         }
 
         [Fact]
@@ -65,6 +79,50 @@ namespace Tests.VR
             Assert.False(box.IsInSnapDropZone());
             Assert.Empty(zone.CurrentSnappedObjects);
             Assert.Equal(new[] { "entered", "snapped", "unsnapped", "entered", "exited" }, events);
+        }
+
+        [Fact]
+        public void AnAlwaysHighlightedZoneHidesItsHighlightWhileAnObjectIsSnappedIn()
+        {
+            Host.RunFrames(2);
+            var zone = Zone(Hand.position + Vector3.forward, true);
+            zone.highlightAlwaysActive = true;
+            var outline = zone.transform.Find("HighlightContainer/HighlightObject").gameObject;
+            SnappedByHand();
+            Assert.False(outline.activeSelf);
+        }
+
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void AnObjectSavedAsSnappedIsSnappedInAtStartToTheCentreOrWhereItLiesWithoutSnapping(bool snapObjects)
+        {
+            var centre = new Vector3(0f, 1f, 2f);
+            var box = Body(centre + Vector3.right * 0.1f);
+            var zone = Zone(centre, snapObjects, box);
+            Host.RunFrames(2);
+            Assert.True(box.IsInSnapDropZone());
+            Assert.Equal(new[] { box }, zone.CurrentSnappedObjects);
+            Assert.Equal(snapObjects ? centre : centre + Vector3.right * 0.1f, box.transform.position);
+        }
+
+        [Fact]
+        public void WithUnsnapOnExitAnObjectPushedOutOfTheZoneIsLetGoOnlyIfItStaysOut()
+        {
+            Host.RunFrames(2);
+            var zone = Zone(Hand.position + Vector3.forward, true);
+            zone.unsnapOnExit = true;
+            var box = SnappedByHand();
+
+            box.transform.position += Vector3.up;
+            Host.RunFor(zone.unsnapTimeAfterExit / 2);
+            box.transform.position -= Vector3.up;
+            Host.RunFor(zone.unsnapTimeAfterExit);
+            Assert.True(box.IsInSnapDropZone());
+
+            box.transform.position += Vector3.up;
+            Assert.True(Host.RunUntil(() => !box.IsInSnapDropZone()));
+            Assert.Empty(zone.CurrentSnappedObjects);
         }
 
         [Fact]
