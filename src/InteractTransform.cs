@@ -416,15 +416,20 @@ public class InteractTransform : MonoBehaviour
     }
 
     /// <summary>
-    /// The hold timer starts whether or not the attempt selected anything. Any press held for
-    /// unselectWait, including the one that just selected, therefore releases the selection.
+    /// The hold timer starts whether or not the attempt selected anything, but only while the
+    /// button is held, and replaces any earlier timer. Any press held for unselectWait, including
+    /// the one that just selected, therefore releases the selection.
     /// </summary>
     protected virtual void PerformSelectAttempt(GameObject objectToSelect)
     {
         IncrementSelectState();
         IsValidSelectAttempt(objectToSelect);
-        if (holdToUnselect)
+        if (holdToUnselect && IsSelectButtonPressed())
         {
+            if (UnselectWait != null)
+            {
+                StopCoroutine(UnselectWait);
+            }
             UnselectWait = StartCoroutine(WaitToUnselect(unselectWait));
         }
     }

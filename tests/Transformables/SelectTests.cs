@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.StandIn;
 using VRTK;
 using Xunit;
 
@@ -27,6 +28,39 @@ namespace Tests.Transformables
             Assert.Equal(LayerMask.NameToLayer("Default"), model.gameObject.layer);
             Assert.Same(material, model.sharedMaterial);
             Assert.Equal(Color.clear, ColorSetter.GetColor(model));
+        }
+
+        [Fact]
+        public void WithHoldToUnselectAQuickPressBeforeTheTouchSelectsAndNoTimerReleasesItAfterwards()
+        {
+            Select.holdToUnselect = true;
+            Select.selectPrecognition = 0.5f;
+            var t = Spawn(Hand.position + new Vector3(0, 0, 0.5f));
+
+            Tap(KeyCode.Mouse0);
+            Walk(new Vector3(0, 0, 0.5f));
+            Assert.True(t.IsSelected());
+            Host.RunFor(Select.unselectWait * 2);
+            Assert.True(t.IsSelected());
+        }
+
+        [Fact]
+        public void WithHoldToUnselectAPressCarriedPastAnotherObjectOntoOneReleasesItWhenHeldForTheWaitAfterTheSelectNotSooner()
+        {
+            Select.holdToUnselect = true;
+            Select.selectPrecognition = 0.5f;
+            Box(Hand.position + new Vector3(0, 0, 0.25f));
+            var t = Spawn(Hand.position + new Vector3(0, 0, 0.5f));
+
+            Press(KeyCode.Mouse0);
+            Walk(new Vector3(0, 0, 0.25f));
+            Host.RunFor(0.3f);
+            Walk(new Vector3(0, 0, 0.25f));
+            Assert.True(t.IsSelected());
+            Host.RunFor(Select.unselectWait * 0.8f);
+            Assert.True(t.IsSelected());
+            Host.RunFor(Select.unselectWait * 0.4f);
+            Assert.False(t.IsSelected());
         }
     }
 }
