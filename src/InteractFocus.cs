@@ -292,14 +292,17 @@ public class InteractFocus : MonoBehaviour
         {
             if (InteractGrab != null)
             {
+                InteractGrab.ControllerGrabInteractableObject -= Grab_ControllerGrabInteractableObject;
                 InteractGrab.ControllerGrabInteractableObject += Grab_ControllerGrabInteractableObject;
             }
             if (InteractTransform != null)
             {
+                InteractTransform.ControllerSelectInteractableObject -= Transform_ControllerFocusInteractableObject;
                 InteractTransform.ControllerSelectInteractableObject += Transform_ControllerFocusInteractableObject;
             }
             if (Teleporter != null)
             {
+                Teleporter.Teleported -= Teleporter_Teleported;
                 Teleporter.Teleported += Teleporter_Teleported;
             }
         }

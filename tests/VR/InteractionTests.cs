@@ -1,4 +1,7 @@
+using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.StandIn;
 using VRTK;
@@ -49,6 +52,22 @@ namespace Tests.VR
             Tap(KeyCode.F);
             Tap(KeyCode.F);
             Assert.True(box == null);
+        }
+
+        [Fact]
+        public void TheHandsFocusListensOnceToItsSelectHoweverManyFramesPassAndNotAtAllOnceDisabled()
+        {
+            Host.RunFrames(5);
+            Assert.Equal(1, FocusHandlers());
+            Alias.GetComponent<InteractFocus>().enabled = false;
+            Assert.Equal(0, FocusHandlers());
+        }
+
+        /// <summary>How many handlers of the hand's focus its select event holds.</summary>
+        static int FocusHandlers()
+        {
+            var handlers = (Delegate)typeof(InteractTransform).GetField(nameof(InteractTransform.ControllerSelectInteractableObject), BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Alias.GetComponent<InteractTransform>());
+            return handlers == null ? 0 : handlers.GetInvocationList().Count(h => h.Target is InteractFocus);
         }
     }
 }
