@@ -14,6 +14,7 @@ public class InteractForceGrab : MonoBehaviour
     protected VRTK_InteractTouch interactTouch;
     protected VRTK_InteractGrab interactGrab;
     protected Coroutine autoGrabRoutine;
+    protected bool grabbableObjectDisableState;
 
     public virtual void OnForceGrabCompleted()
     {
@@ -33,7 +34,9 @@ public class InteractForceGrab : MonoBehaviour
     {
         if (objectToGrab != null && objectToGrab.isGrabbable && interactGrab.GetGrabbedObject() != objectToGrab.gameObject)
         {
+            StopForceGrab(this.objectToGrab);
             this.objectToGrab = objectToGrab;
+            grabbableObjectDisableState = objectToGrab.disableWhenIdle;
             autoGrabRoutine = StartCoroutine(AttemptForceGrab());
         }
     }
@@ -43,6 +46,8 @@ public class InteractForceGrab : MonoBehaviour
         if (this.objectToGrab == objectToGrab && autoGrabRoutine != null)
         {
             StopCoroutine(autoGrabRoutine);
+            autoGrabRoutine = null;
+            objectToGrab.disableWhenIdle = grabbableObjectDisableState;
         }
     }
 
@@ -62,6 +67,8 @@ public class InteractForceGrab : MonoBehaviour
         if (autoGrabRoutine != null)
         {
             StopCoroutine(autoGrabRoutine);
+            autoGrabRoutine = null;
+            objectToGrab.disableWhenIdle = grabbableObjectDisableState;
         }
     }
 
@@ -71,7 +78,6 @@ public class InteractForceGrab : MonoBehaviour
         {
             yield return true;
         }
-        bool grabbableObjectDisableState = objectToGrab.disableWhenIdle;
         objectToGrab.disableWhenIdle = false;
         objectToGrab.enabled = true;
 
@@ -93,6 +99,7 @@ public class InteractForceGrab : MonoBehaviour
             }
             yield return null;
         }
+        autoGrabRoutine = null;
         OnForceGrabCompleted();
         objectToGrab.disableWhenIdle = grabbableObjectDisableState;
     }
