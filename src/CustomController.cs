@@ -75,7 +75,7 @@ public class CustomController : MonoBehaviour
 
 	protected virtual void SetupCustomController ()
 	{
-		if (controller != null) {
+		if (controller != null && customController != null) {
 
 			if (customController.scene.rootCount == 0) {
 				customController = GameObject.Instantiate (customController);

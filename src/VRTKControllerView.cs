@@ -72,6 +72,7 @@ public class VRTKControllerView : MonoBehaviourBeam
     {
         if (controllerReference.hand == this.controllerHand && this.beamView.IsMine && this.localController != controllerReference.scriptAlias)
         {
+            this.Listen(false);
             this.localController = controllerReference.scriptAlias;
             this.localControllerEvents = this.localController.GetComponent<VRTK_ControllerEvents>();
 
