@@ -28,11 +28,22 @@ public class NetworkTransformableObject : TransformableObject, IOnBeamViewOwnerC
         base.OnEnable();
         beamView.AddCallbackTarget(this);
         BeamNetwork.AddCallbackTarget(this);
+
+        // If tracking was suspended while disabled: Wait again to resume it
+        if (resumeConditions.Count > 0)
+            trackingCoroutine = StartCoroutine(WaitToResumeTracking(resumeConditions[0]));
     }
 
     protected override void OnDisable()
     {
         base.OnDisable();
+
+        // Stop waiting to resume tracking [OnEnable waits again]
+        if (trackingCoroutine != null)
+        {
+            StopCoroutine(trackingCoroutine);
+            trackingCoroutine = null;
+        }
         beamView.RemoveCallbackTarget(this);
         BeamNetwork.RemoveCallbackTarget(this);
     }

@@ -32,11 +32,22 @@ public class TOView : MonoBehaviourBeam, IOnBeamViewOwnerChange, IBeamViewCallba
         beamView.OwnershipTransfer = OwnershipOption.Takeover;
 
         Listen(true);
+
+        // If tracking was suspended while disabled: Wait again to resume it
+        if (resumeConditions.Count > 0)
+            trackingCoroutine = StartCoroutine(WaitToResumeTracking(resumeConditions[0]));
     }
 
     public virtual void OnDisable()
     {
         Listen(false);
+
+        // Stop waiting to resume tracking [OnEnable waits again]
+        if (trackingCoroutine != null)
+        {
+            StopCoroutine(trackingCoroutine);
+            trackingCoroutine = null;
+        }
 
         beamView.RemoveCallbackTarget(this);
         BeamNetwork.RemoveCallbackTarget(this);
