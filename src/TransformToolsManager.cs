@@ -136,6 +136,7 @@ public class TransformToolsManager : MonoBehaviour
 
         if (Transformable.IsSelected())
         {
+            InitializeUndoRedo();
             toolsHolder.parent = Transformable.transform.parent;
             ActivateTransformTool(startingTool);
         }

@@ -71,6 +71,17 @@ namespace Tests.Transformables
             Drag(new Vector3(0.1f, 0.5f, 0), new Vector3(0, 0, 0.2f));
             Assert.True(Vector3.Distance(before + new Vector3(0, 0, 0.2f), t.transform.position) < 1e-4f, t.transform.position.ToString());
         }
+
+        [Fact]
+        public void AToolsManagerEnabledOnASelectedObjectKeepsItsMovesForUndo()
+        {
+            TransformToolsManager tools = null;
+            var t = Begin("Standard", spawned => (tools = spawned.GetComponentInChildren<TransformToolsManager>()).enabled = false);
+            tools.enabled = true;
+            var before = new TransformData(t.transform);
+            Drag(Right, new Vector3(0, 0.2f, 0.1f));
+            UndoRedo(t, before);
+        }
     
         [Fact]
         public void ReleasingTheObjectWhileAHandleIsHeldLetsGoOfBoth()

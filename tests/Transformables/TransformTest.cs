@@ -44,13 +44,14 @@ namespace Tests.Transformables
             model.transform.SetParent(transformable.transform, false);
         }
 
-        /// <summary>A selected object under a moved parent, with the tool chosen from its menu.</summary>
-        protected static TransformableObject Begin(string tool)
+        /// <summary>A selected object under a moved parent, with the tool chosen from its menu; the object is prepared, if asked, before it is selected.</summary>
+        protected static TransformableObject Begin(string tool, Action<TransformableObject> prepare = null)
         {
             var site = new GameObject("Site").transform;
             site.position = new Vector3(1, 0, 0);
             var t = Spawn(Hand.position);
             t.transform.SetParent(site, true);
+            prepare?.Invoke(t);
             Tap(KeyCode.Mouse0);
             OpenMenu(t);
             Click("Site/Menu/" + tool);
