@@ -30,9 +30,9 @@ public class TransformTools_Handles_Scale_Center : TransformTools_Handles_Base
     {
         if (initial == null)
             return null;
-        float displacement = Vector3.Distance(initialGrabPoint, controllerAttachPoint.position);
+        float displacement = Vector3.Distance(transformable.position, controllerAttachPoint.position) - Vector3.Distance(transformable.position, initialGrabPoint);
         TransformData delta = new TransformData();
-        delta.position += Vector3.one * displacement;
+        delta.position += transform.TransformDirection(Vector3.one) * displacement;
         return delta;
     }
 }

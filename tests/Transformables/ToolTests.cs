@@ -43,10 +43,20 @@ namespace Tests.Transformables
 
             var before = new TransformData(t.transform);
             Walk(new Vector3(-0.7f, 0, 0));
-            Drag(new Vector3(0, 0.4f, 0), new Vector3(0, 0, 0.1f));
+            Drag(new Vector3(0, 0.4f, 0), new Vector3(0, 0.1f, 0));
             var grown = t.transform.localScale;
             Assert.True(grown.x > before.scale.x && grown.y > 1.2f && grown.y == grown.z, grown.ToString());
             UndoRedo(t, before, true);
+        }
+
+        [Fact]
+        public void TheCentrePushedInShrinksATurnedObjectAlikeOnEveryAxis()
+        {
+            var t = Begin("Scale");
+            t.transform.rotation = Quaternion.Euler(0, 45, 0);
+            Drag(new Vector3(0, 0.4f, 0), new Vector3(0, -0.1f, 0));
+            var shrunk = t.transform.localScale;
+            Assert.True(shrunk.x < 0.9f && Mathf.Abs(shrunk.x - shrunk.y) < 1e-4f && Mathf.Abs(shrunk.x - shrunk.z) < 1e-4f, shrunk.ToString());
         }
 
         [Fact]
