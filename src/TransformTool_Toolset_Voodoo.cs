@@ -34,6 +34,7 @@ public class TransformTool_Toolset_Voodoo : TransformTool_Base
             t.Activate();
             t.ObjectStartMoving += OnObjectStartMoving;
             t.ObjectStopMoving += OnObjectStopMoving;
+            t.CommandExecuted += OnSubToolCommandExecuted;
         }
     }
 
@@ -47,6 +48,7 @@ public class TransformTool_Toolset_Voodoo : TransformTool_Base
             t.Deactivate();
             t.ObjectStartMoving -= OnObjectStartMoving;
             t.ObjectStopMoving -= OnObjectStopMoving;
+            t.CommandExecuted -= OnSubToolCommandExecuted;
         }
         this.gameObject.SetActive(false);
     }
@@ -93,6 +95,12 @@ public class TransformTool_Toolset_Voodoo : TransformTool_Base
                 }
             }
         }
+    }
+
+    // The doll's move is the human's: the voodoo doll adds the doll's change to the human.
+    protected virtual void OnSubToolCommandExecuted(TransformToolUndoRedoCommand command)
+    {
+        OnCommandExecuted(new TransformToolUndoRedoCommand(this, transformable, command.move));
     }
 
     protected override void Update()

@@ -77,6 +77,14 @@ public class VoodooDoll : MonoBehaviour
     #endregion
 
     #region Update
+    protected virtual void Start()
+    {
+        // A doll saved as connected takes its snapshots before its first Update.
+        if (connected)
+        {
+            Connect();
+        }
+    }
     protected virtual void Update()
     {
         if (connected)

@@ -73,13 +73,16 @@ namespace Tests.Transformables
             Assert.Equal(modelAt, model.position);
         }
 
-        [Fact]
-        public void TheVoodooDollMovesTheObjectAsTheDollIsMoved()
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void TheVoodooDollMovesTheObjectAsTheDollIsMovedAsOneStep(bool savedConnected)
         {
-            var t = Begin("Voodoo");
-            var before = t.transform.position;
+            var t = Begin("Voodoo", spawned => Inspector.Set(spawned.GetComponentInChildren<VoodooDoll>(true), "connected", savedConnected));
+            var before = new TransformData(t.transform);
             Drag(new Vector3(0.1f, 0.5f, 0), new Vector3(0, 0, 0.2f));
-            Assert.True(Vector3.Distance(before + new Vector3(0, 0, 0.2f), t.transform.position) < 1e-4f, t.transform.position.ToString());
+            Assert.True(Vector3.Distance(before.position + new Vector3(0, 0, 0.2f), t.transform.position) < 1e-4f, t.transform.position.ToString());
+            UndoRedo(t, before);
         }
 
         [Fact]
