@@ -1,7 +1,7 @@
 /// <summary>
 /// Static, app-wide command history backed by one UndoRedoActionClass&lt;UndoRedoCommand&gt; built
-/// in the static constructor. Undo and Redo only move commands between its stacks and never call a
-/// command's Execute or Undo, and they throw when CanUndo or CanRedo is false.
+/// in the static constructor. Undo and Redo move a command between its stacks and call its Undo or
+/// Execute, and they throw when CanUndo or CanRedo is false.
 /// </summary>
 public static class UndoRedoManagerS
 {
@@ -27,11 +27,11 @@ public static class UndoRedoManagerS
 
     public static void Undo()
     {
-        history.Undo();
+        history.Undo().Undo();
     }
     public static void Redo()
     {
-        history.Redo();
+        history.Redo().Execute();
     }
     public static bool CanUndo()
     {

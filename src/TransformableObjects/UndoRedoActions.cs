@@ -58,12 +58,11 @@ namespace TransformableObjects
 
 		public static void Undo(){
 			
-			// Moves the newest command onto the redo stack; the command's own Undo method is not
-			// called here.
-			history.Undo();
+			// Moves the newest command onto the redo stack and calls its own Undo method.
+			history.Undo().Undo();
 		}
 		public static void Redo(){
-			history.Redo();
+			history.Redo().Execute();
 		}
 		public static bool CanUndo()
 		{

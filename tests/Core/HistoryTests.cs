@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using Tests.Support;
 using UnityEngine;
@@ -21,6 +22,20 @@ namespace Tests.Core
 
             public override void Execute() { target.position = to; }
             public override void Undo() { target.position = from; }
+        }
+
+        class Step : TransformableObjects.UndoRedoCommand
+        {
+            readonly Action execute, undo;
+
+            public Step(Action execute, Action undo) : base(null)
+            {
+                this.execute = execute;
+                this.undo = undo;
+            }
+
+            public override void Execute() { execute(); }
+            public override void Undo() { undo(); }
         }
 
         [Fact]
@@ -48,6 +63,28 @@ namespace Tests.Core
 
             history.Add(new Move(target, new Vector3(5, 0, 0)));
             Assert.False(history.CanRedo());
+        }
+
+        [Fact]
+        public void TheStaticHistoriesUndoAndRedoTheCommandsAddedToThem()
+        {
+            var target = new GameObject("cube").transform;
+            var move = new Move(target, new Vector3(1, 0, 0));
+            move.Execute();
+            UndoRedoManagerS.Clear();
+            UndoRedoManagerS.Add(move);
+            UndoRedoManagerS.Undo();
+            Assert.True(target.position == Vector3.zero);
+            UndoRedoManagerS.Redo();
+            Assert.True(target.position == new Vector3(1, 0, 0));
+
+            int state = 1;
+            TransformableObjects.UndoRedoManagerS.Clear();
+            TransformableObjects.UndoRedoManagerS.Add(new Step(() => state = 1, () => state = 0));
+            TransformableObjects.UndoRedoManagerS.Undo();
+            Assert.Equal(0, state);
+            TransformableObjects.UndoRedoManagerS.Redo();
+            Assert.Equal(1, state);
         }
 
         [Fact]
