@@ -34,9 +34,9 @@ public class ManualInputMenuManager : MonoBehaviour
         //foreach ManualInputField in children list, pass the objectToManipulate
         foreach (ManualInputMenu_InputField field in GetComponentsInChildren<ManualInputMenu_InputField>())
         {
+            field.Initialize(objectToManipulate);
             if (!inputFields.Contains(field))
             {
-                field.Initialize(objectToManipulate);
                 field.ValueGiven += InputField_ValueGiven;
                 field.ValueChanged += InputField_ValueChanged;
                 inputFields.Add(field);

@@ -32,5 +32,17 @@ namespace Tests.Transformables
             Type("Uniform", "4/2");
             Assert.Equal(Vector3.one * 2, t.transform.localScale);
         }
+
+        [Fact]
+        public void TheFieldsInitializedForAnotherObjectSetThatObject()
+        {
+            var t = Begin("ManualInput");
+            var other = Spawn(Hand.position + new Vector3(0, 0, 1));
+            var x = t.transform.localPosition.x;
+            TextScreen.Find("Site/ManualInput/Fields").GetComponent<ManualInputMenuManager>().Initialize(other.transform);
+            Type("Position/X", "2");
+            Assert.Equal(2f, other.transform.localPosition.x);
+            Assert.Equal(x, t.transform.localPosition.x);
+        }
     }
 }
