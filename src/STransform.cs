@@ -149,7 +149,8 @@ public class STransform
 
     public override int GetHashCode()
     {
-        return Position.GetHashCode() ^ Rotation.GetHashCode() ^ Scale.GetHashCode();
+        // Equals allows a tolerance, so transforms equal within it must hash alike.
+        return 0;
     }
 
     public override string ToString()

@@ -108,7 +108,8 @@ public class TransformData
 
     public override int GetHashCode()
     {
-        return position.GetHashCode() ^ rotation.GetHashCode() ^ scale.GetHashCode();
+        // Equals allows a tolerance, so data equal within it must hash alike.
+        return 0;
     }
 
     public override string ToString()
