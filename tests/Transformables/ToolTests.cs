@@ -43,10 +43,20 @@ namespace Tests.Transformables
 
             var before = new TransformData(t.transform);
             Walk(new Vector3(-0.7f, 0, 0));
-            Drag(new Vector3(0, 0.4f, 0), new Vector3(0, 0, 0.1f));
+            Drag(new Vector3(0, 0.4f, 0), new Vector3(0, 0.1f, 0));
             var grown = t.transform.localScale;
             Assert.True(grown.x > before.scale.x && grown.y > 1.2f && grown.y == grown.z, grown.ToString());
             UndoRedo(t, before, true);
+        }
+
+        [Fact]
+        public void TheCentrePushedInShrinksATurnedObjectAlikeOnEveryAxis()
+        {
+            var t = Begin("Scale");
+            t.transform.rotation = Quaternion.Euler(0, 45, 0);
+            Drag(new Vector3(0, 0.4f, 0), new Vector3(0, -0.1f, 0));
+            var shrunk = t.transform.localScale;
+            Assert.True(shrunk.x < 0.9f && Mathf.Abs(shrunk.x - shrunk.y) < 1e-4f && Mathf.Abs(shrunk.x - shrunk.z) < 1e-4f, shrunk.ToString());
         }
 
         [Fact]
@@ -63,13 +73,27 @@ namespace Tests.Transformables
             Assert.Equal(modelAt, model.position);
         }
 
-        [Fact]
-        public void TheVoodooDollMovesTheObjectAsTheDollIsMoved()
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void TheVoodooDollMovesTheObjectAsTheDollIsMovedAsOneStep(bool savedConnected)
         {
-            var t = Begin("Voodoo");
-            var before = t.transform.position;
+            var t = Begin("Voodoo", spawned => Inspector.Set(spawned.GetComponentInChildren<VoodooDoll>(true), "connected", savedConnected));
+            var before = new TransformData(t.transform);
             Drag(new Vector3(0.1f, 0.5f, 0), new Vector3(0, 0, 0.2f));
-            Assert.True(Vector3.Distance(before + new Vector3(0, 0, 0.2f), t.transform.position) < 1e-4f, t.transform.position.ToString());
+            Assert.True(Vector3.Distance(before.position + new Vector3(0, 0, 0.2f), t.transform.position) < 1e-4f, t.transform.position.ToString());
+            UndoRedo(t, before);
+        }
+
+        [Fact]
+        public void AToolsManagerEnabledOnASelectedObjectKeepsItsMovesForUndo()
+        {
+            TransformToolsManager tools = null;
+            var t = Begin("Standard", spawned => (tools = spawned.GetComponentInChildren<TransformToolsManager>()).enabled = false);
+            tools.enabled = true;
+            var before = new TransformData(t.transform);
+            Drag(Right, new Vector3(0, 0.2f, 0.1f));
+            UndoRedo(t, before);
         }
     
         [Fact]
