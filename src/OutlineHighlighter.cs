@@ -70,8 +70,10 @@ public class OutlineHighlighter : VRTK_BaseHighlighter
                 Renderer[] renderers = highlightModelsContainer.GetComponentsInChildren<Renderer>(true);
                 foreach (var renderer in renderers)
                 {
-                    for (int i = 0; i < renderer.materials.Length; i++)
-                        renderer.materials[i] = stencilOutline;
+                    Material[] materials = renderer.sharedMaterials;
+                    for (int i = 0; i < materials.Length; i++)
+                        materials[i] = stencilOutline;
+                    renderer.sharedMaterials = materials;
                 }
             }
         }

@@ -186,6 +186,32 @@ namespace Tests.Workspace
             Assert.True(session.Until(() => Ask<string>(session.Bob, nameof(Detector)) == "0.2 deck indicated"));
         }
 
+        /// <summary>A local session on a project with a model; the model is spawned, then the tool.</summary>
+        static void LocalModelAnd(string tool)
+        {
+            StartLocalSession();
+            Do("choose " + WriteProject("Bridge", "deck"), "click " + Select + "Open");
+            Assert.True(Host.RunUntil(() => Project() == "Bridge: deck"));
+            Do("click Canvas/MenuButton", "click " + Menu + "Tabs/Models", SpawnModel, "click Canvas/MenuButton", Spawn + tool);
+        }
+
+        [Fact]
+        public void TheCollisionDetectorsOutlineTakesItsCollidingColourWhenItHighlightsAgain()
+        {
+            LocalModelAnd("CollisionDetector");
+            var detector = Object.FindObjectOfType<CollisionDetector>();
+            Cover("deck", "CollisionDetector", "Sphere");
+            Assert.True(Host.RunUntil(() => Highlighted() == "CollisionDetector deck"));
+            Lift("deck", "CollisionDetector", "");
+            Assert.True(Host.RunUntil(() => Highlighted() == ""));
+
+            detector.collidingColor = Color.blue;
+            Cover("deck", "CollisionDetector", "Sphere");
+            Assert.True(Host.RunUntil(() => Highlighted() == "CollisionDetector deck"));
+            var outline = detector.GetComponentsInChildren<MeshRenderer>().Single(r => r.name.EndsWith("_HighlightModel"));
+            Assert.Equal(Color.blue, outline.sharedMaterial.GetColor("_OutlineColor"));
+        }
+
         [Fact]
         public void ADroneFliesFromTheDesktopTheOtherPlayerSeesWhoFliesItAndItsListRowViewsAndDeletesItEverywhere()
         {
