@@ -43,6 +43,7 @@ public class RelaySceneObjectMono_CollisionDetector : RelaySceneObjectMono
 
         var so = GetSceneObject<RelaySceneObject_CollisionDetector>();
         so.radius = collisionDetector.Radius;
+        so.attached.Clear();
         foreach(var attached in collisionDetector.attachedObjects)
         {
             var attachedObjectMono = attached.GetComponent<RelaySceneObjectMono>();

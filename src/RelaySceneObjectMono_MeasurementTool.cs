@@ -57,6 +57,7 @@ public class RelaySceneObjectMono_MeasurementTool : RelaySceneObjectMono
         var so = GetSceneObject<RelaySceneObject_MeasurementTool>();
 
         so.p0.CopyFrom(MeasurementTool.endpoints[0].transform, true);
+        so.p0Attached.Clear();
         foreach(var attached in MeasurementTool.endpoints[0].attachedObjects)
         {
             var attachedObjectMono = attached.GetComponent<RelaySceneObjectMono>();
@@ -64,6 +65,7 @@ public class RelaySceneObjectMono_MeasurementTool : RelaySceneObjectMono
         }
 
         so.p1.CopyFrom(MeasurementTool.endpoints[1].transform, true);
+        so.p1Attached.Clear();
         foreach(var attached in MeasurementTool.endpoints[1].attachedObjects)
         {
             var attachedObjectMono = attached.GetComponent<RelaySceneObjectMono>();

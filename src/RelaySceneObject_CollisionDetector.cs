@@ -27,6 +27,11 @@ public class RelaySceneObject_CollisionDetector : RelaySceneObject
                 return true;
             }
 
+            if (attached.Count != collisionDetector.attachedObjects.Count)
+            {
+                return true;
+            }
+
             foreach (CollisionDetection collisionDetection in collisionDetector.attachedObjects)
             {
                 if (!attached.Contains(collisionDetection.GetComponent<RelaySceneObjectMono>().sceneObject.ID))

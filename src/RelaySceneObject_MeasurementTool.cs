@@ -36,6 +36,12 @@ public class RelaySceneObject_MeasurementTool : RelaySceneObject
             if (!p1.Equals(measurementTool.endpoints[1].transform, true))
                 return true;
 
+            if (p0Attached.Count != measurementTool.endpoints[0].attachedObjects.Count)
+                return true;
+
+            if (p1Attached.Count != measurementTool.endpoints[1].attachedObjects.Count)
+                return true;
+
             return false;
         }
     }

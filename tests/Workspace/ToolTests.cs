@@ -75,6 +75,13 @@ namespace Tests.Workspace
                 + (detector.attachIndicator.activeSelf ? " indicated" : "");
         }
 
+        /// <summary>The names of the objects the collision detectors and the measurement tools' ends are attached to.</summary>
+        static string Attachments()
+        {
+            return string.Join(" ", Object.FindObjectsOfType<CollisionDetector>().SelectMany(d => d.attachedObjects)
+                .Concat(Object.FindObjectsOfType<MeasurementToolEndpoint>().SelectMany(e => e.attachedObjects)).Select(a => a.name));
+        }
+
         static void Mark()
         {
             var drone = Object.FindObjectOfType<RelayDrone>().transform;
@@ -195,6 +202,27 @@ namespace Tests.Workspace
             Do("click Canvas/MenuButton", "click " + Menu + "Tabs/Models", SpawnModel, "click Canvas/MenuButton", Spawn + tool);
         }
 
+        /// <summary>Attaches the part of the scene object to the model (held in the right hand, the model is moved onto it) and saves the scene.</summary>
+        static void AttachAndSave(string name, string path)
+        {
+            IntoHand(name, path);
+            Do("show", "hold F");
+            Cover("deck", name, path);
+            Do("show", "release F", "key Escape", "click " + Pause + "SaveAs", "type Canvas/PopupInput/Input Layout", "click Canvas/PopupInput/Submit", "click " + Pause + "Close");
+        }
+
+        /// <summary>Grabs what the right hand holds, moves the model off it, lets go and puts the model back.</summary>
+        static void PullOff()
+        {
+            var model = Part("deck", "").parent;
+            var at = model.position;
+            Do("hold F");
+            model.position += Vector3.up;
+            Do("show", "release F");
+            model.position = at;
+            Host.RunFrames(2);
+        }
+
         [Fact]
         public void TheCollisionDetectorsOutlineTakesItsCollidingColourWhenItHighlightsAgain()
         {
@@ -210,6 +238,23 @@ namespace Tests.Workspace
             Assert.True(Host.RunUntil(() => Highlighted() == "CollisionDetector deck"));
             var outline = detector.GetComponentsInChildren<MeshRenderer>().Single(r => r.name.EndsWith("_HighlightModel"));
             Assert.Equal(Color.blue, outline.sharedMaterial.GetColor("_OutlineColor"));
+        }
+
+        [Theory]
+        [InlineData("CollisionDetector", "")]
+        [InlineData("MeasurementTool", "Endpoint0")]
+        public void AModelPulledOffAToolMakesTheSceneUnsavedAndIsNoLongerAttachedWhenItOpensAgain(string tool, string path)
+        {
+            LocalModelAnd(tool);
+            AttachAndSave(tool, path);
+            var saved = RelaySceneManager.instance.currentScene;
+            Assert.Equal("deck", Attachments());
+
+            PullOff();
+            Assert.Equal("", Attachments());
+            Assert.Contains(Pause + "Save  button \"Save\"\n", Do("key Escape", "show"));
+            Do("click " + Pause + "Save", "click " + Pause + "NewScene", "key Escape", "click " + Pause + "OpenScene", "click Canvas/OpenScene/List/Scene(Clone)");
+            Assert.True(Host.RunUntil(() => RelaySceneManager.instance.currentScene != saved && SceneObjects().Contains(tool) && Attachments() == ""));
         }
 
         [Fact]
