@@ -5,6 +5,7 @@ using System.Collections;
 public class RelaySceneObjectMono_Model : RelaySceneObjectMono
 {
     private Coroutine initializeCoroutine;
+    private GameObject model;
 
     public override void ReadFromSceneObject()
     {
@@ -42,8 +43,12 @@ public class RelaySceneObjectMono_Model : RelaySceneObjectMono
             Debug.LogError("Model Not Loaded");
             return;
         }
+        if(model != null)
+        {
+            return;
+        }
 
-        var model = Instantiate(rm.GameObject, transform);
+        model = Instantiate(rm.GameObject, transform);
         model.SetActive(true);
         model.GetComponent<RelayModelMono>().Initialize(rm);
 

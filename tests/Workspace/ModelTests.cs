@@ -42,9 +42,13 @@ namespace Tests.Workspace
             string spawned = ": deck Model in Transformable, Transformable Transformable";
             Assert.True(session.Until(() => session.Ask<string>(session.Bob, nameof(SceneObjects)) == spawned));
             Assert.Equal(spawned, session.Ask<string>(session.Alice, nameof(SceneObjects)));
-            Assert.True(session.Ask<bool>(session.Bob, nameof(ModelCopied), "deck"));
             session.Alice.Do("click Canvas/MenuButton", "click " + Menu + "Tabs/Objects");
             Assert.Contains(Menu + "Objects/List/Object(Clone)[0]/Name  text \"deck\"", session.Alice.Do("show"));
+
+            // The second spawn reaches bob after all the first one sent.
+            session.Alice.Do("click " + Menu + "Tabs/Models", "click " + Menu + "Models/List/Model(Clone)");
+            Assert.True(session.Until(() => session.Ask<string>(session.Bob, nameof(SceneObjects)).Contains("deck 1 Model")));
+            Assert.Equal(1, session.Ask<int>(session.Bob, nameof(ModelCopies), "deck"));
         }
     }
 }

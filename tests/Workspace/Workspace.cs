@@ -90,11 +90,11 @@ namespace Tests.Workspace
                 + (o.Mono == null || o.Mono.transform.parent == null ? "" : " in " + o.Mono.transform.parent.name)));
         }
 
-        /// <summary>Whether the scene object of that name holds a copy of its model's mesh.</summary>
-        public static bool ModelCopied(string name)
+        /// <summary>How many copies of its model the scene object of that name holds.</summary>
+        public static int ModelCopies(string name)
         {
             var mono = RelaySceneManager.instance.currentScene.sceneObjects.First(o => o.Name == name).Mono;
-            return mono.GetComponentInChildren<UnityEngine.MeshFilter>() != null;
+            return mono.GetComponentsInChildren<RelayModelMono>().Count(copy => copy.GetComponentInChildren<UnityEngine.MeshFilter>() != null);
         }
 
         /// <summary>The player list's rows: name, colour, border (2 while the player has no project), leader and the buttons shown.</summary>
