@@ -287,7 +287,10 @@ public class RelaySceneManager : MonoBehaviourBeamCallbacks
             if(cts.Token.CanBeCanceled)
                 cts.Cancel();
         }
-        tcs.SetResult( modelObject );
+        if(!tcs.TrySetResult( modelObject ))
+        {
+            UnityEngine.Object.Destroy( modelObject );
+        }
     }
 
     public RelayModel GetLoadedModel( string modelName )
