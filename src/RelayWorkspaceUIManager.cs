@@ -116,7 +116,13 @@ public class RelayWorkspaceUIManager : MonoBehaviourBeamCallbacks
             }
             catch (Exception e)
             {
-                // Do nothing
+                // Closing the page cancels the wait when this player becomes the leader, who
+                // chooses the project instead.
+                if(!(e is OperationCanceledException))
+                {
+                    Debug.LogException(e);
+                    Disconnect();
+                }
             }
         }
         else
