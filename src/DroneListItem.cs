@@ -46,6 +46,10 @@ public class DroneListItem : MonoBehaviour
 
     private void OnEnable()
     {
+        if (drone != null)
+        {
+            Initialize(sceneDrone);
+        }
     }
 
     private void OnDisable()
