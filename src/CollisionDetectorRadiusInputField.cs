@@ -37,7 +37,7 @@ public class CollisionDetectorRadiusInputField : MonoBehaviour
 
     public float CalculateValue(string expression)
     {
-        float value = 0;
+        float value = collisionDetector.Radius;
         try
         {
             ExpressionParser parser = new ExpressionParser();

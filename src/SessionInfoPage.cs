@@ -13,10 +13,24 @@ public class SessionInfoPage : MonoBehaviour
 
     void Start()
     {
-        RelaySceneManager.instance.ProjectLoaded += (RelayProject s) => { UpdateInfo(); };
-        RelaySceneManager.instance.SceneLoaded += (RelayScene s) => { UpdateInfo(); };
-        RelaySceneManager.instance.SceneSaved += (RelayScene s) => { UpdateInfo(); };
+        RelaySceneManager.instance.ProjectLoaded += OnProjectLoaded;
+        RelaySceneManager.instance.SceneLoaded += OnSceneChanged;
+        RelaySceneManager.instance.SceneSaved += OnSceneChanged;
     }
+
+    void OnDestroy()
+    {
+        if (RelaySceneManager.instance != null)
+        {
+            RelaySceneManager.instance.ProjectLoaded -= OnProjectLoaded;
+            RelaySceneManager.instance.SceneLoaded -= OnSceneChanged;
+            RelaySceneManager.instance.SceneSaved -= OnSceneChanged;
+        }
+    }
+
+    void OnProjectLoaded(RelayProject s) { UpdateInfo(); }
+
+    void OnSceneChanged(RelayScene s) { UpdateInfo(); }
 
     private void OnEnable()
     {
