@@ -44,6 +44,7 @@ public class RelaySceneObjectMono_CollisionDetector : RelaySceneObjectMono
         var so = GetSceneObject<RelaySceneObject_CollisionDetector>();
         so.radius = collisionDetector.Radius;
         so.attached.Clear();
+        collisionDetector.attachedObjects.RemoveAll(a => a == null); // objects deleted while attached
         foreach(var attached in collisionDetector.attachedObjects)
         {
             var attachedObjectMono = attached.GetComponent<RelaySceneObjectMono>();

@@ -58,6 +58,7 @@ public class RelaySceneObjectMono_MeasurementTool : RelaySceneObjectMono
 
         so.p0.CopyFrom(MeasurementTool.endpoints[0].transform, true);
         so.p0Attached.Clear();
+        MeasurementTool.endpoints[0].attachedObjects.RemoveAll(a => a == null); // objects deleted while attached
         foreach(var attached in MeasurementTool.endpoints[0].attachedObjects)
         {
             var attachedObjectMono = attached.GetComponent<RelaySceneObjectMono>();
@@ -66,6 +67,7 @@ public class RelaySceneObjectMono_MeasurementTool : RelaySceneObjectMono
 
         so.p1.CopyFrom(MeasurementTool.endpoints[1].transform, true);
         so.p1Attached.Clear();
+        MeasurementTool.endpoints[1].attachedObjects.RemoveAll(a => a == null); // objects deleted while attached
         foreach(var attached in MeasurementTool.endpoints[1].attachedObjects)
         {
             var attachedObjectMono = attached.GetComponent<RelaySceneObjectMono>();

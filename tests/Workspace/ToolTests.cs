@@ -257,6 +257,20 @@ namespace Tests.Workspace
             Assert.True(Host.RunUntil(() => RelaySceneManager.instance.currentScene != saved && SceneObjects().Contains(tool) && Attachments() == ""));
         }
 
+        [Theory]
+        [InlineData("CollisionDetector", "")]
+        [InlineData("MeasurementTool", "Endpoint0")]
+        public void TheSceneSavesOnceAModelAttachedToAToolIsDeleted(string tool, string path)
+        {
+            LocalModelAnd(tool);
+            AttachAndSave(tool, path);
+            Remove("Transformable");
+            Assert.True(Host.RunUntil(() => !SceneObjects().Contains("deck")));
+
+            Do("key Escape", "click " + Pause + "Save");
+            Assert.Equal("", Exceptions());
+        }
+
         [Fact]
         public void ADroneFliesFromTheDesktopTheOtherPlayerSeesWhoFliesItAndItsListRowViewsAndDeletesItEverywhere()
         {
