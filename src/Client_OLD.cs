@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
@@ -125,7 +126,7 @@ public class Client_OLD : MonoBehaviour
                     Task<int> readTask = stream.ReadAsync(data, 0, data.Length);//returns the number of bytes read
                     if (await Task.WhenAny(readTask, Task.Delay(timeout)) == readTask)
                     {// data read.
-                        bytes = readTask.Result;
+                        bytes = await readTask;
                         responseData += System.Text.Encoding.ASCII.GetString(data, 0, bytes);
                         int lastIndex = responseData.Length - 1;
                         if (bytes == 0)//ended reading from stream.
@@ -164,8 +165,13 @@ public class Client_OLD : MonoBehaviour
         }
         catch (SocketException e)
         {
+            clientRunning = false;
             NetworkManager_OLD.instance.PopUpEvent.Invoke("Could not connect to the server. Ensure the server is running and that you have the correct IP address.");
             Debug.LogErrorFormat("SocketException: {0}", e);
+        }
+        catch (IOException e)
+        {
+            Debug.LogErrorFormat("IOException: {0}", e);
         }
         finally
         {

@@ -2,9 +2,13 @@
 // folder and bob joins with his copy of it, from the main menu or having loaded it; each sees the other's avatar; an assembly alice holds
 // and moves moves on bob's side in her colour; the drone she pilots moves for bob, and M resets the
 // scene; a second host is refused once and asks no more, so that when the first leaves a new
-// host can be had.
+// host can be had; a client that cannot connect says so and prepares no scene load, and a host
+// whose connection the server resets connects again.
 using System;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading.Tasks;
 using Tests.Support;
 using Xunit;
 
@@ -102,6 +106,37 @@ namespace Tests.Legacy
             Assert.True(All(() => carol.Ask<string[]>(nameof(Legacy.Logged), "Received: ").Any(line => line.Contains("AssignHost|0|true"))));
             Assert.Single(bob.Ask<string[]>(nameof(Legacy.Logged), "Sent: "));
             Assert.Empty(bob.Ask<string[]>(nameof(Legacy.Logged), "Error: "));
+        }
+
+        [Fact]
+        public void AClientThatCannotConnectSaysSoAndPreparesNoSceneLoad()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            string refused = "Canvas/PopUp/Text  text \"Could not connect to the server";
+            alice.Start("alice", port, "StartClient");
+            Assert.True(Until(() => alice.Do("show").Contains(refused)));
+            Assert.True(Until(() => !alice.Do("show").Contains(refused)));
+            Assert.DoesNotContain(Legacy.Main, alice.Do("show"));
+        }
+
+        [Fact]
+        public void AHostWhoseConnectionIsResetConnectsAgain()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            alice.Do("choose " + alice.Ask<string>(nameof(Legacy.WriteScene), "Demo"));
+            alice.Start("alice", ((IPEndPoint)listener.LocalEndpoint).Port, "LoadHostScene");
+            for (int i = 0; i < 2; i++)
+            {
+                var accepted = listener.AcceptTcpClientAsync();
+                Task<int> request = null;
+                Assert.True(Until(() => accepted.IsCompleted && (request ??= accepted.Result.GetStream().ReadAsync(new byte[256], 0, 256)).IsCompleted));
+                accepted.Result.Client.Close(0);
+            }
+            listener.Stop();
         }
 
         public void Dispose()
