@@ -46,7 +46,7 @@ public static class FileHandling {
     }
 
     public static string CopyFile(string from, string to) {
-        if(IsDirectory(to)) {
+        if(!File.Exists(to)) {
             if(!Directory.Exists(to))
                 Directory.CreateDirectory(to);
             to = Path.Combine(to, Path.GetFileName(from));

@@ -55,17 +55,19 @@ public static class Helper {
         return (objString, mtlString);
     }
 
+    /// <summary>The GLB file's bytes, as Base64 text.</summary>
     public static string GetGlbString(string glbPath) {
-        return StringFromFile(glbPath);
+        return System.Convert.ToBase64String(File.ReadAllBytes(glbPath));
     }
 
+    /// <summary>The glTF text and its binary buffer's bytes as Base64 text ("" when it has none).</summary>
     public static (string, string) GetGltfAndBinString(string gltfPath) {
         string binPath = gltfPath.Substring(0, gltfPath.Length - 4) + "bin";
         string gltfString = StringFromFile(gltfPath);
 
         string binString = "";
         if(File.Exists(binPath)) {
-            binString = StringFromFile(binPath);
+            binString = System.Convert.ToBase64String(File.ReadAllBytes(binPath));
         }
         return (gltfString, binString);
     }

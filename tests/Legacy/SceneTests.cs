@@ -1,6 +1,7 @@
 // The legacy program's scenes, offline: a saved scene folder loads into network objects and
 // assemblies; a scene saved into a folder loads again with its models and poses; a glTF model is
-// imported at runtime, and the selection duplicated.
+// imported at runtime, and the selection duplicated; a model file is copied into a folder not made
+// yet, and a binary model and buffer are read for sending with their bytes intact.
 using System;
 using System.IO;
 using Tests.Support;
@@ -48,6 +49,33 @@ namespace Tests.Legacy
             Legacy.Select(2);
             Legacy.Do("key Escape", "click " + Legacy.Options + "DuplicateSelection");
             Assert.EndsWith("3 Assembly (0.00, 0.00, 0.00) movable, 4 Model mesh", Legacy.Objects());
+        }
+
+        /// <summary>The one-triangle model saved under a new folder as a glTF with its .bin buffer and as a GLB; returns the folder.</summary>
+        static string WriteModels()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "legacy-tests", Guid.NewGuid().ToString("N"));
+            var model = SharpGLTF.Schema2.ModelRoot.Load(Tests.Workspace.Workspace.WriteModel(Path.Combine(folder, "inline", "triangle.gltf")));
+            model.SaveGLTF(Path.Combine(folder, "triangle.gltf"));
+            model.SaveGLB(Path.Combine(folder, "triangle.glb"));
+            return folder;
+        }
+
+        [Fact]
+        public void AModelIsCopiedIntoAFolderNotMadeYet()
+        {
+            string folder = WriteModels();
+            string copy = FileHandling.CopyFile(Path.Combine(folder, "triangle.gltf"), Path.Combine(folder, "Models", "0"));
+            Assert.Equal(Path.Combine(folder, "Models", "0", "triangle.gltf"), copy);
+            Assert.Equal(File.ReadAllText(Path.Combine(folder, "triangle.gltf")), File.ReadAllText(copy));
+        }
+
+        [Fact]
+        public void ABinaryModelAndBufferAreReadForSendingWithTheirBytes()
+        {
+            string folder = WriteModels();
+            Assert.Equal(File.ReadAllBytes(Path.Combine(folder, "triangle.glb")), Convert.FromBase64String(Helper.GetGlbString(Path.Combine(folder, "triangle.glb"))));
+            Assert.Equal(File.ReadAllBytes(Path.Combine(folder, "triangle.bin")), Convert.FromBase64String(Helper.GetGltfAndBinString(Path.Combine(folder, "triangle.gltf")).Item2));
         }
     }
 }
