@@ -232,5 +232,16 @@ public class NetworkUserManager : MonoBehaviourBeamCallbacks, IOnEventCallback
         DestroyLocalUser();
     }
 
+    public override void OnPlayerLeftRoom (Player otherPlayer)
+    {
+        // User left: Remove from active users
+        NetworkUser user = allUsers.Find(u => u.BeamView.OwnerActorNr == otherPlayer.ActorNumber);
+        if (user != null)
+        {
+            allUsers.Remove(user);
+            UserDestroyed?.Invoke(SetUserEventArgs(user));
+        }
+    }
+
     #endregion - MonoBehaviourBeamCallbacks -
 }

@@ -37,6 +37,7 @@ namespace Tests.Workspace
 
             Assert.True(session.Until(() => session.Alice.State.StartsWith("0") && session.Ask<bool>(session.Bob, nameof(IsLeader))));
             Assert.Contains("Canvas/Feedback/Text  text \"You are now the Session Leader\"", session.Bob.Do("show"));
+            Assert.Equal("bob", session.Ask<string>(session.Bob, nameof(Users)));
             Assert.Equal("", session.Ask<string>(session.Bob, nameof(Exceptions)));
         }
     }

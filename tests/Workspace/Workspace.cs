@@ -111,6 +111,12 @@ namespace Tests.Workspace
             return string.Join("\n", Host.Log.Where(line => line.StartsWith("Exception")));
         }
 
+        /// <summary>The names of the users the user manager lists.</summary>
+        public static string Users()
+        {
+            return string.Join(", ", NetworkUserManager.instance.allUsers.Select(user => user.name));
+        }
+
         public static bool IsLeader()
         {
             return BeamNetwork.IsMasterClient;
