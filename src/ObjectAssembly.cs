@@ -84,6 +84,8 @@ public class ObjectAssembly : MonoBehaviour
         {
             AddObjectToAssembly(g);
         }
+        if (makeInteractable)
+            ActivateInteraction();
     }
 
     public void AssignIDs(int _playerID, int _objectID)
@@ -286,9 +288,9 @@ public class ObjectAssembly : MonoBehaviour
         //if the assembly is held by someone else, linearly interpolate its position to the value sent last update
         if (owned && ownerPlayer != localPlayer)
         {
-            transform.position = Vector3.Lerp(transform.position, networkPosition, Time.deltaTime * 10f);
-            transform.rotation = Quaternion.Lerp(transform.rotation, Quaternion.Euler(networkRotation), Time.deltaTime * 10f);
-            SharedMethods.SetGlobalScale(transform, Vector3.Lerp(transform.lossyScale, networkScale, Time.deltaTime * 10f));
+            transform.localPosition = Vector3.Lerp(transform.localPosition, networkPosition, Time.deltaTime * 10f);
+            transform.localRotation = Quaternion.Lerp(transform.localRotation, Quaternion.Euler(networkRotation), Time.deltaTime * 10f);
+            transform.localScale = Vector3.Lerp(transform.localScale, networkScale, Time.deltaTime * 10f);
         }
     }
 
