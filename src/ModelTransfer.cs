@@ -14,6 +14,7 @@ public class ModelTransfer {
         int size = NetworkDataProtocol.SIZE_STRINGCHUNK;
         int total = Mathf.CeilToInt(modelString.Length / (float)size);
 
+        modelNumber = modelNum;
         totalPackets = total;
         packetNumber = 0;
         allString = modelString;
