@@ -1,8 +1,9 @@
 /*
- * In Start, downloads an OBJ model as text and waits until the request is done. It then wraps the
- * text's UTF-8 bytes in a memory stream and hands that stream to OBJLoader, which builds a
- * GameObject from it.
+ * In Start, downloads an OBJ model as text and waits, a frame at a time, until the request is done.
+ * It then wraps the text's UTF-8 bytes in a memory stream and hands that stream to OBJLoader, which
+ * builds a GameObject from it.
  */
+using System.Collections;
 using System.IO;
 using System.Text;
 using System.Threading;
@@ -12,13 +13,13 @@ public class ObjFromStream : MonoBehaviour
 {
     public string modelAddress = "https://models.example/data/obj/lamp.obj";
 
-    void Start()
+    IEnumerator Start()
     {
         WWW www = new WWW(modelAddress);
 
         while (www.isDone == false)
         {
-            System.Threading.Thread.Sleep(1);
+            yield return null;
         }
 
         MemoryStream textStream = new MemoryStream(Encoding.UTF8.GetBytes(www.text));

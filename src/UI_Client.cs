@@ -303,7 +303,7 @@ public class UI_Client : MonoBehaviour {
         SimpleFileBrowser.FileBrowser.OnCancel c = new SimpleFileBrowser.FileBrowser.OnCancel(LoadModelCancel);
         // File mode (folderMode false), starting in Application.dataPath; the extension is checked
         // only afterwards, in LoadModelSuccess.
-        SimpleFileBrowser.FileBrowser.ShowSaveDialog(s, c, false, Application.dataPath, "Load .glb or .gltf model", "Load");
+        SimpleFileBrowser.FileBrowser.ShowLoadDialog(s, c, false, Application.dataPath, "Load .glb or .gltf model", "Load");
     }
 
     /* Load Model */
