@@ -201,6 +201,11 @@ public class Client_OLD : MonoBehaviour
     }
     #endregion
 
+    private void OnDestroy()
+    {
+        ForceClientDisconnect();
+    }
+
     public void ForceClientDisconnect()
     {
         clientRunning = false;

@@ -1,9 +1,9 @@
 // The legacy program across the network, on the legacy server stand-in: alice hosts her scene
 // folder and bob joins with his copy of it, from the main menu or having loaded it; each sees the other's avatar; an assembly alice holds
 // and moves moves on bob's side in her colour; the drone she pilots moves for bob, and M resets the
-// scene; a second host is refused once and asks no more, so that when the first leaves a new
-// host can be had; a client that cannot connect says so and prepares no scene load, and a host
-// whose connection the server resets connects again.
+// scene; a host who reloads the program leaves the session; a second host is refused once and
+// asks no more, so that when the first leaves a new host can be had; a client that cannot connect
+// says so and prepares no scene load, and a host whose connection the server resets connects again.
 using System;
 using System.Linq;
 using System.Net;
@@ -80,6 +80,15 @@ namespace Tests.Legacy
             Assert.True(Until(() => bob.Ask<int>(nameof(Legacy.DroneHolder)) == -1));
             alice.Do("key M");
             Assert.True(Until(() => Drone(alice) == start && Drone(bob) == start));
+        }
+
+        [Fact]
+        public void AHostWhoReloadsTheProgramLeavesTheSession()
+        {
+            Join();
+            alice.Do("key Escape", "click " + Legacy.Options + "ReloadApplication");
+            Assert.True(Until(() => bob.Do("show").Contains("Canvas/PopUp/Text  text \"The Host of this server has disconnected")));
+            Assert.Empty(alice.Ask<string[]>(nameof(Legacy.Logged), "Exception"));
         }
 
         [Fact]
