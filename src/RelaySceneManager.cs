@@ -196,7 +196,8 @@ public class RelaySceneManager : MonoBehaviourBeamCallbacks
         if(!importedModel.Equals(null))
         {
             loadingPage.Open("Importing Model: " + importedModel.name);
-            await LoadModel(importedModel);
+            if (!await LoadModel(importedModel))
+                RemoveImportedModel(importedModel);
             loadingPage.Close();
             return importedModel;
         }
@@ -240,7 +241,6 @@ public class RelaySceneManager : MonoBehaviourBeamCallbacks
         else
         {
             feedbackText.ShowFeedback("Error Importing Model: " + loadingModel.name, FeedbackText.FeedbackType.Error);
-            RemoveImportedModel(modelToLoad);
         }
 
         loadingModel = null;

@@ -45,6 +45,21 @@ namespace Tests.Workspace
         }
 
         [Fact]
+        public void AModelThatCannotBeLoadedStaysInTheProjectFolderAndTheOthersLoad()
+        {
+            string project = WriteProject("Harbour", "crane");
+            string broken = Path.Combine(project, "Models", "barge");
+            Directory.CreateDirectory(broken);
+            File.WriteAllText(Path.Combine(broken, "barge.gltf"), "not a model");
+            StartLocalSession();
+            Do("choose " + project, "click " + Select + "Open");
+
+            Assert.True(Host.RunUntil(() => Shows("Canvas/Feedback/Text  text \"Harbour Opened\""), 30));
+            Assert.Equal("Harbour: crane", Project());
+            Assert.True(File.Exists(Path.Combine(broken, "barge.gltf")));
+        }
+
+        [Fact]
         public void AModelSpawnedFromTheModelListAppearsInBothScenesAndInTheSceneObjectList()
         {
             using var session = new Session();
