@@ -147,7 +147,6 @@ public class MeasurementTool : MonoBehaviour
 
     protected virtual void DisplayDistance(float distance)
     {
-        string value = "m";
-        lengthText.text = $"{distance:0.00} {value}";
+        lengthText.text = $"{distance:0.00} m";
     }
 }
