@@ -135,8 +135,7 @@ public class ButtonGroup : MonoBehaviour
         {
             for (int i = 0; i < buttons.Count; i++)
             {
-                int index = i;
-                buttons[index].onClick.RemoveAllListeners();
+                buttons[i].onClick.RemoveAllListeners();
             }
         }
         listening = listen;
