@@ -73,11 +73,11 @@ public class CollisionDetection : MonoBehaviour
 
     protected virtual void StopCollidingWithAll()
     {
-        foreach (CollisionDetector colliderChild in new List<CollisionDetector>(collidingObjects))//Use a list copy incase third party destruction removed any object before processing this loop
+        foreach (CollisionDetector collidingObject in new List<CollisionDetector>(collidingObjects))//Use a list copy incase third party destruction removed any object before processing this loop
         {
-            if (colliderChild != null)
+            if (collidingObject != null)
             {
-                colliderChild.RemoveCollidingObject(this);
+                collidingObject.RemoveCollidingObject(this);
             }
         }
     }
