@@ -141,8 +141,8 @@ public class PSimZoom : MonoBehaviour
 
     protected virtual void UpdateFOV()
     {
-        float startFOV = zoomMode ? zoomFOV : standardFOV;
-        simulatorCamera.fieldOfView = Mathf.MoveTowards(simulatorCamera.fieldOfView, startFOV, zoomTransitionSpeed * Time.deltaTime);
+        float targetFOV = zoomMode ? zoomFOV : standardFOV;
+        simulatorCamera.fieldOfView = Mathf.MoveTowards(simulatorCamera.fieldOfView, targetFOV, zoomTransitionSpeed * Time.deltaTime);
     }
     #endregion
     #endregion
