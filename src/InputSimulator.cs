@@ -301,34 +301,34 @@ public class InputSimulator : SDK_InputSimulator
 
     protected override void UpdateHints()
     {
-        string t = "";
-        Func<KeyCode, string> b = (KeyCode k) => { return "<b>" + k.ToString() + "</b>"; };
+        string hints = "";
+        Func<KeyCode, string> bold = (KeyCode k) => { return "<b>" + k.ToString() + "</b>"; };
 
         if (showControlHints)
         {
-            t += "Hide Control Hints: " + b(toggleControlHints) + "\n";
-            t += "Show Mouse: " + b(toggleMouseLock) + "\n";
+            hints += "Hide Control Hints: " + bold(toggleControlHints) + "\n";
+            hints += "Show Mouse: " + bold(toggleMouseLock) + "\n";
             string moveChars = moveForward.ToString() + moveLeft.ToString() + moveBackward.ToString() + moveRight.ToString();
-            t += "Move Player: <b>" + moveChars + "</b>\n";
+            hints += "Move Player: <b>" + moveChars + "</b>\n";
             if (zoomMode)
             {
-                t += "\n\nToggle Zoom: " + b(zoomKey) + "\n";
-                t += "Increase/Decrease Zoom: <b>Scroll Wheel</b>\n\n";
+                hints += "\n\nToggle Zoom: " + bold(zoomKey) + "\n";
+                hints += "Increase/Decrease Zoom: <b>Scroll Wheel</b>\n\n";
             }
             else
             {
-                t += "Sprint Modifier: " + b(sprint) + "\n\n";
-                t += "Toggle Zoom: " + b(zoomKey) + "\n\n\n";
+                hints += "Sprint Modifier: " + bold(sprint) + "\n\n";
+                hints += "Toggle Zoom: " + bold(zoomKey) + "\n\n\n";
             }
-            t += "Toggle Pointer: " + b(touchpadAlias) + "\n";
-            t += "Toggle Grab Object: " + b(gripAlias) + "\n";
+            hints += "Toggle Pointer: " + bold(touchpadAlias) + "\n";
+            hints += "Toggle Grab Object: " + bold(gripAlias) + "\n";
         }
         else
         {
-            t += "Show Control Hints: " + b(toggleControlHints);
+            hints += "Show Control Hints: " + bold(toggleControlHints);
         }
 
-        hintText.text = t.TrimEnd(Array.Empty<char>());
+        hintText.text = hints.TrimEnd();
     }
 
     protected override bool IsAcceptingMouseInput()
