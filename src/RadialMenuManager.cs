@@ -18,7 +18,7 @@ public class RadialMenuManager : MonoBehaviour
 {
     [Tooltip("The menus that will be created")]
     public List<RadialMenuObject> menus = new List<RadialMenuObject>();
-    protected List<GameObject> Menus = new List<GameObject>();
+    protected List<GameObject> menuInstances = new List<GameObject>();
     public VRTK_ControllerEvents.ButtonAlias controllerMenuButton = VRTK_ControllerEvents.ButtonAlias.ButtonOnePress;
 
     public enum InputType
@@ -53,17 +53,17 @@ public class RadialMenuManager : MonoBehaviour
         RemoveAllMenus();
 
         int i = 0;
-        foreach (RadialMenuObject r in menus)
+        foreach (RadialMenuObject menuEntry in menus)
         {
-            GameObject t = Instantiate(radialMenuPrefab, this.transform);
+            GameObject menuInstance = Instantiate(radialMenuPrefab, this.transform);
 
             if (Application.isEditor)
-                t.transform.position = new Vector3(i * .275f, 0);
+                menuInstance.transform.position = new Vector3(i * .275f, 0);
 
-            t.name = r.menuName;
-            Menus.Add(t);
+            menuInstance.name = menuEntry.menuName;
+            menuInstances.Add(menuInstance);
 
-            RadialMenu menu = t.GetComponentInChildren<RadialMenu>();
+            RadialMenu menu = menuInstance.GetComponentInChildren<RadialMenu>();
             if (menu == null)
             {
                 Debug.LogError("RadialMenuUI not found in prefab");
@@ -93,22 +93,22 @@ public class RadialMenuManager : MonoBehaviour
 
     protected virtual void RemoveAllMenus()
     {
-        if (Menus != null)
+        if (menuInstances != null)
         {
-            for (int i = 0; i < Menus.Count; i++)
+            for (int i = 0; i < menuInstances.Count; i++)
             {
-                DestroyImmediate(Menus[i]);
+                DestroyImmediate(menuInstances[i]);
             }
-            Menus.Clear();
+            menuInstances.Clear();
         }
     }
 
     protected virtual void GetMenu(string menuName, out GameObject menu)
     {
-        Transform t;
-        if ((t = base.transform.Find(menuName)) != null)
+        Transform menuTransform;
+        if ((menuTransform = base.transform.Find(menuName)) != null)
         {
-            menu = t.gameObject;
+            menu = menuTransform.gameObject;
             return;
         }
 
@@ -172,7 +172,7 @@ public class RadialMenuManager : MonoBehaviour
         {
             CloseMenu(currentOpenMenu);
             int nextMenu = currentOpenMenu + 1;
-            if (nextMenu < Menus.Count)
+            if (nextMenu < menuInstances.Count)
             {
                 OpenMenu(nextMenu);
                 currentOpenMenu = nextMenu;
@@ -187,13 +187,13 @@ public class RadialMenuManager : MonoBehaviour
     protected virtual void OpenMenu(int menuIndex)
     {
         Debug.Log("Open Menu " + menuIndex);
-        Menus[menuIndex].GetComponentInChildren<RadialMenu>().ShowMenu();
+        menuInstances[menuIndex].GetComponentInChildren<RadialMenu>().ShowMenu();
     }
 
     protected virtual void CloseMenu(int menuIndex)
     {
-        Menus[menuIndex].GetComponentInChildren<RadialMenu>().StopTouching();
-        Menus[menuIndex].GetComponentInChildren<RadialMenu>().HideMenu(true);
+        menuInstances[menuIndex].GetComponentInChildren<RadialMenu>().StopTouching();
+        menuInstances[menuIndex].GetComponentInChildren<RadialMenu>().HideMenu(true);
     }
 
     protected virtual InputType FindInputType()
