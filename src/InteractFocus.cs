@@ -297,8 +297,8 @@ public class InteractFocus : MonoBehaviour
             }
             if (InteractTransform != null)
             {
-                InteractTransform.ControllerSelectInteractableObject -= Transform_ControllerFocusInteractableObject;
-                InteractTransform.ControllerSelectInteractableObject += Transform_ControllerFocusInteractableObject;
+                InteractTransform.ControllerSelectInteractableObject -= Transform_ControllerSelectInteractableObject;
+                InteractTransform.ControllerSelectInteractableObject += Transform_ControllerSelectInteractableObject;
             }
             if (Teleporter != null)
             {
@@ -314,7 +314,7 @@ public class InteractFocus : MonoBehaviour
             }
             if (InteractTransform != null)
             {
-                InteractTransform.ControllerSelectInteractableObject -= Transform_ControllerFocusInteractableObject;
+                InteractTransform.ControllerSelectInteractableObject -= Transform_ControllerSelectInteractableObject;
             }
             if (Teleporter != null)
             {
@@ -392,7 +392,7 @@ public class InteractFocus : MonoBehaviour
         }
     }
 
-    private void Transform_ControllerFocusInteractableObject(object sender, ObjectInteractEventArgs e)
+    private void Transform_ControllerSelectInteractableObject(object sender, ObjectInteractEventArgs e)
     {
         if (IsFocused && currentFocus.unfocusOnTransform)
         {
