@@ -9,8 +9,8 @@ public class InteractGrab : VRTK_InteractGrab
     protected override void IncrementGrabState()
     {
         bool canGrab = IsObjectGrabbable(interactTouch.GetTouchedObject()) && !IsObjectHoldOnGrab(interactTouch.GetTouchedObject());
-        bool holdButtonPressed = grabbedObject != null;
-        if (interactTouch != null && (canGrab || holdButtonPressed))
+        bool isHoldingObject = grabbedObject != null;
+        if (interactTouch != null && (canGrab || isHoldingObject))
         {
             grabEnabledState += 1;
         }
