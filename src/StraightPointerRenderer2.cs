@@ -40,11 +40,11 @@ public class StraightPointerRenderer2 : StraightPointerRenderer
     protected override void OnEnable()
     {
         base.OnEnable();
-        VRTK_InteractGrab grabStuff = GetComponent<VRTK_InteractGrab>();
-        if (grabStuff != null)
+        VRTK_InteractGrab interactGrab = GetComponent<VRTK_InteractGrab>();
+        if (interactGrab != null)
         {
-            grabStuff.ControllerStartGrabInteractableObject += ObjectGrabbed;
-            grabStuff.ControllerStartUngrabInteractableObject += ObjectUngrabbed;
+            interactGrab.ControllerStartGrabInteractableObject += ObjectGrabbed;
+            interactGrab.ControllerStartUngrabInteractableObject += ObjectUngrabbed;
         }
         // Cached so that UpdateObjectInteractor can mirror the touch component's enabled state.
         touch = GetComponent<VRTK_InteractTouch>();
@@ -54,11 +54,11 @@ public class StraightPointerRenderer2 : StraightPointerRenderer
     {
         base.OnDisable();
         // Unsubscribing here mirrors OnEnable, so a disabled pointer no longer reacts to grabs.
-        VRTK_InteractGrab grabStuff = GetComponent<VRTK_InteractGrab>();
-        if (grabStuff != null)
+        VRTK_InteractGrab interactGrab = GetComponent<VRTK_InteractGrab>();
+        if (interactGrab != null)
         {
-            grabStuff.ControllerStartGrabInteractableObject -= ObjectGrabbed;
-            grabStuff.ControllerStartUngrabInteractableObject -= ObjectUngrabbed;
+            interactGrab.ControllerStartGrabInteractableObject -= ObjectGrabbed;
+            interactGrab.ControllerStartUngrabInteractableObject -= ObjectUngrabbed;
         }
     }
 
