@@ -732,8 +732,8 @@ public class SuperDropZone : VRTK_SnapDropZone
                     }
                 }
 
-                bool controlParseTest = Application.isPlaying && Statuses.ContainsKey(io);
-                if (controlParseTest && Statuses[io].collidersInDropZone.Count == 0)
+                bool canCheckUnsnap = Application.isPlaying && Statuses.ContainsKey(io);
+                if (canCheckUnsnap && Statuses[io].collidersInDropZone.Count == 0)
                 {
                     if (io.IsGrabbed())
                     {
@@ -798,10 +798,10 @@ public class SuperDropZone : VRTK_SnapDropZone
 
     protected override void SetContainer()
     {
-        Transform highlightObjectTransform = this.transform.Find(HIGHLIGHT_CONTAINER_NAME);
-        if (highlightObjectTransform != null)
+        Transform highlightContainerTransform = this.transform.Find(HIGHLIGHT_CONTAINER_NAME);
+        if (highlightContainerTransform != null)
         {
-            highlightContainer = highlightObjectTransform.gameObject;
+            highlightContainer = highlightContainerTransform.gameObject;
         }
     }
 
@@ -917,15 +917,15 @@ public class SuperDropZone : VRTK_SnapDropZone
 
     protected virtual void CompleteSnap(VRTK_InteractableObject interactableObject, GameObject endSettings, Vector3 endScale)
     {
-        Transform roundedScaleTransform = interactableObject.transform;
-        if (roundedScaleTransform != null)
+        Transform ioTransform = interactableObject.transform;
+        if (ioTransform != null)
         {
-            SharedMethods.SetGlobalScale(roundedScaleTransform, endScale);
+            SharedMethods.SetGlobalScale(ioTransform, endScale);
             
             if (endSettings != null)
             {
-                roundedScaleTransform.position = endSettings.transform.position;
-                roundedScaleTransform.rotation = endSettings.transform.rotation;
+                ioTransform.position = endSettings.transform.position;
+                ioTransform.rotation = endSettings.transform.rotation;
             }
         }
         Statuses[interactableObject].isBeingSnapped = false;
