@@ -24,7 +24,6 @@ public class ActiveView : NetworkBehaviour
     void OnDisable()
     {
         // Unlike OnEnable, this also checks that the view is not null before testing ownership.
-        ObjectReference nref = this.nref;
         if ((nref.IsBeamView) && (nref.GetBeamView() != null) && nref.GetBeamView().IsMine)
             SendActive(false);
     }
