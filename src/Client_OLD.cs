@@ -72,7 +72,7 @@ public class Client_OLD : MonoBehaviour
             await client.ConnectAsync(ip, port);
             stream = client.GetStream();
 
-            Task temp;
+            Task writeTask;
             bool connected = true;
             bool reading = true;
             bool requestID = true;
@@ -107,8 +107,8 @@ public class Client_OLD : MonoBehaviour
                
                 data = System.Text.Encoding.ASCII.GetBytes(message);
                 //send a message to server:
-                temp = stream.WriteAsync(data, 0, data.Length);
-                if (await Task.WhenAny(temp, Task.Delay(timeout)) == temp)
+                writeTask = stream.WriteAsync(data, 0, data.Length);
+                if (await Task.WhenAny(writeTask, Task.Delay(timeout)) == writeTask)
                 {// stream written.
                     Debug.LogFormat("Sent: {0}", message);
                 }
