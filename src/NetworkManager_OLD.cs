@@ -97,10 +97,10 @@ public class NetworkManager_OLD : MonoBehaviour
     {
         headset = VRTK_DeviceFinder.DeviceTransform(VRTK_DeviceFinder.Devices.Headset);
 
-        NetworkDrone[] temp = FindObjectsOfType<NetworkDrone>();
-        for (int i = 0; i < temp.Length; i++)
+        NetworkDrone[] drones = FindObjectsOfType<NetworkDrone>();
+        for (int i = 0; i < drones.Length; i++)
         {
-            networkObjects.Add(i, temp[i]);
+            networkObjects.Add(i, drones[i]);
         }
     }
 
@@ -871,11 +871,11 @@ public class NetworkManager_OLD : MonoBehaviour
     {
         if (networkPlayerPrefab != null)
         {
-            NetworkPlayer instance = Instantiate(networkPlayerPrefab).GetComponent<NetworkPlayer>();
-            instance.SetPlayerID(avaUpdate.id);
-            instance.UpdateAvatar(avaUpdate);
+            NetworkPlayer player = Instantiate(networkPlayerPrefab).GetComponent<NetworkPlayer>();
+            player.SetPlayerID(avaUpdate.id);
+            player.UpdateAvatar(avaUpdate);
 
-            otherPlayers.Add(instance);
+            otherPlayers.Add(player);
         }
     }
 
