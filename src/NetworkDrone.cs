@@ -75,9 +75,9 @@ public class NetworkDrone : NetworkObject
     {
         if (Cursor.lockState == CursorLockMode.Locked)
             return new Vector3(Input.GetAxis("Mouse X"), Input.GetAxis("Mouse Y"));
-        Vector3 tmp = (Input.mousePosition - oldPos);
+        Vector3 delta = (Input.mousePosition - oldPos);
         oldPos = Input.mousePosition;
-        return tmp;
+        return delta;
     }
 
     public DroneUpdate CreateDroneUpdate()
@@ -88,10 +88,10 @@ public class NetworkDrone : NetworkObject
     {
         Transform dTransform = gameObject.transform;
         Helper.UpdateTransformFromDroneUpdate(ref dTransform, droneUpdate);
-        int oldHolder = droneUpdate.hID;//holder id may have changed from update. Request control from the client if this is now a client side drone.
+        int newHolder = droneUpdate.hID;//holder id may have changed from update. Request control from the client if this is now a client side drone.
         if(droneUpdate.hID != -1)
         {
-            RequestControl(oldHolder);
+            RequestControl(newHolder);
         }
         else
         {
@@ -101,7 +101,6 @@ public class NetworkDrone : NetworkObject
     }
     public bool RequestControl(int id, bool clientControl = false)
     {
-        NetworkManager_OLD man = NetworkManager_OLD.instance;
         if (holderID == id)
         {
             return true;
