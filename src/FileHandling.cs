@@ -118,8 +118,7 @@ public static class FileHandling {
     }
 
     public static string GetSceneFolder(string path) {
-        string folder = path;
-        return folder;
+        return path;
     }
 
     public static bool IsDirectory(string path) {

@@ -24,16 +24,12 @@ public static class Helper {
     }
 
     public static GameObject LoadObjectFromPath(string objPath) {
-        var loadedObj = new OBJLoader().Load(objPath);
-
-        return loadedObj;
+        return new OBJLoader().Load(objPath);
     }
 
     public static GameObject ModelLoadFromString(string meshString) {
         var textStream = new MemoryStream(Encoding.ASCII.GetBytes(meshString));
-        var loadedObj = new OBJLoader().Load(textStream);
-
-        return loadedObj;
+        return new OBJLoader().Load(textStream);
     }
 
     public static string StringFromFile(string filename) {
