@@ -80,7 +80,7 @@ public class RelayWorkspaceUIManager : MonoBehaviourBeamCallbacks
     {
         if(!BeamNetwork.InRoom)
 		{
-            BeamNetwork.LoadLevel(0);
+            BeamNetwork.LoadLevel(RelaySceneIndex.LAUNCHER);
             return;
 		}
 
@@ -472,7 +472,7 @@ public class RelayWorkspaceUIManager : MonoBehaviourBeamCallbacks
 
     public override void OnDisconnected(DisconnectCause cause)
     {
-        SceneLoader.instance.LoadScene(0, "Loading Main Menu");
+        SceneLoader.instance.LoadScene(RelaySceneIndex.LAUNCHER, "Loading Main Menu");
     }
     #endregion
 }
