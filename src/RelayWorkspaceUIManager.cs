@@ -181,10 +181,8 @@ public class RelayWorkspaceUIManager : MonoBehaviourBeamCallbacks
     {
         if (this.playerPlatform != playerPlatform)
         {
-            PlayerPlatform loadPlatform = playerPlatform;
-
             var xrSetups = VRTK_SDKManager.GetAllSDKSetups();
-            bool successfulLoad = VRTK_SDKManager.AttemptTryLoadSDKSetup((int)loadPlatform, true, xrSetups);
+            bool successfulLoad = VRTK_SDKManager.AttemptTryLoadSDKSetup((int)playerPlatform, true, xrSetups);
             if (successfulLoad)
                 this.playerPlatform = playerPlatform;
         }
@@ -229,11 +227,11 @@ public class RelayWorkspaceUIManager : MonoBehaviourBeamCallbacks
             Debug.LogError("Can not open Project unless you are the Session Leader");
             return false;
         }
-        string[] path = StandaloneFileBrowser.OpenFolderPanel("Open Project Folder", null, false);
+        string[] paths = StandaloneFileBrowser.OpenFolderPanel("Open Project Folder", null, false);
 
-        if (path != null && path.Length == 1)
+        if (paths != null && paths.Length == 1)
         {
-            RelayProject newProject = new RelayProject(path[0]);
+            RelayProject newProject = new RelayProject(paths[0]);
             return await OpenProjectAsync(newProject);
         }
         return false;
