@@ -37,8 +37,8 @@ public class RelaySceneObjectMono_Model : RelaySceneObjectMono
     protected virtual void CopyModel()
     {
         var so = GetSceneObject<RelaySceneObject_Model>();
-        var rm = RelaySceneManager.instance.GetLoadedModel(so.modelName);
-        if(rm == null || rm.GameObject == null)
+        var loadedModel = RelaySceneManager.instance.GetLoadedModel(so.modelName);
+        if(loadedModel == null || loadedModel.GameObject == null)
         {
             Debug.LogError("Model Not Loaded");
             return;
@@ -48,16 +48,16 @@ public class RelaySceneObjectMono_Model : RelaySceneObjectMono
             return;
         }
 
-        model = Instantiate(rm.GameObject, transform);
+        model = Instantiate(loadedModel.GameObject, transform);
         model.SetActive(true);
-        model.GetComponent<RelayModelMono>().Initialize(rm);
+        model.GetComponent<RelayModelMono>().Initialize(loadedModel);
 
-        CreateModelColliders3(model);
+        CreateMeshColliders(model);
 
         EnableTeleport();
     }
 
-    protected void CreateModelColliders1(GameObject model)
+    protected void CreateCollidersWithSharedMethods(GameObject model)
     {
         SharedMethods.CreateColliders(model);
     }
@@ -67,7 +67,7 @@ public class RelaySceneObjectMono_Model : RelaySceneObjectMono
 
     }
 
-    protected void CreateModelColliders3(GameObject model)
+    protected void CreateMeshColliders(GameObject model)
     {
         var mfs = model.GetComponentsInChildren<MeshFilter>();
         foreach(var mf in mfs)
@@ -79,7 +79,7 @@ public class RelaySceneObjectMono_Model : RelaySceneObjectMono
         }
     }
 
-    protected void CreateModelColliders4(GameObject model)
+    protected void CreateCombinedMeshCollider(GameObject model)
     {
         bool combineSubMeshes = true;
         System.Collections.Generic.List<CombineInstance> combine = new System.Collections.Generic.List<CombineInstance>();
@@ -106,24 +106,24 @@ public class RelaySceneObjectMono_Model : RelaySceneObjectMono
             }
         }
 
-        foreach(var mf in model.GetComponentsInChildren<SkinnedMeshRenderer>())
+        foreach(var skinnedMeshRenderer in model.GetComponentsInChildren<SkinnedMeshRenderer>())
         {
             if(combineSubMeshes)
             {
-                for(int submesh = 0; submesh < mf.sharedMesh.subMeshCount; submesh++)
+                for(int submesh = 0; submesh < skinnedMeshRenderer.sharedMesh.subMeshCount; submesh++)
                 {
                     var ci = new CombineInstance();
-                    ci.mesh = mf.sharedMesh;
+                    ci.mesh = skinnedMeshRenderer.sharedMesh;
                     ci.subMeshIndex = submesh;
-                    ci.transform = transform.worldToLocalMatrix * mf.transform.localToWorldMatrix;
+                    ci.transform = transform.worldToLocalMatrix * skinnedMeshRenderer.transform.localToWorldMatrix;
                     combine.Add(ci);
                 }
             }
             else
             {
                 var ci = new CombineInstance();
-                ci.mesh = mf.sharedMesh;
-                ci.transform = transform.worldToLocalMatrix * mf.transform.localToWorldMatrix;
+                ci.mesh = skinnedMeshRenderer.sharedMesh;
+                ci.transform = transform.worldToLocalMatrix * skinnedMeshRenderer.transform.localToWorldMatrix;
                 combine.Add(ci);
             }
         }
