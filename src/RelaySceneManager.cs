@@ -295,10 +295,7 @@ public class RelaySceneManager : MonoBehaviourBeamCallbacks
 
     public RelayModel GetLoadedModel( string modelName )
     {    
-        RelayModel model = loadedModels.Find(m => m.name == modelName);
-        if(model != null)
-            return model;
-        return null;
+        return loadedModels.Find(m => m.name == modelName);
     }
 
     protected bool ModelIsLoaded( RelayModel model )
@@ -347,8 +344,8 @@ public class RelaySceneManager : MonoBehaviourBeamCallbacks
         currentScene.AddSceneObject( sceneModel );
         SpawnSceneObject( sceneModel );
 
-        RelaySceneObject_Transformable sceneObject = CreateNewTransformableObject();
-        sceneModel.Mono.transform.parent = sceneObject.Mono.transform;
+        RelaySceneObject_Transformable transformable = CreateNewTransformableObject();
+        sceneModel.Mono.transform.parent = transformable.Mono.transform;
 
         return sceneModel;
     }
@@ -394,8 +391,8 @@ public class RelaySceneManager : MonoBehaviourBeamCallbacks
         if(RelaySceneObject.IsNull(sceneObject))
             return null;
         
-        var obj = BeamNetwork.Instantiate(sceneObject.GetPrefabPath(), Vector3.up * 10, Quaternion.identity);
-        RelaySceneObjectMono mono = obj.GetComponent<RelaySceneObjectMono>();
+        var spawnedObject = BeamNetwork.Instantiate(sceneObject.GetPrefabPath(), Vector3.up * 10, Quaternion.identity);
+        RelaySceneObjectMono mono = spawnedObject.GetComponent<RelaySceneObjectMono>();
         mono.Initialize(sceneObject);
         
         SceneObjectSpawned?.Invoke( sceneObject );
