@@ -88,8 +88,7 @@ public class RelayPlayerPage : MonoBehaviour
 
         Transform headset = VRTK.VRTK_DeviceFinder.HeadsetCamera();
         sceneObject.Mono.transform.position = headset.position + Vector3.ProjectOnPlane(-headset.forward, Vector3.up).normalized * 2 + Vector3.up;
-        Quaternion rot = Quaternion.LookRotation(headset.position - sceneObject.Mono.transform.position, Vector3.up);
-        sceneObject.Mono.transform.rotation = rot;
+        sceneObject.Mono.transform.rotation = Quaternion.LookRotation(headset.position - sceneObject.Mono.transform.position, Vector3.up);
         sceneObject.Mono.WriteToSceneObject();
         sceneObject.Mono.SendNetworkUpdate();
         ControlDrone(sceneObject.Mono.GetComponent<RelayDrone>());

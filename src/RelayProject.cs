@@ -216,8 +216,7 @@ public class RelayProject {
             BinaryFormatter bf = new BinaryFormatter { Binder = new BeamNetworking.AllowedTypesBinder() };
             using (FileStream fs = File.OpenRead(sceneFile))
             {
-                RelayScene scene = (RelayScene)bf.Deserialize(fs);
-                return scene;
+                return (RelayScene)bf.Deserialize(fs);
             }
         }
         catch (System.Exception e)

@@ -131,8 +131,7 @@ public class STransform
 
     public bool Equals(Transform transform, bool local = false)
     {
-        var transform2 = new STransform(transform, local);
-        return Equals(transform2);
+        return Equals(new STransform(transform, local));
     }
 
     public override bool Equals(object obj)
