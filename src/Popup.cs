@@ -38,8 +38,8 @@ public class Popup : MonoBehaviour
     {
         var prefab = Resources.Load<GameObject>(resourcesPath);
 
-        var temp = GameObject.Instantiate(prefab);
-        var popup = temp.GetComponentInChildren<Popup>();
+        var popupObject = GameObject.Instantiate(prefab);
+        var popup = popupObject.GetComponentInChildren<Popup>();
         var result = await popup.ShowPopupAsync(title, message, buttons);
         Destroy(popup.gameObject);
 
@@ -148,13 +148,13 @@ public class Popup : MonoBehaviour
 
     protected virtual Button CreateButton(string buttonText)
     {
-        var c = Instantiate(demoButton.gameObject, demoButton.transform.parent).GetComponent<Button>();
-        c.gameObject.SetActive(true);
+        var button = Instantiate(demoButton.gameObject, demoButton.transform.parent).GetComponent<Button>();
+        button.gameObject.SetActive(true);
 
-        c.GetComponentInChildren<TextMeshProUGUI>().text = buttonText;
-        buttons.Add(c);
+        button.GetComponentInChildren<TextMeshProUGUI>().text = buttonText;
+        buttons.Add(button);
 
-        return c;
+        return button;
     }
     protected virtual void ClearAddedButtons()
     {

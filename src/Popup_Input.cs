@@ -31,8 +31,8 @@ public class Popup_Input : MonoBehaviour
     {
         var prefab = Resources.Load<GameObject>(resourcesPath);
 
-        var temp = GameObject.Instantiate(prefab);
-        var popup = temp.GetComponentInChildren<Popup_Input>();
+        var popupObject = GameObject.Instantiate(prefab);
+        var popup = popupObject.GetComponentInChildren<Popup_Input>();
         var result = await popup.ShowPopup(title, message, submitButtonName);
         Destroy(popup.gameObject);
 
@@ -93,9 +93,7 @@ public class Popup_Input : MonoBehaviour
         }
         submitButton.GetComponentInChildren<TextMeshProUGUI>().text = buttonName;
 
-        var result = await ShowPopup();
-
-        return result;
+        return await ShowPopup();
     }
     public async Task<string> ShowPopup()
     {
