@@ -15,7 +15,7 @@ public class FeedbackText : OpenAndClose
     protected float duration;
     [SerializeField]
     protected TextMeshProUGUI text;
-    protected Coroutine co;
+    protected Coroutine closeCoroutine;
 
     public Color infoColor = Color.white;
     public Color warningColor = Color.yellow;
@@ -62,11 +62,11 @@ public class FeedbackText : OpenAndClose
 
         if (duration > 0f)
         {
-            if (co != null)
+            if (closeCoroutine != null)
             {
-                StopCoroutine(co);
+                StopCoroutine(closeCoroutine);
             }
-            co = StartCoroutine(WaitAndClose(duration));
+            closeCoroutine = StartCoroutine(WaitAndClose(duration));
         }
     }
 
