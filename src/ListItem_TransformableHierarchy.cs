@@ -47,14 +47,14 @@ public class ListItem_TransformableHierarchy : ListItem
 
     void UIDraggableItem_DraggableItemDropped(object sender, UIDraggableItemEventArgs e)
     {
-        ListManager_TransformableHierarchy lm = e.target.GetComponentInParent<ListManager_TransformableHierarchy>();
+        ListManager_TransformableHierarchy listManager = e.target.GetComponentInParent<ListManager_TransformableHierarchy>();
 
-        if (lm != null)
+        if (listManager != null)
         {
-            this.transform.parent = lm.listItemParent;
+            this.transform.parent = listManager.listItemParent;
 
-            Debug.Log(string.Format("{0} item dropped in {1}", transformableObject, lm.TransformableObject), transformableObject);
-            transformableObject.SetParent(lm.TransformableObject);
+            Debug.Log(string.Format("{0} item dropped in {1}", transformableObject, listManager.TransformableObject), transformableObject);
+            transformableObject.SetParent(listManager.TransformableObject);
         }
     }
 }
