@@ -173,9 +173,9 @@ public class OpenProjectVotingPage : MonoBehaviourBeam
 
     private bool AllAccepted()
     {
-        foreach (PlayerVoteListItem player in playerVoteListItems)
+        foreach (PlayerVoteListItem item in playerVoteListItems)
         {
-            if (player.Status != PlayerVoteListItem.VoteStatus.Accepted)
+            if (item.Status != PlayerVoteListItem.VoteStatus.Accepted)
             {
                 return false;
             }
@@ -195,11 +195,11 @@ public class OpenProjectVotingPage : MonoBehaviourBeam
             return;
         }
 
-        foreach (PlayerVoteListItem player in playerVoteListItems)
+        foreach (PlayerVoteListItem item in playerVoteListItems)
         {
-            if (player.player.ActorNumber == actor)
+            if (item.player.ActorNumber == actor)
             {
-                player.Status = voteStatus;
+                item.Status = voteStatus;
             }
         }
 

@@ -56,13 +56,13 @@ public class RecentProjectList : MonoBehaviour
         listItems.Clear();
     }
 
-    private void CreateListItem(RelayProject sceneName)
+    private void CreateListItem(RelayProject project)
     {
         RecentProjectListItem listItem =
             Instantiate(demoListItem.gameObject, demoListItem.transform.parent)
                 .GetComponent<RecentProjectListItem>();
         listItem.gameObject.SetActive(true);
-        listItem.Initialize(sceneName);
+        listItem.Initialize(project);
         listItem.onOpenProjectButtonPressed.AddListener(OnOpenProjectButtonPressed);
         listItems.Add(listItem);
     }
