@@ -28,9 +28,9 @@ public class SessionInfoPage : MonoBehaviour
         }
     }
 
-    void OnProjectLoaded(RelayProject s) { UpdateInfo(); }
+    void OnProjectLoaded(RelayProject loadedProject) { UpdateInfo(); }
 
-    void OnSceneChanged(RelayScene s) { UpdateInfo(); }
+    void OnSceneChanged(RelayScene changedScene) { UpdateInfo(); }
 
     private void OnEnable()
     {
