@@ -56,8 +56,8 @@ public class HandleLineObject : MonoBehaviour
         }
         gameObject.transform.position = (handle.transformable.position + endpoint.transform.position) / 2;
         
-        Vector3 tEndpointPos = handle.transform.InverseTransformPoint(handle.transformable.position);
-        Vector3 tHandlePos = handle.transform.InverseTransformPoint(endpoint.transform.position);
-        gameObject.transform.localScale = new Vector3(width, Vector3.Distance(tEndpointPos, tHandlePos), width);
+        Vector3 tTransformablePos = handle.transform.InverseTransformPoint(handle.transformable.position);
+        Vector3 tEndpointPos = handle.transform.InverseTransformPoint(endpoint.transform.position);
+        gameObject.transform.localScale = new Vector3(width, Vector3.Distance(tTransformablePos, tEndpointPos), width);
     }
 }
