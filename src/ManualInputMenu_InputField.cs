@@ -73,8 +73,8 @@ public class ManualInputMenu_InputField : MonoBehaviour
         Type type = typeof(Transform);
         string valueTypeAdjusted = "local" + valueType.ToString();
         valueTypeAdjusted = valueTypeAdjusted.Replace("Rotation", "EulerAngles");
-        Vector3 rect = (Vector3)type.GetProperty(valueTypeAdjusted).GetValue(objectToManipulate);
-        float value = rect[(int)axis];
+        Vector3 vector = (Vector3)type.GetProperty(valueTypeAdjusted).GetValue(objectToManipulate);
+        float value = vector[(int)axis];
 
         InputField.SetTextWithoutNotify(value.ToString());
     }
@@ -94,16 +94,16 @@ public class ManualInputMenu_InputField : MonoBehaviour
         PropertyInfo info = type.GetProperty(valueTypeAdjusted);
 
         bool refAdjustmentAttempt = info.PropertyType == typeof(Quaternion);
-        Vector3 rect = (Vector3)info.GetValue(objectToManipulate);
+        Vector3 vector = (Vector3)info.GetValue(objectToManipulate);
         try
         {
-            rect[(int)axis] = val;
+            vector[(int)axis] = val;
         }
         catch
         {
 
         }
-        info.SetValue(objectToManipulate, rect);
+        info.SetValue(objectToManipulate, vector);
     }
 	#endregion
 
@@ -189,19 +189,19 @@ public class ManualInputMenu_InputField : MonoBehaviour
     protected virtual float CalculateValue(string expression)
 	{
         //Calculate value based on the expression using ExpressionParser
-        float num = float.NaN;
+        float result = float.NaN;
 
         try
 		{
             ExpressionParser parser = new ExpressionParser();
-            num = (float)parser.Evaluate(expression);
+            result = (float)parser.Evaluate(expression);
         }
         catch (Exception)
         {
 
         }
 
-        return num;
+        return result;
 	}
 }
 
