@@ -93,7 +93,6 @@ public class ManualInputMenu_InputField : MonoBehaviour
         valueTypeAdjusted = valueTypeAdjusted.Replace("Rotation", "EulerAngles");
         PropertyInfo info = type.GetProperty(valueTypeAdjusted);
 
-        bool refAdjustmentAttempt = info.PropertyType == typeof(Quaternion);
         Vector3 vector = (Vector3)info.GetValue(objectToManipulate);
         try
         {
