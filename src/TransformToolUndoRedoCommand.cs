@@ -19,12 +19,11 @@ public class TransformToolUndoRedoCommand : UndoRedoCommand
 
     public override void Undo()
     {
-        TransformData fromTranform = new TransformData(transformable);
-        TransformData toTransform = move;
+        TransformData fromTransform = new TransformData(transformable);
         TransformData newTransform = new TransformData() {
-            position = fromTranform.position - toTransform.position,
-            rotation = Quaternion.Inverse(toTransform.rotation) * fromTranform.rotation,
-            scale = fromTranform.scale - toTransform.scale
+            position = fromTransform.position - move.position,
+            rotation = Quaternion.Inverse(move.rotation) * fromTransform.rotation,
+            scale = fromTransform.scale - move.scale
         };
         newTransform.ApplyTo(transformable);
     }
