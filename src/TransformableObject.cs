@@ -321,19 +321,19 @@ public class TransformableObject : MonoBehaviour
         var renderers = gameObject.GetComponentsInChildren<Renderer>();
         foreach (Renderer renderer in renderers)
         {
-            Material newColor = null;
+            Material newMaterial = null;
             if (transparent)
             {
-                newColor = GetTransparent(renderer.sharedMaterial);
+                newMaterial = GetTransparent(renderer.sharedMaterial);
             }
             else
             {
-                newColor = GetStandard(renderer.sharedMaterial);
+                newMaterial = GetStandard(renderer.sharedMaterial);
             }
             
-            if (newColor != null)
+            if (newMaterial != null)
             {
-                renderer.sharedMaterial = newColor;
+                renderer.sharedMaterial = newMaterial;
             }
         }
     }
