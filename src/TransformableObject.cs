@@ -410,11 +410,10 @@ public class TransformableObject : MonoBehaviour
 
     protected virtual TransformableObjectEventArgs SetTransformableObjectEventArgs(GameObject controller)
     {
-        TransformableObjectEventArgs e = new TransformableObjectEventArgs
+        return new TransformableObjectEventArgs
         {
             interactingObject = controller
         };
-        return e;
     }
 
     #region TexturePair
