@@ -9,8 +9,8 @@ public class TransformTool_Toolset : TransformTool_Base
     {
         this.transformable = transformable;
         //1. Set all handles to the given transformable object's transform
-        foreach (TransformTool_Base handle in toolset)
-            handle.Initialize(transformable);
+        foreach (TransformTool_Base tool in toolset)
+            tool.Initialize(transformable);
     }
 
     public override void Activate()
