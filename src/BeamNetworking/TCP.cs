@@ -107,7 +107,7 @@ namespace BeamNetworking
 
 		public string ip = "127.0.0.1";
 		public int port = 26950;
-		public int timeoutInt = 7000;
+		public int timeoutMs = 7000;
 
 		async void ConnectOrTimeout(){
 			// timeBase starts the window that ShouldTimeout measures while nothing has been
@@ -120,14 +120,14 @@ namespace BeamNetworking
 				ReceiveBufferSize = dataBufferSize,
 				SendBufferSize = dataBufferSize
 			};
-			Task t = socket.ConnectAsync(ip, port);
-			Task timeout = Task.Delay(timeoutInt);
+			Task connectTask = socket.ConnectAsync(ip, port);
+			Task timeout = Task.Delay(timeoutMs);
 
 			// If the delay finishes first, the failure is reported and StopConnection closes the
 			// socket.
-			var completedTask = await Task.WhenAny(t, timeout);
-			if(completedTask == t){
-				ConnectCallback(t);
+			var completedTask = await Task.WhenAny(connectTask, timeout);
+			if(completedTask == connectTask){
+				ConnectCallback(connectTask);
 			}else{
 				listener.OnStatusChanged(StatusCode.ExceptionOnConnect);
 				StopConnection();
@@ -221,15 +221,15 @@ namespace BeamNetworking
 			result = false;
 			if(connectionStateValue != ConnectionStateValue.Disconnected)
 			{
-				int num;
-				// Example: with timeoutInt 7000, no frame received and 7001 ms since timeBase, the
+				int elapsed;
+				// Example: with timeoutMs 7000, no frame received and 7001 ms since timeBase, the
 				// connection times out. Once a frame has arrived, the estimated server time (local
 				// plus offset) is compared with the server time of that frame instead.
 				if(this.timestampOfLastReceive == 0)
-					num = this.LocalTime - this.timeBase;
+					elapsed = this.LocalTime - this.timeBase;
 				else
-					num = this.LocalTime + this.serverTimeOffset - this.timestampOfLastReceive;
-				if(num > this.timeoutInt)
+					elapsed = this.LocalTime + this.serverTimeOffset - this.timestampOfLastReceive;
+				if(elapsed > this.timeoutMs)
 				{
 					result = true;
 				}
@@ -362,12 +362,12 @@ namespace BeamNetworking
 					roundTripTime = LocalTime - pingTimestamp;
 					break;
 				case CommandCode.FetchTime:
-					int localRTTime = protocol.DeserializeInt(incoming);
+					int requestTime = protocol.DeserializeInt(incoming);
 				// Server time is estimated as the reply's header time plus half the round trip.
 				// For example, a request at 1000 and a reply at 1100 with header 5050 gives 5100,
 				// so the offset is 4000.
-				int timeStamp = timestampOfLastReceive + (LocalTime - localRTTime)/2;
-					serverTimeOffset = timeStamp - LocalTime;
+				int serverTime = timestampOfLastReceive + (LocalTime - requestTime)/2;
+					serverTimeOffset = serverTime - LocalTime;
 					break;
 				}
 				// Copies only the unread bytes from the current position into a fresh stream.
