@@ -53,7 +53,7 @@ namespace BeamNetworking
                 this.RoomOptionsToOpParameters(op, opParams.RoomOptions);
             }
 
-            return this.SendOperation((byte)OperationCode.CreateGame, op, SendOptions.SendReliable);
+            return this.SendOperation(OperationCode.CreateGame, op, SendOptions.SendReliable);
         }
 
         public virtual bool OpJoinRoom(EnterRoomParams opParams)
@@ -83,14 +83,14 @@ namespace BeamNetworking
                 }
             }
 
-            return this.SendOperation((byte)OperationCode.JoinGame, op, SendOptions.SendReliable);
+            return this.SendOperation(OperationCode.JoinGame, op, SendOptions.SendReliable);
         }
 
         public virtual bool OpLeaveRoom()
         {
             Dictionary<byte, object> op = new();
 
-            return this.SendOperation((byte)OperationCode.Leave, op, SendOptions.SendReliable);
+            return this.SendOperation(OperationCode.Leave, op, SendOptions.SendReliable);
         }
 
         protected internal bool OpSetPropertiesOfActor(int actorNr, Hashtable actorProperties, Hashtable expectedProperties = null)
@@ -106,7 +106,7 @@ namespace BeamNetworking
                 op.Add((byte)231, expectedProperties);
             }
 
-            return this.SendOperation((byte)OperationCode.SetProperties, op, SendOptions.SendReliable);
+            return this.SendOperation(OperationCode.SetProperties, op, SendOptions.SendReliable);
         }
 
         protected internal bool OpSetPropertiesOfRoom(Hashtable gameProperties, Hashtable expectedProperties = null)
@@ -122,7 +122,7 @@ namespace BeamNetworking
                 op.Add((byte)231, expectedProperties);
             }
 
-            return this.SendOperation((byte)OperationCode.SetProperties, op, SendOptions.SendReliable);
+            return this.SendOperation(OperationCode.SetProperties, op, SendOptions.SendReliable);
         }
 
         public virtual bool OpAuthenticate(AuthenticationValues authValues)
@@ -133,7 +133,7 @@ namespace BeamNetworking
             {
                 op[(byte)225] = authValues.UserId;
             }
-            return this.SendOperation((byte)OperationCode.Authenticate, op, new SendOptions { Reliability = true, Encrypt = true });
+            return this.SendOperation(OperationCode.Authenticate, op, new SendOptions { Reliability = true, Encrypt = true });
         }
 
         public virtual bool OpRaiseEvent(byte eventCode, object customEventContent, RaiseEventOptions raiseEventOptions, SendOptions sendOptions)
@@ -158,7 +158,7 @@ namespace BeamNetworking
 
                             break;
                         case EventCaching.RemoveFromRoomCacheForActorsLeft:
-                            return this.SendOperation((byte)OperationCode.RaiseEvent, op, sendOptions);
+                            return this.SendOperation(OperationCode.RaiseEvent, op, sendOptions);
                         default:
                             if (raiseEventOptions.TargetActors != null)
                             {
@@ -173,13 +173,13 @@ namespace BeamNetworking
                     }
                 }
 
-                op.Add((byte)244, (byte)eventCode);
+                op.Add((byte)244, eventCode);
                 if (customEventContent != null)
                 {
                     op.Add((byte)245, customEventContent);
                 }
 
-                return this.SendOperation((byte)OperationCode.RaiseEvent, op, sendOptions);
+                return this.SendOperation(OperationCode.RaiseEvent, op, sendOptions);
             }
             finally
             {

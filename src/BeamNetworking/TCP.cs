@@ -491,7 +491,7 @@ namespace BeamNetworking
 		/// byte.MaxValue means no background call is running; any other value is the id returned by
 		/// StartBackgroundCalls.
 		/// </summary>
-		public byte pingThread = 255; // byte.MaxValue;
+		public byte pingThread = byte.MaxValue;
 		public int timePingInterval = 1000;
 		private void StartPing()
 		{
