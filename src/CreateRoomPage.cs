@@ -10,10 +10,10 @@ public class CreateRoomPage : MonoBehaviour
 
     public bool generate = true;
 
-	public void OnUserIDEntered(string userID)
+	public void OnRoomNameEntered(string roomName)
 	{
-		userID = userID.Trim();
-		NetworkLauncher.instance.userID = userID;
+		roomName = roomName.Trim();
+		NetworkLauncher.instance.userID = roomName;
 	}
 
 	public void OnCreateButtonPressed()
@@ -39,12 +39,12 @@ public class CreateRoomPage : MonoBehaviour
 	{
 		if (listen)
 		{
-			inputField.onEndEdit.AddListener(OnUserIDEntered);
+			inputField.onEndEdit.AddListener(OnRoomNameEntered);
             createButton.onClick.AddListener(OnCreateButtonPressed);
 		}
 		else
 		{
-            inputField.onEndEdit.RemoveListener(OnUserIDEntered);
+            inputField.onEndEdit.RemoveListener(OnRoomNameEntered);
             createButton.onClick.RemoveListener(OnCreateButtonPressed);
 		}
 	}
@@ -57,12 +57,12 @@ public class CreateRoomPage : MonoBehaviour
 
     private void SetInputFields()
     {
-        string userID = inputField.text;
-        if (string.IsNullOrWhiteSpace(userID) && generate)
+        string roomName = inputField.text;
+        if (string.IsNullOrWhiteSpace(roomName) && generate)
         {
-            userID = string.Format("Network Session {0}", NetworkLauncher.instance.rooms.Count + 1);
-            inputField.text = userID;
-            OnUserIDEntered(userID);
+            roomName = string.Format("Network Session {0}", NetworkLauncher.instance.rooms.Count + 1);
+            inputField.text = roomName;
+            OnRoomNameEntered(roomName);
         }
     }
 

@@ -32,9 +32,9 @@ public class RoomsList : MonoBehaviour, ILobbyCallbacks
 
 	void CreateAllItems()
 	{
-        foreach (RoomInfo project in GetValues())
+        foreach (RoomInfo room in GetValues())
 		{
-			CreateListItem(project);
+			CreateListItem(room);
 		}
 		UpdateFeedbackText();
 	}
@@ -95,11 +95,11 @@ public class RoomsList : MonoBehaviour, ILobbyCallbacks
 		listItems.Add(item);
 	}
 
-    public void OnButtonPressed(RoomInfo project)
+    public void OnButtonPressed(RoomInfo room)
 	{
 		if (onButtonPressed != null)
 		{
-			onButtonPressed.Invoke(project);
+			onButtonPressed.Invoke(room);
 		}
 	}
 
