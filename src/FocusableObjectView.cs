@@ -102,7 +102,7 @@ public class FocusableObjectView : MonoBehaviourBeam, IOnBeamViewOwnerChange, IB
 	[BeamRPC]
 	private void RPC_IO_Focused(string controllerID, bool local)
 	{
-		BeamView interactingView = NetworkUtilities.FindPV(controllerID);
+		BeamView interactingView = NetworkUtilities.FindBeamView(controllerID);
 
 		if (interactingView != null)
         {
@@ -120,7 +120,7 @@ public class FocusableObjectView : MonoBehaviourBeam, IOnBeamViewOwnerChange, IB
 	[BeamRPC]
 	private void RPC_IO_Unfocused(string controllerID, bool local)
 	{
-		BeamView interactingView = NetworkUtilities.FindPV(controllerID);
+		BeamView interactingView = NetworkUtilities.FindBeamView(controllerID);
 
 		if (interactingView != null)
         {

@@ -333,7 +333,7 @@ public class IOView : MonoBehaviourBeam, IOnBeamViewOwnerChange, IBeamViewCallba
     [BeamRPC]
     void RPC_IO_Grabbed (string controllerID, bool local)
     {
-        BeamView targetBeamView = NetworkUtilities.FindPV(controllerID);
+        BeamView targetBeamView = NetworkUtilities.FindBeamView(controllerID);
         if (targetBeamView != null)
         {
             // Only Force the Grab if I'm not the one who grabbed it
@@ -350,7 +350,7 @@ public class IOView : MonoBehaviourBeam, IOnBeamViewOwnerChange, IBeamViewCallba
     [BeamRPC]
     void RPC_IO_Dropped (string controllerID, bool local)
     {
-        BeamView targetBeamView = NetworkUtilities.FindPV(controllerID);
+        BeamView targetBeamView = NetworkUtilities.FindBeamView(controllerID);
         if (targetBeamView != null)
         {
             // Only Force the Release if I'm not the one who grabbed it

@@ -118,7 +118,7 @@ public class NetworkTransformableObject : TransformableObject, IOnBeamViewOwnerC
 	[BeamRPC]
 	private void RPC_IO_Grabbed(string controllerID, bool local)
 	{
-		BeamView grabbingView = NetworkUtilities.FindPV(controllerID);
+		BeamView grabbingView = NetworkUtilities.FindBeamView(controllerID);
 
 		if (grabbingView != null)
         {
@@ -136,7 +136,7 @@ public class NetworkTransformableObject : TransformableObject, IOnBeamViewOwnerC
 	[BeamRPC]
 	private void RPC_IO_Dropped(string controllerID, bool local)
 	{
-		BeamView grabbingView = NetworkUtilities.FindPV(controllerID);
+		BeamView grabbingView = NetworkUtilities.FindBeamView(controllerID);
 
 		if (grabbingView != null)
         {

@@ -6,7 +6,7 @@ using System;
 
 public static class NetworkUtilities
 {
-    public static BeamView FindPV(string id)
+    public static BeamView FindBeamView(string id)
     {
         int viewID;
         if (Int32.TryParse(id, out viewID))

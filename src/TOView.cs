@@ -140,7 +140,7 @@ public class TOView : MonoBehaviourBeam, IOnBeamViewOwnerChange, IBeamViewCallba
     [BeamRPC]
     void RPC_IO_Grabbed(string controllerID, bool local)
     {
-        BeamView otherView = NetworkUtilities.FindPV(controllerID);
+        BeamView otherView = NetworkUtilities.FindBeamView(controllerID);
         if (otherView != null && !otherView.IsMine)
         {
 
@@ -158,7 +158,7 @@ public class TOView : MonoBehaviourBeam, IOnBeamViewOwnerChange, IBeamViewCallba
     [BeamRPC]
     void RPC_IO_Dropped(string controllerID, bool local)
     {
-        BeamView otherPlayerView = NetworkUtilities.FindPV(controllerID);
+        BeamView otherPlayerView = NetworkUtilities.FindBeamView(controllerID);
         if (otherPlayerView != null && !otherPlayerView.IsMine)
         {
 
