@@ -171,9 +171,9 @@ public class TOView : MonoBehaviourBeam, IOnBeamViewOwnerChange, IBeamViewCallba
 
     #endregion
 
-    protected virtual void SetSelectedColor(BeamView cpv)
+    protected virtual void SetSelectedColor(BeamView controllerView)
     {
-        Color ownerColor = ((float[])cpv.Owner.CustomProperties["tshirtColor"]).ToColor();
+        Color ownerColor = ((float[])controllerView.Owner.CustomProperties["tshirtColor"]).ToColor();
         ownerColor.a = interactableObject.selectedColor.a;
         interactableObject.selectedColor = ownerColor;
     }

@@ -79,8 +79,8 @@ public class VRTKControllerView : MonoBehaviourBeam
             this.Listen(true);
             SharedMethods.GetOrAddComponent<BeamViewReference>(this.localController).beamView = this.beamView;
 
-            SDK_BaseController.ControllerType t = VRTK_DeviceFinder.GetCurrentControllerType(controllerReference);
-            int asIntForTransfer = (int)t;
+            SDK_BaseController.ControllerType controllerType = VRTK_DeviceFinder.GetCurrentControllerType(controllerReference);
+            int asIntForTransfer = (int)controllerType;
             this.beamView.RPC("RPC_ControllerTypeSet", RpcTarget.OthersBuffered, asIntForTransfer);
         }
     }
@@ -89,9 +89,9 @@ public class VRTKControllerView : MonoBehaviourBeam
     {
         if (this.trackControllerModel == true)
         {
-            SteamVR_RenderModel rm = controllerReference.model.GetComponentInChildren<SteamVR_RenderModel>();
-            if (rm != null)
-                this.beamView.RPC("RPC_SteamVRRenderModelSet", RpcTarget.OthersBuffered, rm.renderModelName);
+            SteamVR_RenderModel renderModel = controllerReference.model.GetComponentInChildren<SteamVR_RenderModel>();
+            if (renderModel != null)
+                this.beamView.RPC("RPC_SteamVRRenderModelSet", RpcTarget.OthersBuffered, renderModel.renderModelName);
         }
 
     }
@@ -137,8 +137,8 @@ public class VRTKControllerView : MonoBehaviourBeam
         {
             if (this.networkController != this.gameObject && this.networkController.GetComponent<BeamViewReference>() == null)
             {
-                BeamViewReference bref = this.networkController.AddComponent<BeamViewReference>();
-                bref.beamView = this.beamView;
+                BeamViewReference beamViewReference = this.networkController.AddComponent<BeamViewReference>();
+                beamViewReference.beamView = this.beamView;
             }
         }
     }
