@@ -98,9 +98,9 @@ public class NetworkUserManager : MonoBehaviourBeamCallbacks, IOnEventCallback
         if (localUser != null)
         {
             // Teleport User to spawn point
-            Transform oTransform = localUser.gameObject.transform;
-            oTransform.position = pos;
-            oTransform.rotation = rot;
+            Transform userTransform = localUser.gameObject.transform;
+            userTransform.position = pos;
+            userTransform.rotation = rot;
         }
     }
 
@@ -195,12 +195,10 @@ public class NetworkUserManager : MonoBehaviourBeamCallbacks, IOnEventCallback
 
     protected virtual NetworkUserManagerEventArgs SetUserEventArgs(NetworkUser user)
     {
-        NetworkUserManagerEventArgs args = new NetworkUserManagerEventArgs
+        return new NetworkUserManagerEventArgs
         {
             user = user
         };
-
-        return args;
     }
 
 

@@ -27,6 +27,6 @@ public class RelayNetworkUserManager : NetworkUserManager
             localUser.gameObject.transform.rotation = rot;
         }
 
-        FindObjectOfType<VRTK_BasicTeleport>().ForceTeleport(pos, rot); ;
+        FindObjectOfType<VRTK_BasicTeleport>().ForceTeleport(pos, rot);
     }
 }
