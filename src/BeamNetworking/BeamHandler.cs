@@ -37,9 +37,9 @@ namespace BeamNetworking
 
                     if (instance == null)
                     {
-                        GameObject obj = new GameObject();
-                        obj.name = "NetworkHandler";
-                        instance = obj.AddComponent<BeamHandler>();
+                        GameObject handlerObject = new GameObject();
+                        handlerObject.name = "NetworkHandler";
+                        instance = handlerObject.AddComponent<BeamHandler>();
                     }
                 }
 
