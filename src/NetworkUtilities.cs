@@ -1,7 +1,6 @@
 using UnityEngine;
 using BeamNetworking;
 
-using UnityObject = System.Object;
 using System;
 
 public static class NetworkUtilities

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.Events;
 using BeamNetworking;
-using UnityObject = System.Object;
 
 public class OwnershipEvents : MonoBehaviourBeam, IOnBeamViewOwnerChange
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using BeamNetworking;
-using UnityObject = System.Object;
 
 public class SceneLoader : MonoBehaviour
 {
