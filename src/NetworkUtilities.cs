@@ -1,12 +1,11 @@
 using UnityEngine;
 using BeamNetworking;
 
-using UnityObject = System.Object;
 using System;
 
 public static class NetworkUtilities
 {
-    public static BeamView FindPV(string id)
+    public static BeamView FindBeamView(string id)
     {
         int viewID;
         if (Int32.TryParse(id, out viewID))
