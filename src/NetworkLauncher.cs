@@ -262,7 +262,7 @@ public class NetworkLauncher : MonoBehaviourBeamCallbacks
         loadingPage.Close();
 
         // Load workspace scene
-        SceneLoader.instance.LoadScene(1, "Loading Relay Workspace", false);
+        SceneLoader.instance.LoadScene(RelaySceneIndex.WORKSPACE, "Loading Relay Workspace", false);
     }
 
     public override void OnJoinRoomFailed(short returnCode, string message)
