@@ -199,8 +199,7 @@ namespace BeamNetworking
 		/// </summary>
 		public virtual bool SendOutgoingCommands()
 		{
-			bool result;
-			result = false;
+			bool result = false;
 			if(connectionStateValue == ConnectionStateValue.Disconnected)
 			{
 				result = false;
@@ -217,8 +216,7 @@ namespace BeamNetworking
 
 		protected virtual bool ShouldTimeout()
 		{
-			bool result;
-			result = false;
+			bool result = false;
 			if(connectionStateValue != ConnectionStateValue.Disconnected)
 			{
 				int elapsed;
@@ -258,8 +256,7 @@ namespace BeamNetworking
 
 		protected virtual bool SendCommand(byte[] command)
 		{
-			bool result;
-			result = false;
+			bool result = false;
 			if(connectionStateValue != ConnectionStateValue.Disconnected){
 				if(IsConnected())
 				{
