@@ -64,12 +64,7 @@ public class InteractForceGrab : MonoBehaviour
 
     protected virtual void OnDisable()
     {
-        if (autoGrabRoutine != null)
-        {
-            StopCoroutine(autoGrabRoutine);
-            autoGrabRoutine = null;
-            objectToGrab.disableWhenIdle = grabbableObjectDisableState;
-        }
+        StopForceGrab(objectToGrab);
     }
 
     protected virtual IEnumerator AttemptForceGrab()

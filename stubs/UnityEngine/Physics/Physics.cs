@@ -99,9 +99,9 @@ namespace UnityEngine
                 {
                     continue;
                 }
-                if (c.Raycast(ray, found ? hitInfo.m_Distance : maxDistance, out var distance, out var normal))
+                if (c.Raycast(ray, out var hit, found ? hitInfo.m_Distance : maxDistance))
                 {
-                    hitInfo = new RaycastHit { m_Point = ray.GetPoint(distance), m_Normal = normal, m_Distance = distance, m_Collider = c };
+                    hitInfo = hit;
                     found = true;
                 }
             }
