@@ -173,6 +173,10 @@ public class Client_OLD : MonoBehaviour
         {
             Debug.LogErrorFormat("IOException: {0}", e);
         }
+        catch (ObjectDisposedException e)
+        {
+            Debug.LogErrorFormat("ObjectDisposedException: {0}", e);
+        }
         finally
         {
             if(!initialConnection)
